@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MySqlConnector;
+using Tools;
+using Xunit;
+
+// The tests share one display and the database server: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// What the tests share: a fresh database made from the shipped schema, and the answer to the
+/// message boxes that the code under test shows.
+/// </summary>
+public static class Support
+{
+    public const string Server = "127.0.0.1";
+    public const string User = "admin";
+    public const string Password = "admin";
+
+    /// <summary>
+    /// The texts of the message boxes shown since the last NewDataBase or Answer.
+    /// </summary>
+    public static readonly List<string> Messages = new List<string>();
+    private static DialogResult m_answer = DialogResult.OK;
+    private static Timer m_timer;
+
+    public static string SchemaPath
+    {
+        get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "002_EPDBGalbelorPartDataBase", "src", "Schema.sql"); }
+    }
+
+    /// <summary>
+    /// Creates the database EPDB_t_name anew from Schema.sql and returns it connected as admin.
+    /// </summary>
+    public static ManageDataBase NewDataBase(string x_name)
+    {
+        string l_db = "EPDB_t_" + x_name;
+        using (MySqlConnection l_cn = new MySqlConnection($"Server={Server};User ID={User};Password={Password};AllowUserVariables=true"))
+        {
+            l_cn.Open();
+            new MySqlCommand($"DROP DATABASE IF EXISTS `{l_db}`; CREATE DATABASE `{l_db}` CHARACTER SET utf8mb4; USE `{l_db}`;" + File.ReadAllText(SchemaPath), l_cn).ExecuteNonQuery();
+        }
+        ManageDataBase l_dataBase = new ManageDataBase(Server, l_db);
+        Assert.True(l_dataBase.Connect(User, Password));
+        Answer(DialogResult.OK);
+        return l_dataBase;
+    }
+
+    /// <summary>
+    /// From now on every message box or dialog that opens is closed at once with this result, and
+    /// its text is kept in Messages.
+    /// </summary>
+    public static void Answer(DialogResult x_result)
+    {
+        Messages.Clear();
+        m_answer = x_result;
+        if (m_timer == null)
+        {
+            m_timer = new Timer { Interval = 50 };
+            m_timer.Tick += (s, e) =>
+            {
+                foreach (Form l_form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    // Mono's message box draws its text itself, from a private field.
+                    object l_text = l_form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(l_form);
+                    Messages.Add(l_form.Text + ": " + (l_text ?? string.Join(" ", l_form.Controls.Cast<Control>().Select(c => c.Text))));
+                    l_form.DialogResult = m_answer;
+                }
+            };
+            m_timer.Start();
+        }
+    }
+}
