@@ -168,6 +168,26 @@ namespace Tools
         public bool m_bHide;
     }
 
+    /// <summary>
+    /// The rules of a BOM import (ManageBOM.ImportBOM).
+    /// </summary>
+    public class ImportBomParameters
+    {
+        public string[] CheckValues;
+        public string[] CountValues;
+        public IEnumerable<CheckInfoPN> CheckInfoPN;
+    }
+
+    /// <summary>
+    /// A BOM column checked against a part number column, and the error a mismatch gives.
+    /// </summary>
+    public class CheckInfoPN
+    {
+        public string BOMFieldName;
+        public string PNFieldName;
+        public ErrorType TErrorBOM;
+    }
+
     public enum ErrorType
     {
         NoError,
