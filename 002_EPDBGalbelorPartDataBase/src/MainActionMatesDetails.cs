@@ -43,7 +43,7 @@ namespace EPDB_GalbelorPartDataBase {
         /// empty or cancelled input does nothing.
         /// </summary>
         private void AddMating( string x_PN ) {
-            string l_strPNMates = $"{CustomMessage.InputMessage.Show( $"Enter the PN to added to mating list of the PN '{x_PN}", "", "Add Mating PN" )}";
+            string l_strPNMates = $"{Tools.CustomMessage.InputMessage.Show( $"Enter the PN to added to mating list of the PN '{x_PN}", "", "Add Mating PN" )}";
             // The interpolation turns a null result into "", and both cases are rejected here.
             if( l_strPNMates != "" && l_strPNMates != null ) {
                 if( !m_Main.RequestSimplifier.PNExist( l_strPNMates ) ) {

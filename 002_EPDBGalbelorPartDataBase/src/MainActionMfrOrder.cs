@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using EPDB_GalbelorPartDataBase.Properties;
 using GUI;
 using Tools;
-using Tools.ManageStock;
+using static Tools.ManageStock;
 
 namespace EPDB_GalbelorPartDataBase
 {
@@ -214,7 +214,7 @@ namespace EPDB_GalbelorPartDataBase
             if (m_Main.RequestSimplifier.FieldValueExists("BL", "DN N°", x_strDN))
             {
                 string actualRemark = m_Main.RequestSimplifier.GetDNData(x_strDN, "Remark");
-                string remark = (string)CustomMessage.InputMessage.Show("DN remark :", actualRemark, "Add DN", false);
+                string remark = (string)Tools.CustomMessage.InputMessage.Show("DN remark :", actualRemark, "Add DN", false);
                 if (remark != null)
                 {
                     m_Main.DVPELEC.SendRequest(MySQLRequestCreator.UpdateTable("BL", new[] { "Remark=" + remark },
@@ -633,7 +633,7 @@ namespace EPDB_GalbelorPartDataBase
                                 DeleteBOMorderID(bomOrderId.ToString());
                             else if (filterText == "Remaining".ToUpper() || filterText == "Synthesis".ToUpper())
                             {
-                                setResetSupplyResult = CustomMessage.InputMessage.Show(
+                                setResetSupplyResult = Tools.CustomMessage.InputMessage.Show(
                                     $"Set the PN [{m_Main.FormManufacturingOrder.PartNumberSelected}] to be supplied by the\nmanufacturer for the following quantity :",
                                     $"{m_Main.FormManufacturingOrder.RemainQuantity}", "PN supplied by MFR", true);
                                 if (setResetSupplyResult != null)
