@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using NPOI.SS.UserModel;
 using Tools;
 using Xunit;
@@ -41,7 +40,7 @@ public class ManageBOMTests
     {
         return new ExportExcel
         {
-            TitleText = new string[,] { { "BOM of", "$Description", "", "", "" } },
+            TitleText = new string[,] { { "BOM of", "Test board", "", "", "" } },
             WidthColumn = new float[] { 5, 15, 30, 10, 20 },
             StyleTitle = new ExcelStyle { Bold = true },
             StyleHeader = new ExcelStyle { Bold = true, TextColor = Color.White, UnderlineTextColor = Color.DarkGreen },
@@ -111,7 +110,7 @@ public class ManageBOMTests
         File.Create(l_strFile).Close();
         ManageExcel l_Excel = new ManageExcel();
         l_Excel.Open(l_strFile);
-        l_Excel.WriteDataTable(l_tables, l_strFile, l_Params.WidthColumn, new string[,] { { "BOM of", "Test board", "", "", "" } }, l_Params.StyleTitle,
+        l_Excel.WriteDataTable(l_tables, l_strFile, l_Params.WidthColumn, l_Params.TitleText, l_Params.StyleTitle,
             l_tables[0].Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray(), l_Params.StyleHeader, l_Params.StyleHeaderTable, true,
             l_Params.RightHeaderPDF.Replace("$CurrentPCB", PCB), l_Params.LeftHeaderPDF, l_Params.RightFooterPDF, l_Params.LeftFooterPDF);
         l_Excel.Close();

@@ -60,6 +60,7 @@ namespace GUI
                 m_Grid.DataSource = value;
                 SetColumnWidths();
                 GoToRow(0, false);
+                m_iSelectedRow = CurrentRowSelect;
                 m_bMute = false;
                 OnDataBound();
                 ActionOnList?.m_ActDataBinded?.Invoke();
@@ -114,8 +115,8 @@ namespace GUI
         /// </summary>
         private void SetColumnWidths()
         {
-            if (Params == null || Params.Tables == null) { return; }
-            foreach (Column l_column in Params.Tables.Where(t => t.Columns != null).SelectMany(t => t.Columns))
+            if (Params == null) { return; }
+            foreach (Column l_column in Params.Tables.SelectMany(t => t.Columns))
             {
                 DataGridViewColumn l_gridColumn = m_Grid.Columns[l_column.Alias ?? l_column.Field];
                 if (l_gridColumn == null) { continue; }
@@ -135,7 +136,7 @@ namespace GUI
         /// </summary>
         public void RefreshData(string x_strCondition, string[] x_astrSurrounding = null)
         {
-            if (ConnectedDataBase == null || Params == null) { return; }
+            if (ConnectedDataBase == null) { return; }
             string l_request = MySQLRequestCreator.SelectInMultitable(Params);
             if (!string.IsNullOrEmpty(x_strCondition))
             {
@@ -271,7 +272,7 @@ namespace GUI
 
         public string GetPreviousData(string x_strColumn)
         {
-            return CurrentRowSelect < 1 ? null : GetCell(CurrentRowSelect - 1, x_strColumn);
+            return GetCell(CurrentRowSelect - 1, x_strColumn);
         }
 
         public string GetColumnName(int x_iIndex)

@@ -102,7 +102,7 @@ namespace Tools
         public static bool ProtectPath(string x_strPath, string x_strTempPath, string x_strWindowsUser, bool x_bProtect, string x_strSSHPath, string x_strLinuxProjectPath)
         {
             string l_strLinuxPath = x_strLinuxProjectPath.TrimEnd('/') + "/" + x_strPath.Substring(x_strPath.IndexOf('\\') + 1).Replace('\\', '/').TrimEnd('/');
-            ProcessStartInfo l_StartInfo = new ProcessStartInfo(x_strSSHPath, string.Format("chmod -R {0} '{1}'", x_bProtect ? "a-w" : "u+w", l_strLinuxPath)) { UseShellExecute = false };
+            ProcessStartInfo l_StartInfo = new ProcessStartInfo(x_strSSHPath, string.Format("\"chmod -R {0} '{1}'\"", x_bProtect ? "a-w" : "u+w", l_strLinuxPath)) { UseShellExecute = false };
             using (Process l_process = StartProcess(l_StartInfo))
             {
                 if (l_process == null)
