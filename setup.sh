@@ -3,10 +3,12 @@
 # shipped schema with a first user, admin (password admin), who has every right.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v mysqld >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v socat >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v mysqld >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v socat >/dev/null || ! command -v gcc >/dev/null; then
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mariadb-server xvfb socat xdotool >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mariadb-server xvfb socat xdotool gcc libc6-dev >/dev/null
 fi
+# The SM902 stand-in's serial port is a pseudo-terminal: see stubs/SM902/serialpty.c.
+gcc -shared -fPIC -o stubs/SM902/serialpty.so stubs/SM902/serialpty.c -ldl
 if ! mariadb -e "SELECT 1" >/dev/null 2>&1; then
     mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
     (mysqld_safe >/dev/null 2>&1 &)

@@ -121,19 +121,22 @@ public class FormsTests
     public void LogInConnectsWithTheTypedAccount(string x_strPassword, LogIn.ConnectionStatus x_expected)
     {
         ManageDataBase l_db = new ManageDataBase(Support.Server, "EPDB_t_forms");
-        EventHandler l_type = null;
-        // Types in the box as soon as it is up, before the message-box closer would answer it.
-        l_type = delegate
+        // The log-in box is left open for the timer to type in it and press OK; the message box
+        // that may follow is answered.
+        Support.Answer(DialogResult.None);
+        Timer l_timer = new Timer { Interval = 10 };
+        l_timer.Tick += delegate
         {
             Form l_login = Application.OpenForms.OfType<LogIn>().FirstOrDefault();
             if (l_login == null)
                 return;
-            Application.Idle -= l_type;
+            l_timer.Dispose();
+            Support.Answer(DialogResult.OK);
             l_login.Controls["m_tbUser"].Text = Support.User;
             l_login.Controls["m_tbPassword"].Text = x_strPassword;
             Click(l_login, "OK");
         };
-        Application.Idle += l_type;
+        l_timer.Start();
         Assert.Equal(x_expected, LogIn.Show(l_db));
         Assert.Equal(x_expected == LogIn.ConnectionStatus.Failed, Support.Messages.Any(x_m => x_m.StartsWith("Log in:")));
     }

@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -110,27 +110,6 @@ public class PaterNosterTests
     }
 
     /// <summary>
-    /// Mono 6.8's SerialPort.Open fails on a pseudo-terminal (its modem-line ioctl TIOCMGET gets
-    /// ENOTTY, mono/mono#21203, fixed in Mono 6.12), so Drive runs in a child "csharp" whose
-    /// ioctl lets TIOCMGET/TIOCMSET pass on such a device.
-    /// </summary>
-    private const string IoctlShim = @"#define _GNU_SOURCE
-#include <dlfcn.h>
-#include <errno.h>
-#include <stdarg.h>
-#include <asm/ioctls.h>
-int ioctl(int fd, unsigned long req, ...)
-{
-    va_list ap;
-    va_start(ap, req);
-    void *arg = va_arg(ap, void *);
-    va_end(ap);
-    int r = ((int (*)(int, unsigned long, void *))dlsym(RTLD_NEXT, ""ioctl""))(fd, req, arg);
-    return r == -1 && errno == ENOTTY && (req == TIOCMGET || req == TIOCMSET) ? 0 : r;
-}
-";
-
-    /// <summary>
     /// Drives through one end of a socat pseudo-terminal pair and returns the bytes that came out
     /// of the other end.
     /// </summary>
@@ -138,9 +117,7 @@ int ioctl(int fd, unsigned long req, ...)
     {
         string l_dir = Path.Combine(Path.GetTempPath(), "epdb_pty_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(l_dir);
-        string l_port = Path.Combine(l_dir, "x1"), l_peer = Path.Combine(l_dir, "x2"), l_shim = Path.Combine(l_dir, "shim");
-        File.WriteAllText(l_shim + ".c", IoctlShim);
-        Process.Start("gcc", $"-shared -fPIC -o {l_shim}.so {l_shim}.c -ldl").WaitForExit();
+        string l_port = Path.Combine(l_dir, "x1"), l_peer = Path.Combine(l_dir, "x2");
         Process l_socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={l_port} pty,raw,echo=0,link={l_peer}") { UseShellExecute = false });
         try
         {
@@ -156,17 +133,9 @@ int ioctl(int fd, unsigned long req, ...)
                     while (l_iRead < x_iNbBytes && (l_n = l_in.Read(l_bytes, l_iRead, x_iNbBytes - l_iRead)) > 0)
                         l_iRead += l_n;
                 });
-                ProcessStartInfo l_info = new ProcessStartInfo("csharp", "-r:" + typeof(PaterNoster).Assembly.Location)
-                    { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-                l_info.EnvironmentVariables["LD_PRELOAD"] = l_shim + ".so";
-                using (Process l_drive = Process.Start(l_info))
-                {
-                    l_drive.StandardInput.WriteLine($"print(Tools.PaterNoster.Drive(\"{x_cabinet}\", \"{x_drawer}\", \"{x_box}\", \"{l_port}\"));");
-                    l_drive.StandardInput.Close();
-                    if (!l_drive.WaitForExit(20000))
-                        l_drive.Kill();
-                    Assert.Equal("True", l_drive.StandardOutput.ReadToEnd().Trim());
-                }
+                // Mono opens the pseudo-terminal as a serial port through stubs/SM902/serialpty.c,
+                // preloaded by .ci/run.
+                Assert.True(PaterNoster.Drive(x_cabinet, x_drawer, x_box, l_port));
                 l_reader.Wait(5000);
                 return Encoding.ASCII.GetString(l_bytes, 0, l_iRead);
             }
@@ -234,9 +203,9 @@ public class StockRulesTests
             ManageDataBase.Access.Insert);
         ManageStock.ExtraFilter l_filter = new ManageStock.ExtraFilter { m_onOrder = x_onOrder, m_onOrderCriteria = x_onOrderCriteria, m_reserved = x_reserved, m_reservedCriteria = "", m_paterNoster = x_pt };
 
-        System.Data.DataTable l_dt = new ManageStock(m_db).SumStockPN(new[] { "P1" }, l_filter);
+        DataTable l_dt = new ManageStock(m_db).SumStockPN(new[] { "P1" }, l_filter);
 
         Assert.Empty(Support.Messages);
-        Assert.Equal(x_expected, Convert.ToInt32(l_dt.Rows.Cast<System.Data.DataRow>().Single(x_r => (string)x_r["Part Number"] == "P1")["Stock Qty"]));
+        Assert.Equal(x_expected, Convert.ToInt32(l_dt.Rows.Cast<DataRow>().Single(x_r => (string)x_r["Part Number"] == "P1")["Stock Qty"]));
     }
 }

@@ -25,7 +25,9 @@ public static class Support
     /// </summary>
     public static readonly List<string> Messages = new List<string>();
     private static DialogResult m_answer = DialogResult.OK;
+    private static string m_file;
     private static Timer m_timer;
+    private static readonly Dictionary<Form, DateTime> m_fileDialogsSeen = new Dictionary<Form, DateTime>();
 
     public static string SchemaPath
     {
@@ -51,12 +53,13 @@ public static class Support
 
     /// <summary>
     /// From now on every message box or dialog that opens is closed at once with this result, and
-    /// its text is kept in Messages.
+    /// its text is kept in Messages; a file dialog is given x_file (Cancel when null).
     /// </summary>
-    public static void Answer(DialogResult x_result)
+    public static void Answer(DialogResult x_result, string x_file = null)
     {
         Messages.Clear();
         m_answer = x_result;
+        m_file = x_file;
         if (m_timer == null)
         {
             m_timer = new Timer { Interval = 50 };
@@ -64,6 +67,24 @@ public static class Support
             {
                 foreach (Form l_form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
+                    // Mono's file dialog reads its folder in the background first: it is answered
+                    // a second after it opened, through its own name box and buttons.
+                    Button l_open = l_form.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Save" || b.Text == "Open");
+                    if (l_open != null)
+                    {
+                        if (!m_fileDialogsSeen.ContainsKey(l_form))
+                        {
+                            m_fileDialogsSeen[l_form] = DateTime.Now;
+                        }
+                        else if (DateTime.Now - m_fileDialogsSeen[l_form] > TimeSpan.FromSeconds(1))
+                        {
+                            m_fileDialogsSeen.Remove(l_form);
+                            Messages.Add(l_form.Text + ": " + m_file);
+                            l_form.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = m_file;
+                            (m_file == null ? l_form.Controls.OfType<Button>().First(b => b.Text == "Cancel") : l_open).PerformClick();
+                        }
+                        continue;
+                    }
                     // Mono's message box draws its text itself, from a private field.
                     object l_text = l_form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(l_form);
                     Messages.Add(l_form.Text + ": " + (l_text ?? string.Join(" ", l_form.Controls.Cast<Control>().Select(c => c.Text))));

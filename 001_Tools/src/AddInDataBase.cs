@@ -26,7 +26,8 @@ namespace Tools
 
         /// <summary>
         /// One field of the form: the table and field it stands for, the record's column it is
-        /// stored in, its control (null until InitInsertFields), and a combo box's stored values.
+        /// stored in, its control (null until InitInsertFields), a combo box's stored values, and
+        /// its browse button's settings.
         /// </summary>
         private class Box
         {
@@ -39,6 +40,9 @@ namespace Tools
             public Control Control;
             public List<string> Keys;
             public int NextX;
+            public bool HasPath;
+            public bool PathFolder;
+            public string PathDir;
         }
 
         private const int m_iBoxX = 160;
@@ -196,18 +200,24 @@ namespace Tools
         }
 
         /// <summary>
-        /// A browse button beside the field: a folder dialog (x_bFolder) or a file dialog.
+        /// A browse button beside the field: a folder dialog (x_bFolder) or a file dialog, opened
+        /// in x_strInitialDir. A second call on the same field changes its button.
         /// </summary>
         public void AddPath(string x_strField, bool x_bFolder, string x_strInitialDir)
         {
             Box l_box = m_boxes.First(x_b => Same(x_b.Field, x_strField));
+            l_box.PathFolder = x_bFolder;
+            l_box.PathDir = x_strInitialDir;
+            if (l_box.HasPath)
+                return;
+            l_box.HasPath = true;
             AddBeside(l_box, new Button { Text = "...", Width = 30 }).Click += delegate
             {
-                CommonDialog l_dialog = x_bFolder ? (CommonDialog)new FolderBrowserDialog { SelectedPath = x_strInitialDir } : new OpenFileDialog { InitialDirectory = x_strInitialDir };
+                CommonDialog l_dialog = l_box.PathFolder ? (CommonDialog)new FolderBrowserDialog { SelectedPath = l_box.PathDir } : new OpenFileDialog { InitialDirectory = l_box.PathDir };
                 using (l_dialog)
                 {
                     if (l_dialog.ShowDialog() == DialogResult.OK)
-                        Write(l_box, x_bFolder ? ((FolderBrowserDialog)l_dialog).SelectedPath : ((OpenFileDialog)l_dialog).FileName);
+                        Write(l_box, l_box.PathFolder ? ((FolderBrowserDialog)l_dialog).SelectedPath : ((OpenFileDialog)l_dialog).FileName);
                 }
             };
         }
@@ -309,21 +319,13 @@ namespace Tools
                 l_values.Add(l_strValue == "" ? (object)DBNull.Value : l_strValue);
             }
             string l_strSet = string.Join(", ", l_columns);
-            bool l_bSent;
-            if (l_bInsert)
-            {
-                long l_iID = m_db.SendInsertRequest($"INSERT INTO `{m_strTable}` SET {l_strSet} ON DUPLICATE KEY UPDATE {l_strSet}", ManageDataBase.Access.Insert, l_values.ToArray());
-                // An auto-increment key left empty gets the new ID.
-                if (l_iID > 0 && Read(m_boxes[0]) == "")
-                    Write(m_boxes[0], l_iID.ToString());
-                l_bSent = l_iID >= 0;
-            }
-            else
+            string l_strRequest = $"INSERT INTO `{m_strTable}` SET {l_strSet} ON DUPLICATE KEY UPDATE {l_strSet}";
+            if (!l_bInsert)
             {
                 l_values.Add(m_strPKValue);
-                l_bSent = m_db.SendUpdateRequest($"UPDATE `{m_strTable}` SET {l_strSet} WHERE `{m_strPK}` = @p{l_values.Count - 1}", ManageDataBase.Access.Update, l_values.ToArray()) >= 0;
+                l_strRequest = $"UPDATE `{m_strTable}` SET {l_strSet} WHERE `{m_strPK}` = @p{l_values.Count - 1}";
             }
-            if (l_bSent)
+            if (m_db.SendUpdateRequest(l_strRequest, ManageDataBase.Access.Update, l_values.ToArray()) >= 0)
             {
                 HasBeenSentToDB = true;
                 DataChanged = false;

@@ -122,7 +122,7 @@ namespace EPDB_GalbelorPartDataBase
             // Field2) do not change the tabs' lists.
             GetParams();
 
-            m_CBTable.DataSource = DVPELEC.SendRequest("SHOW TABLES").AsEnumerable().Select(x_row => x_row[0].ToString()).ToList();
+            m_CBTable.DataSource = DVPELEC.SendRequest("SHOW TABLES").Rows.Cast<DataRow>().Select(x_row => x_row[0].ToString()).ToList();
         }
 
         /// <summary>
