@@ -16,7 +16,7 @@ public class FormsTests
     public FormsTests()
     {
         m_db.SendRequest("INSERT INTO `PartType` VALUES ('Capacitor'), ('Resistor')", ManageDataBase.Access.Insert);
-        m_db.SendRequest("INSERT INTO `PartNumber` (`Part Number`, `Value`, `Part Type`) VALUES ('RES-0009', '1k', 'Resistor'), ('RES-0041', '10k', 'Resistor'), ('CAP-0100', '1u', 'Capacitor')", ManageDataBase.Access.Insert);
+        m_db.SendRequest("INSERT INTO `PartNumber` (`Part Number`, `Value`, `Part Type`, `ECAD Status`) VALUES ('RES-0009', '1k', 'Resistor', 2), ('RES-0041', '10k', 'Resistor', 1), ('CAP-0100', '1u', 'Capacitor', 2)", ManageDataBase.Access.Insert);
     }
 
     /// <summary>
@@ -26,7 +26,6 @@ public class FormsTests
     {
         return new AddInDataBase(m_db, new FilterParameters
         {
-            Filter = new ParamsFilter(),
             TextBox = new[]
             {
                 new ParamsTextBox { TableName = "PartNumber", Field = "Part Number", Description = "Part Number :" },
@@ -70,11 +69,17 @@ public class FormsTests
     [Fact]
     public void ModifyLoadsAndUpdatesTheRecord()
     {
-        AddInDataBase l_form = NewPNForm();
+        // The ECAD status box shows the status's label and keeps its ID.
+        AddInDataBase l_form = NewPNForm(x_a =>
+        {
+            x_a.AddTextBoxWithParam("", false, new Association { TableName1 = "PartNumber", Field1 = "ECAD Status", TableName2 = "ECADStatus", Field2 = "ECAD status" });
+            x_a.InitInsertFields();
+        });
         l_form.ChangeMode("RES-0041");
         l_form.LockModify = true;
         Assert.Equal("10k", l_form.GetValue("PartNumber", "Value"));
         Assert.Equal("Resistor", l_form.GetValue("PartType", "Part Type"));
+        Assert.Equal("OK", All(l_form).OfType<ComboBox>().Last().Text);
         Assert.True(All(l_form).OfType<TextBox>().First().ReadOnly);
         l_form.SetValue("PartNumber", "Value", "12k");
         l_form.SetValue("PartType", "Part Type", "Capacitor");
@@ -82,6 +87,7 @@ public class FormsTests
         Assert.True(l_form.HasBeenSentToDB);
         Assert.Equal("12k", PNField("RES-0041", "Value"));
         Assert.Equal("Capacitor", PNField("RES-0041", "Part Type"));
+        Assert.Equal("1", PNField("RES-0041", "ECAD Status"));
         Assert.Equal(3, m_db.SendRequest("SELECT * FROM `PartNumber`").Rows.Count);
     }
 
@@ -138,7 +144,7 @@ public class FormsTests
         };
         l_timer.Start();
         Assert.Equal(x_expected, LogIn.Show(l_db));
-        Assert.Equal(x_expected == LogIn.ConnectionStatus.Failed, Support.Messages.Any(x_m => x_m.StartsWith("Log in:")));
+        Assert.Equal(x_expected == LogIn.ConnectionStatus.Failed, Support.Messages.Any(x_m => x_m.Contains("connection failed")));
     }
 
     [Theory]

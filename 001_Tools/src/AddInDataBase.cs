@@ -186,7 +186,7 @@ namespace Tools
                 Controls.Add(l_box.Control);
                 m_lastControl = l_box.Control;
                 if (l_box.Control is ComboBox)
-                    RefreshList(l_box.Table, l_box.Field);
+                    FillList(l_box);
             }
             Fit();
         }
@@ -245,14 +245,21 @@ namespace Tools
         /// </summary>
         public void RefreshList(string x_strTable, string x_strField)
         {
-            Box l_box = Find(x_strTable, x_strField);
-            ComboBox l_combo = (ComboBox)l_box.Control;
-            l_box.Keys = new List<string>();
+            FillList(Find(x_strTable, x_strField));
+        }
+
+        /// <summary>
+        /// Lists the combo box's table: its Field shown, its first column stored.
+        /// </summary>
+        private void FillList(Box x_box)
+        {
+            ComboBox l_combo = (ComboBox)x_box.Control;
+            x_box.Keys = new List<string>();
             l_combo.Items.Clear();
-            foreach (DataRow l_row in m_db.SendRequest($"SELECT * FROM `{l_box.Table}` ORDER BY `{l_box.Field}`").Rows)
+            foreach (DataRow l_row in m_db.SendRequest($"SELECT * FROM `{x_box.Table}` ORDER BY `{x_box.Field}`").Rows)
             {
-                l_box.Keys.Add(ToText(l_row[0]));
-                l_combo.Items.Add(ToText(l_row[l_box.Field]));
+                x_box.Keys.Add(ToText(l_row[0]));
+                l_combo.Items.Add(ToText(l_row[x_box.Field]));
             }
         }
 
