@@ -157,18 +157,20 @@ public class MainFormTests : IDisposable
     [InlineData(DialogResult.No, 2)]
     public void TableViewerDeletesTheSelectedRowWhenConfirmed(DialogResult x_answer, int x_iRowsLeft)
     {
+        // A key with a space in its name, as most of the schema's keys have.
+        m_db.SendRequest("INSERT INTO `MFGorder` (`MFG Order`) VALUES (1), (2)", ManageDataBase.Access.Insert);
         Start(new[] { "admin", "admin" });
-        TableViewer l_viewer = m_main.OpenTable("Projects");
+        TableViewer l_viewer = m_main.OpenTable("MFGorder");
         try
         {
-            string l_strProject = l_viewer.PrimaryKeySelected;
-            Assert.Contains(l_strProject, new[] { "P1", "P2" });
+            string l_strOrder = l_viewer.PrimaryKeySelected;
+            Assert.Contains(l_strOrder, new[] { "1", "2" });
             Assert.Same(l_viewer, m_main.ListForms["TableViewer1"]);
             Support.Answer(x_answer);
             l_viewer.DeleteRow();
             Assert.StartsWith("Delete row:", Support.Messages.First());
-            Assert.Equal(x_iRowsLeft, m_db.SendRequest("SELECT * FROM `Projects`").Rows.Count);
-            Assert.Equal(x_iRowsLeft == 2, m_db.SendRequest("SELECT * FROM `Projects` WHERE `Project`=@p0", ManageDataBase.Access.Read, l_strProject).Rows.Count == 1);
+            Assert.Equal(x_iRowsLeft, m_db.SendRequest("SELECT * FROM `MFGorder`").Rows.Count);
+            Assert.Equal(x_iRowsLeft == 2, m_db.SendRequest("SELECT * FROM `MFGorder` WHERE `MFG Order`=@p0", ManageDataBase.Access.Read, l_strOrder).Rows.Count == 1);
         }
         finally
         {

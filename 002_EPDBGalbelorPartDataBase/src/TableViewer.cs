@@ -165,7 +165,7 @@ namespace EPDB_GalbelorPartDataBase
             {
                 // The key is escaped before quoting; a null key becomes an empty string, so the
                 // condition reads field=''.
-                m_ConnectedDataBase.SendRequest(MySQLRequestCreator.DeleteFromTable(m_strCurrentTable, string.Format("{0}='{1}'", m_strFieldID, EscapeSqlValue(PrimaryKey))), ManageDataBase.Access.WRITE);
+                m_ConnectedDataBase.SendRequest(MySQLRequestCreator.DeleteFromTable(m_strCurrentTable, string.Format("`{0}`='{1}'", m_strFieldID, EscapeSqlValue(PrimaryKey))), ManageDataBase.Access.WRITE);
                 RefreshData();
             }
         }
