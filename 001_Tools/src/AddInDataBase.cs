@@ -264,7 +264,8 @@ namespace Tools
         }
 
         /// <summary>
-        /// Loads the record of this key and saves later as an update of it.
+        /// Loads the record of this key and saves later as an update of it. The title is kept: the
+        /// main window has registered the form under it (MainEventForm.InitEvent).
         /// </summary>
         public void ChangeMode(string x_strPK)
         {
@@ -272,7 +273,6 @@ namespace Tools
             CurrentDBAccessMode = DBAccessMode.Update;
             m_strPKValue = x_strPK;
             m_btnSave.Text = "Modify";
-            Text = m_strTable + " " + x_strPK;
         }
 
         /// <summary>

@@ -41,11 +41,14 @@ namespace Tools
         public FilterParameters InsertFilterPCBA;
         public FilterParameters InsertFilterMFGOrder;
         public FilterParameters InsertBOMReference;
+        public FilterParameters InsertFilterStock;
+        public FilterParameters InsertFilterCase;
 
         // Part number windows
         public SqlListParameters SqlListMatesDetails;
         public SqlListParameters SqlListPNDetailsStock;
         public SqlListParameters SqlListPNDetailsMPN;
+        public SqlListParameters SqlListMPNDetails;
         public SqlListParameters SqlListSearchPNinPCBA;
         public FilterParameters FilterSearchPNinPCBA;
         public SqlListParameters SqlListStockDetailsStock;
@@ -54,6 +57,12 @@ namespace Tools
         public SqlListParameters SqlListStockDetailsOnOrder;
         public SqlListParameters SqlListStockPNCheckBox;
         public SqlListParameters SqlListPotReturnPNCheckBox;
+
+        // BOM window (PCBADetails)
+        public SqlListParameters SqlListPCBADetails;
+        public FilterParameters FilterBOM;
+        public SqlListParameters SqlListBOM;
+        public CondensedList CondensedListBOM;
 
         // PCBA stock windows
         public SqlListParameters SqlListPCBAStockDetails;
@@ -73,6 +82,26 @@ namespace Tools
         public ExportExcel ExportBOM;
         public ExportExcel ExportBOMAssembly;
         public ExportExcel ExportDeliveryNote;
+
+        // Manufacturing orders: the orders and DNs of a PCBA, the delivery lists of the qty
+        // filter, and their exports (the DN one, PT stock prepared, is ExportDeliveryNote)
+        public SqlListParameters SqlListMfrOrder;
+        public SqlListParameters SqlListDeliveryStockOnly;
+        public SqlListParameters SqlListDeliverySentOnly;
+        public SqlListParameters SqlListDeliveryInPrep;
+        public SqlListParameters SqlListDeliverySuppliedByMfr;
+        public SqlListParameters SqlListDeliverySynthesis;
+        public SqlListParameters SqlListDeliveryAll;
+        public SqlListParameters SqlListDeliveryReturned;
+        public ExportExcel ExportDeliveryStockOnly;
+        public ExportExcel ExportDeliverySentOnly;
+        public ExportExcel ExportDeliveryInPrep;
+        public ExportExcel ExportDeliverySuppliedByMfr;
+        public ExportExcel ExportDeliverySynthesis;
+        public ExportExcel ExportDeliveryAll;
+        public ExportExcel ExportDeliveryReturned;
+        public ExportExcel ExportDeliveryRemaining;
+        public ExportExcel ExportDeliveryToReturn;
 
         /// <summary>
         /// Reads the settings from a Parameters.Json file.

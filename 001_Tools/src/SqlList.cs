@@ -89,6 +89,8 @@ namespace GUI
             };
             m_Grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) { DoubleClickRow(ModifierKeys); } };
             m_Grid.SelectionChanged += (s, e) => SelectionChanged();
+            // A grid not shown yet makes its columns only when it is shown: the widths are set then.
+            m_Grid.DataBindingComplete += (s, e) => SetColumnWidths();
             Controls.Add(m_Grid);
         }
 

@@ -28,12 +28,13 @@ namespace Tools
         }
 
         /// <summary>
-        /// Opens a file or a folder with its default program; a missing one is only reported.
+        /// Opens a file or a folder with the desktop's opener, xdg-open (Mono 6.8 finds it for a
+        /// shell-executed document but does not run it); a missing one is only reported.
         /// </summary>
         public static void OpenFile(string x_strPath)
         {
             if (File.Exists(x_strPath) || Directory.Exists(x_strPath))
-                StartProcess(new ProcessStartInfo(x_strPath));
+                StartProcess(new ProcessStartInfo("xdg-open", "'" + x_strPath + "'") { UseShellExecute = false });
             else
                 MessageBox.Show(string.Format("'{0}' not found", x_strPath), "Open file", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }

@@ -206,6 +206,14 @@ namespace EPDB_GalbelorPartDataBase
             return l_viewer;
         }
 
+        /// <summary>
+        /// Registers a window that no Form* field keeps (a dialog).
+        /// </summary>
+        public void InitEvent(Form x_form)
+        {
+            m_EventForm.InitEvent(x_form);
+        }
+
         private void m_BtnOpenTable_Click(object sender, EventArgs e)
         {
             OpenTable(m_CBTable.Text);
@@ -253,6 +261,9 @@ namespace EPDB_GalbelorPartDataBase
                     }));
                 }
             };
+            // The buttons of a window act on its Form* field: the window the user activates
+            // becomes again the one of its kind.
+            x_form.Activated += (sender, e) => m_ChildForms[typeof(T)] = x_form;
             m_EventForm.InitEvent(x_form);
         }
     }

@@ -9,6 +9,139 @@ using System.Data;
 namespace EPDB_GalbelorPartDataBase
 {
     /// <summary>
+    /// Displays a list of part with 0 stock, to be used if this part is supplied by MFR
+    /// for a quantity > 0
+    /// </summary>
+    public partial class PNreturnBox : FormTemplate
+    {
+        /// <summary>
+        /// Bottom buttons management
+        /// </summary>
+        private CreateButtonArea m_BtnAreaTextBox, m_BtnAreaBottom;
+
+        /// <summary>
+        ///  Connected database
+        /// </summary>
+        private ManageDataBase m_ConnectedDataBase;
+        /// <summary>
+        /// Potential max return
+        /// </summary>
+        private int m_iPotRetMax;
+
+        /// <summary>
+        /// Request simplifier
+        /// </summary>
+        private RequestSimplifier m_RequestSimplifier;
+        //DN
+        private string m_strDN;
+        /// <summary>
+        /// Stored from the constructor arguments.
+        /// </summary>
+        private string m_strCurrentPCB;
+        private string m_strMFGOrder;
+
+        /// <summary>
+        /// Gets the selected stock ID 
+        /// </summary>
+        public string strStockID
+        {
+            get
+            {
+                return m_SqlListStock.GetData("ID");
+            }
+        }
+
+        /// <summary>
+        /// Gets the current part number, be used to call back PartList if necessary
+        /// </summary>
+        public string CurrentPartNumber;
+     
+        /// <summary>
+        /// Initializes the PN return box 
+        /// </summary>
+        /// <param name="x_DataBase">Database to request</param>
+        /// <param name="x_ParamsListStock">list stock params reference</param>
+        /// <param name="x_strPartNumber">Current partnumber</param>
+        /// <param name="x_strPCB">Current PCB</param>
+        /// <param name="x_iPotRetMax">Potential max return</param>
+        /// <param name="x_strDN">DN selection</param>
+        /// <param name="x_strMFGOrder">MFG Order selection</param>
+        /// <param name="x_ParamsBtnTextBox">Parameters of Button text box</param>
+        /// <param name="x_ParamsBtnBottom">Parameters of Button bottom params</param>
+        public PNreturnBox(ManageDataBase x_DataBase,
+            SqlListParameters x_ParamsListStock, 
+            string x_strPartNumber,
+            string x_strPCB,
+            int x_iPotRetMax,
+            string x_strDN,
+            string x_strMFGOrder,
+            List<STParamsButton> x_ParamsBtnTextBox ,
+            List<STParamsButton> x_ParamsBtnBottom)
+        {
+            // Must run first: the fields set below and all controls come from the designer.
+            InitializeComponent();
+           
+            CurrentPartNumber = x_strPartNumber;
+            m_strCurrentPCB = x_strPCB;
+            m_ConnectedDataBase = x_DataBase;
+            m_iPotRetMax = x_iPotRetMax;
+            m_strDN = x_strDN;
+            m_strMFGOrder = x_strMFGOrder;
+           
+
+
+
+            //init button stock text box
+            m_BtnAreaTextBox = new CreateButtonArea(m_PanelBtnTextBox);
+            m_BtnAreaTextBox.NbBtnPerCol = 3;
+            m_BtnAreaTextBox.HeightButton = 25;
+            m_BtnAreaTextBox.PaddingVertical = 4;
+            m_BtnAreaTextBox.WidthButton = 85;
+            m_BtnAreaTextBox.CreateButton(x_ParamsBtnTextBox.Count);
+            m_BtnAreaTextBox.ChangeParameter(x_ParamsBtnTextBox);
+
+            //adjust panel size
+            m_PanelBtnTextBox.Size = m_BtnAreaTextBox.GetSize();
+
+            //init button bottom
+            m_BtnAreaBottom = new CreateButtonArea(m_PanelBtnBottom);
+            m_BtnAreaBottom.NbBtnPerCol = 1;
+            m_BtnAreaBottom.HeightButton = 25;
+            m_BtnAreaBottom.PaddingVertical = 0;
+            m_BtnAreaBottom.WidthButton = 120;
+            m_BtnAreaBottom.CreateButton(x_ParamsBtnBottom.Count);
+            m_BtnAreaBottom.ChangeParameter(x_ParamsBtnBottom);
+
+            //adjust panel size
+            m_PanelBtnBottom.Size = m_BtnAreaBottom.GetSize();
+
+            m_RequestSimplifier = new RequestSimplifier(m_ConnectedDataBase);
+
+            //Connect the listTemplate with the data base and init SQL stock with wild char
+            m_SqlListStock.ConnectedDataBase = m_ConnectedDataBase;
+
+            // "$CurrentPN" uses CurrentPartNumber, so it must be assigned before this line.
+            m_SqlListStock.Params = Tools.Utils.ChangeSqlListParameters(x_ParamsListStock, InitDictionnaryWildChar()).SqlList;
+
+            //Init the text box
+            m_lbQtyExpected.Text = m_iPotRetMax.ToString();
+            // The returned quantity defaults to the full expected quantity.
+            m_TBReturned.iValue = m_iPotRetMax;
+            // Typing a negative value resets the box to 0 and selects it for retyping.
+            m_TBReturned.m_ActNegativeValue = () =>
+                {
+                    m_TBReturned.iValue = 0;
+                    m_TBReturned.SelectAll();
+                };
+
+            // Loads the list and sets button states before the form is shown.
+            RefreshData();
+            // Shown modeless: the constructor returns while the form stays open.
+            Show();
+        }
+    }
+
+    /// <summary>
     /// Handle a box giving access to the stock list and returning a stock number based on what part is selected
     /// to display a defined quantity.
     /// </summary>
@@ -193,5 +326,172 @@ namespace EPDB_GalbelorPartDataBase
                 x_db.SendRequest(MySQLRequestCreator.UpdateTable("BOMorder", new string[] { "Returned=1" }, MySQLRequestCreator.CreateCondition("BOMorder", "PN", x_PN) + " AND " + MySQLRequestCreator.CreateCondition("BOMorder", "DN N°", myData.Rows[i][0].ToString())), ManageDataBase.Access.WRITE);
             }
         }
+    }
+
+    partial class PNreturnBox
+    {
+        /// <summary>
+        /// Panel besides the 2 text box
+        /// </summary>
+        private Panel m_PanelBtnTextBox;
+        /// <summary>
+        /// Stocking list
+        /// </summary>
+        private SqlList m_SqlListStock;
+        /// <summary>
+        /// Label's list Stock 
+        /// </summary>
+        private Label m_lbDescSqlList;
+        /// <summary>
+        /// Text box quantity expected
+        /// </summary>
+        private Label m_lbQtyExpected;
+        /// <summary>
+        /// Text box quantity reel returned
+        /// </summary>
+        private IntTextBox m_TBReturned;
+        /// <summary>
+        /// label for quantity return from MFR
+        /// </summary>
+        private Label m_lbDescRet;
+        /// <summary>
+        /// label for quantity Expected to return from MFR
+        /// </summary>
+        private Label m_lbDescQtyExpected;
+        /// <summary>
+        /// Panel in which bottom buttons are placed
+        /// </summary>
+        private Panel m_PanelBtnBottom;
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            // Frees designer components only on explicit dispose, not from the finalizer.
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Tools.ActionSQlList actionSQlList1 = new Tools.ActionSQlList();
+            this.m_PanelBtnTextBox = new System.Windows.Forms.Panel();
+            this.m_lbDescSqlList = new System.Windows.Forms.Label();
+            this.m_lbQtyExpected = new System.Windows.Forms.Label();
+            this.m_lbDescRet = new System.Windows.Forms.Label();
+            this.m_lbDescQtyExpected = new System.Windows.Forms.Label();
+            this.m_SqlListStock = new GUI.SqlList();
+            this.m_TBReturned = new GUI.IntTextBox();
+            this.m_PanelBtnBottom = new System.Windows.Forms.Panel();
+            this.SuspendLayout();
+            // 
+            // m_PanelBtnTextBox
+            // 
+            this.m_PanelBtnTextBox.Location = new System.Drawing.Point(258, 3);
+            this.m_PanelBtnTextBox.Name = "m_PanelBtnTextBox";
+            this.m_PanelBtnTextBox.Size = new System.Drawing.Size(127, 81);
+            this.m_PanelBtnTextBox.TabIndex = 4;
+            // 
+            // m_lbDescSqlList
+            // 
+            this.m_lbDescSqlList.AutoSize = true;
+            this.m_lbDescSqlList.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.m_lbDescSqlList.Location = new System.Drawing.Point(4, 120);
+            this.m_lbDescSqlList.Name = "m_lbDescSqlList";
+            this.m_lbDescSqlList.Size = new System.Drawing.Size(48, 13);
+            this.m_lbDescSqlList.TabIndex = 5;
+            this.m_lbDescSqlList.Text = "Stock :";
+            // 
+            // m_lbQtyExpected
+            // 
+            this.m_lbQtyExpected.AutoSize = true;
+            this.m_lbQtyExpected.Location = new System.Drawing.Point(190, 46);
+            this.m_lbQtyExpected.Name = "m_lbQtyExpected";
+            this.m_lbQtyExpected.Size = new System.Drawing.Size(13, 13);
+            this.m_lbQtyExpected.TabIndex = 1;
+            this.m_lbQtyExpected.Text = "0";
+            // 
+            // m_lbDescRet
+            // 
+            this.m_lbDescRet.AutoSize = true;
+            this.m_lbDescRet.Location = new System.Drawing.Point(12, 69);
+            this.m_lbDescRet.Name = "m_lbDescRet";
+            this.m_lbDescRet.Size = new System.Drawing.Size(146, 13);
+            this.m_lbDescRet.TabIndex = 2;
+            this.m_lbDescRet.Text = "Quantity put back into stock :";
+            // 
+            // m_lbDescQtyExpected
+            // 
+            this.m_lbDescQtyExpected.AutoSize = true;
+            this.m_lbDescQtyExpected.Location = new System.Drawing.Point(12, 46);
+            this.m_lbDescQtyExpected.Name = "m_lbDescQtyExpected";
+            this.m_lbDescQtyExpected.Size = new System.Drawing.Size(148, 13);
+            this.m_lbDescQtyExpected.TabIndex = 0;
+            this.m_lbDescQtyExpected.Text = "Quantity expected from MFR :";
+            // 
+            // m_SqlListStock
+            // 
+            this.m_SqlListStock.ActionOnList = actionSQlList1;
+            this.m_SqlListStock.ConnectedDataBase = null;
+            this.m_SqlListStock.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.m_SqlListStock.Location = new System.Drawing.Point(7, 136);
+            this.m_SqlListStock.Margin = new System.Windows.Forms.Padding(2, 4, 2, 4);
+            this.m_SqlListStock.Name = "m_SqlListStock";
+            this.m_SqlListStock.Params = null;
+            this.m_SqlListStock.RowSelection = true;
+            this.m_SqlListStock.Size = new System.Drawing.Size(612, 100);
+            this.m_SqlListStock.TabIndex = 6;
+            // 
+            // m_TBReturned
+            // 
+            this.m_TBReturned.iValue = 0;
+            this.m_TBReturned.Location = new System.Drawing.Point(190, 68);
+            this.m_TBReturned.Name = "m_TBReturned";
+            this.m_TBReturned.Size = new System.Drawing.Size(59, 20);
+            this.m_TBReturned.TabIndex = 3;
+            // 
+            // m_PanelBtnBottom
+            // 
+            this.m_PanelBtnBottom.Location = new System.Drawing.Point(7, 242);
+            this.m_PanelBtnBottom.Name = "m_PanelBtnBottom";
+            this.m_PanelBtnBottom.Size = new System.Drawing.Size(200, 48);
+            this.m_PanelBtnBottom.TabIndex = 7;
+            // 
+            // PNreturnBox
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(1007, 306);
+            this.Controls.Add(this.m_PanelBtnBottom);
+            this.Controls.Add(this.m_PanelBtnTextBox);
+            this.Controls.Add(this.m_SqlListStock);
+            this.Controls.Add(this.m_lbDescSqlList);
+            this.Controls.Add(this.m_lbQtyExpected);
+            this.Controls.Add(this.m_TBReturned);
+            this.Controls.Add(this.m_lbDescRet);
+            this.Controls.Add(this.m_lbDescQtyExpected);
+            this.Name = "PNreturnBox";
+            this.Text = "PNreturnBox";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
     }
 }

@@ -219,4 +219,4 @@ CREATE TABLE `WorkflowLog` (                       -- ManageWorkflow.LogAppend
 INSERT INTO `ECADStatus` VALUES (1,'OK'),(2,'Not OK');
 INSERT INTO `MultiSourceStatus` VALUES (0,'No accepted MPN'),(1,'Single source'),(2,'Multi-source');
 INSERT INTO `WorkflowStatus` VALUES (1,'New'),(2,'Qualification'),(3,'Rejected'),(4,'Implemented'),(5,'Deleted');
-INSERT INTO `AssemblyType` VALUES (2,'PCB');
+INSERT INTO `AssemblyType` VALUES (1,'PCBA'),(2,'PCB');
