@@ -9,7 +9,9 @@ EXE=002_EPDBGalbelorPartDataBase/bin/Debug/EPDB_GalbelorPartDataBase.exe
 for p in PT CA; do
     [ -e /tmp/SM902$p ] || (socat -u pty,raw,echo=0,link=/tmp/SM902$p,ignoreeof OPEN:/tmp/SM902$p.log,creat,append &)
 done
-export MONO_IOMAP=all LD_PRELOAD=$PWD/stubs/SM902/serialpty.so
+export MONO_IOMAP=all LD_PRELOAD="$PWD/stubs/SM902/serialpty.so $PWD/stubs/iomap/iomap.so"
+# Without a desktop, files and folders are "opened" by the stand-in stubs/desktop/xdg-open.
+command -v xdg-open >/dev/null || export PATH=$PWD/stubs/desktop:$PATH
 cd "$(dirname $EXE)"
 if [ -z "$DISPLAY" ]; then
     exec xvfb-run -a -s "-screen 0 1600x1000x24" mono EPDB_GalbelorPartDataBase.exe

@@ -7,8 +7,10 @@ if ! command -v mono >/dev/null || ! command -v mysqld >/dev/null || ! command -
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mariadb-server xvfb socat xdotool gcc libc6-dev >/dev/null
 fi
-# The SM902 stand-in's serial port is a pseudo-terminal: see stubs/SM902/serialpty.c.
+# The stand-ins preloaded into Mono: the SM902's serial port is a pseudo-terminal
+# (stubs/SM902/serialpty.c), the Windows drives are folders (stubs/iomap/iomap.c).
 gcc -shared -fPIC -o stubs/SM902/serialpty.so stubs/SM902/serialpty.c -ldl
+gcc -shared -fPIC -o stubs/iomap/iomap.so stubs/iomap/iomap.c -ldl
 if ! mariadb -e "SELECT 1" >/dev/null 2>&1; then
     mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
     (mysqld_safe >/dev/null 2>&1 &)

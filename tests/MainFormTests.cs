@@ -98,6 +98,16 @@ public class MainFormTests : IDisposable
         Assert.Equal(2, m_main.MTabPCBA.GetList().TotalRow);
     }
 
+    [Fact]
+    public void RefreshingATabKeepsItsSelectedRow()
+    {
+        Start(new[] { "admin", "admin" });
+        m_main.MTabPCBA.GetList().GoToRowWithValue("PCB", "JALVEVIK101_01A");
+        m_db.SendRequest("INSERT INTO `PCBAssembly` (`PCB`) VALUES ('JALVEVIK999_01A')", ManageDataBase.Access.Insert);
+        m_main.MTabPCBA.RefreshList();
+        Assert.Equal("JALVEVIK101_01A", m_main.MTabPCBA.GetSelectedValue("PCB"));
+    }
+
     /// <summary>
     /// Cancel asks whether to leave: Yes closes the program, No shows the log-in box again.
     /// </summary>

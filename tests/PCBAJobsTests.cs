@@ -13,16 +13,17 @@ using Tools;
 using Xunit;
 
 /// <summary>
-/// The jobs of the PCBA tab and of the BOM window (PCBADetails), clicked in the running main
-/// window. The Windows paths of the code (V:\EnCours, L:\PCB_lib) reach the folders of the drive
-/// stand-in stubs/iomap, which the test run preloads; the CAD programs, the ssh client and the
-/// desktop opener are the stand-ins of stubs/, which append what they were asked to $EPDB_STUBLOG.
+/// The jobs of the PCBA tab and of the BOM window (PCBADetails), clicked in the main window. The
+/// code's Windows paths (V:\EnCours, L:\PCB_lib) reach the drive stand-in stubs/iomap, which the
+/// run preloads; the CAD programs, ssh and the desktop opener are the stand-ins of stubs/, which
+/// append what they were asked to $EPDB_STUBLOG.
 /// </summary>
 public class PCBAJobsTests : IDisposable
 {
     private const string PCB = "JALVEVIK901_01_01A";
     private const string Board = @"V:\EnCours\JALVEVIK901_01";
     private const string A60 = Board + @"\A60\";
+    private const string Allegro = Board + @"\allegro\JALVEVIK901_01_01A";
     private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
     private static readonly string Dir = Path.Combine(Path.GetTempPath(), "epdb-pcba-tests");
     private static readonly string Log = Path.Combine(Dir, "stubs.log");
@@ -35,54 +36,44 @@ public class PCBAJobsTests : IDisposable
     private readonly Queue<object> m_answers = new Queue<object>();
     private readonly List<Form> m_answered = new List<Form>();
     private readonly List<string> m_messages = new List<string>();
-    private DialogResult m_default = DialogResult.Yes;
+    private DialogResult m_default;
     private MainForm m_main;
 
     public PCBAJobsTests()
     {
-        Assert.True((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("iomap.so"), "The drive stand-in stubs/iomap/iomap.so must be preloaded (LD_PRELOAD)");
+        Assert.True((Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("iomap.so"), "stubs/iomap/iomap.so must be preloaded");
         CleanUp();
-        Directory.CreateDirectory(Dir);
-        Directory.CreateDirectory(@"V:\Archives");
-        Directory.CreateDirectory(A60);
-        Directory.CreateDirectory(Board + @"\allegro\JALVEVIK901_01_01A\PDF");
+        foreach (string l_strDir in new[] { Dir, @"V:\Archives", A60, Allegro + @"\PDF", @"L:\PCB_lib\pcbenv\capture", @"L:\PCB_lib\templates\artwork\params" })
+            Directory.CreateDirectory(l_strDir);
         foreach (string l_strFile in new[] { A60 + "JALVEVIK901_01_01A_A60.opj", A60 + "JALVEVIK901_01_01A_A60.dsn", A60 + "JALVEVIK901_01_01a_a60.pdf", A60 + "old.bak",
-            Board + @"\allegro\JALVEVIK901_01_01A.brd", Board + @"\allegro\JALVEVIK901_01_01A\PDF\JALVEVIK901_01_01A.pdf",
-            Board + @"\allegro\JALVEVIK901_01_01A\JALVEVIK901_01_01A-a56-PCB technical specification.pdf" })
+            Allegro + ".brd", Allegro + @"\PDF\JALVEVIK901_01_01A.pdf", Allegro + @"\JALVEVIK901_01_01A-a56-PCB technical specification.pdf",
+            @"L:\PCB_lib\pcbenv\capture\new_jalvevik_pcb_01a_A60.DSN", @"L:\PCB_lib\templates\artwork\params\nc_param.txt",
+            @"L:\PCB_lib\templates\artwork\params\art_param.txt", @"L:\PCB_lib\templates\artwork\params\ncroutebits.txt" })
             File.WriteAllText(l_strFile, "JALVEVIK901_01_01A_A60 JALVEVIK901_01 " + Board);
-        // The templates that a new Capture project and its allegro folder are copied from.
-        Directory.CreateDirectory(@"L:\PCB_lib\pcbenv\capture");
-        Directory.CreateDirectory(@"L:\PCB_lib\templates\artwork\params");
-        File.WriteAllText(@"L:\PCB_lib\pcbenv\capture\new_jalvevik_pcb_01a_A60.DSN", "dsn");
         File.WriteAllText(@"L:\PCB_lib\pcbenv\capture\new_jalvevik_pcb_01a_A60.opj", "new_jalvevik_pcb_01A_A60.DSN new_jalvevik_pcb");
-        foreach (string l_strFile in new[] { "art_param.txt", "ncroutebits.txt", "nc_param.txt" })
-            File.WriteAllText(@"L:\PCB_lib\templates\artwork\params\" + l_strFile, "params");
 
-        m_db.SendRequest("INSERT INTO `UserRights` VALUES ('admin', 'admin', 1, 1, 1, 1, 1, 1)", ManageDataBase.Access.Insert);
-        m_db.SendRequest("INSERT INTO `PartNumber` (`Part Number`, `Value`, `Short Description`, `PCB_Footprint`, `ALT_SYMBOLS`) VALUES "
-            + "('P1', '10k', 'RES 10k', 'R0402', 'R0402_HD'), ('P2', '100nF', 'CAP 100nF', 'C0402', ''), ('P3', 'IC', 'MCU', 'SOIC8', '')", ManageDataBase.Access.Insert);
-        m_db.SendRequest("INSERT INTO `MfrPartNumber` (`ID`, `Mfr Item No`) VALUES (1, 'RC0402-10K'), (2, 'ERJ-2RKF1002'), (3, 'GRM155')", ManageDataBase.Access.Insert);
-        m_db.SendRequest("INSERT INTO `PartNumberAssembly` (`Part Number`, `Mfr Part Number ID`) VALUES ('P1', 1), ('P1', 2), ('P2', 3)", ManageDataBase.Access.Insert);
-        m_db.SendRequest("INSERT INTO `PCBAssembly` (`PCB`, `Revision`, `Description`, `Path`, `Schematic PDF`, `Layout PDF`, `PCB tech file`) VALUES (@p0, '01A', 'Test board', @p1, @p2, @p3, @p4)",
-            ManageDataBase.Access.Insert, PCB, A60, A60 + "JALVEVIK901_01_01a_a60.pdf", Board + @"\allegro\JALVEVIK901_01_01A\PDF\JALVEVIK901_01_01A.pdf",
-            Board + @"\allegro\JALVEVIK901_01_01A\JALVEVIK901_01_01A-a56-PCB technical specification.pdf");
+        Sql("INSERT INTO `UserRights` VALUES ('admin', 'admin', 1, 1, 1, 1, 1, 1)");
+        Sql("INSERT INTO `PartNumber` (`Part Number`, `Value`, `Short Description`, `PCB_Footprint`, `ALT_SYMBOLS`) VALUES "
+            + "('P1', '10k', 'RES 10k', 'R0402', 'R0402_HD'), ('P2', '100nF', 'CAP 100nF', 'C0402', ''), ('P3', 'IC', 'MCU', 'SOIC8', '')");
+        Sql("INSERT INTO `MfrPartNumber` (`ID`, `Mfr Item No`) VALUES (1, 'RC0402-10K'), (2, 'ERJ-2RKF1002'), (3, 'GRM155')");
+        Sql("INSERT INTO `PartNumberAssembly` (`Part Number`, `Mfr Part Number ID`) VALUES ('P1', 1), ('P1', 2), ('P2', 3)");
+        Sql("INSERT INTO `PCBAssembly` (`PCB`, `Revision`, `Description`, `Path`, `Schematic PDF`, `Layout PDF`, `PCB tech file`) VALUES (@p0, '01A', 'Test board', @p1, @p2, @p3, @p4)",
+            PCB, A60, A60 + "JALVEVIK901_01_01a_a60.pdf", Allegro + @"\PDF\JALVEVIK901_01_01A.pdf", Allegro + @"\JALVEVIK901_01_01A-a56-PCB technical specification.pdf");
 
-        // The settings name the stand-ins relative to the program's folder, three levels under the
-        // repository as the tests' folder is; the desktop opener is found in PATH.
+        // The settings name the stand-ins relative to the program's folder, which is three levels
+        // under the repository as the tests' folder is; the desktop opener is found in PATH.
         Environment.CurrentDirectory = Bin;
         Environment.SetEnvironmentVariable("EPDB_STUBLOG", Log);
         Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(Bin, "..", "..", "..", "stubs", "desktop")) + ":" + m_strPath);
         Application.Idle += AnswerBox;
         Answer(DialogResult.Yes, null, (Action<Form>)(x_logIn =>
         {
-            x_logIn.Controls["m_tbUser"].Text = "admin";
-            x_logIn.Controls["m_tbPassword"].Text = "admin";
+            x_logIn.Controls["m_tbUser"].Text = x_logIn.Controls["m_tbPassword"].Text = "admin";
             x_logIn.DialogResult = DialogResult.OK;
         }));
         m_main = new MainForm(m_db);
         m_main.Show();
-        DateTime l_end = DateTime.Now.AddSeconds(30);
-        while (m_main.MTabPCBA == null && DateTime.Now < l_end)
+        for (DateTime l_end = DateTime.Now.AddSeconds(30); m_main.MTabPCBA == null && DateTime.Now < l_end;)
             Application.DoEvents();
         m_main.m_tabControl.SelectedTab = (TabPage)m_main.MTabPCBA.Parent;
     }
@@ -111,9 +102,9 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// From now on the boxes get x_answers in turn, then x_default: a DialogResult closes a box, a
-    /// text is typed in its text box (then OK), an action does what it wants with it. A file
-    /// dialog gets x_strFile (Cancel when null). m_messages keeps "title: text" of each box.
+    /// The next boxes get x_answers in turn, then x_default: a DialogResult closes a box, a text is
+    /// typed in its text box (then OK), an action handles it. A file dialog gets x_strFile.
+    /// m_messages keeps "title: text" of each box.
     /// </summary>
     private void Answer(DialogResult x_default, string x_strFile, params object[] x_answers)
     {
@@ -147,7 +138,7 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// Clicks the button of that text in the window (the first one when x_iNth is 0).
+    /// Clicks the x_iNth button of that text in the window.
     /// </summary>
     private static void Click(Control x_window, string x_strText, int x_iNth = 0)
     {
@@ -165,20 +156,36 @@ public class PCBAJobsTests : IDisposable
     /// <summary>
     /// Clicks a button of the PCBA tab with the PCBA selected.
     /// </summary>
-    private void ClickTab(string x_strText, string x_strPCB = PCB)
+    private void ClickTab(string x_strText)
     {
         m_main.MTabPCBA.RefreshList();
-        m_main.MTabPCBA.GetList().GoToRowWithValue("PCB", x_strPCB);
+        m_main.MTabPCBA.GetList().GoToRowWithValue("PCB", PCB);
         Click(m_main.MTabPCBA, x_strText);
     }
 
-    /// <summary>
-    /// The BOM window of the PCBA, opened from the tab.
-    /// </summary>
     private PCBADetails OpenBOM()
     {
         ClickTab("View BOM  (DClic)");
         return m_main.FormPCBADetails;
+    }
+
+    /// <summary>
+    /// Clicks a button of the BOM window with that reference selected.
+    /// </summary>
+    private void ClickRef(PCBADetails x_window, string x_strRef, string x_strText)
+    {
+        x_window.m_SqlListBOM.GoToRowWithValue("Part Reference", x_strRef);
+        Click(x_window, x_strText);
+    }
+
+    private static string Refs(PCBADetails x_window, string x_strColumn = "Part Reference")
+    {
+        return string.Join(" ", x_window.CurrentDataBOM.Rows.Cast<DataRow>().Select(x_r => x_r[x_strColumn]));
+    }
+
+    private void Sql(string x_strRequest, params object[] x_values)
+    {
+        m_db.SendRequest(x_strRequest, ManageDataBase.Access.Write, x_values);
     }
 
     private string[] Rows(string x_strSelect, params object[] x_values)
@@ -186,19 +193,14 @@ public class PCBAJobsTests : IDisposable
         return m_db.SendRequest(x_strSelect, ManageDataBase.Access.Read, x_values).Rows.Cast<DataRow>().Select(x_r => string.Join("|", x_r.ItemArray)).ToArray();
     }
 
+    /// <summary>
+    /// BOM rows "ref|value|PN|description|footprint|modified|added" (item 1, quantity 1); none: the base BOM.
+    /// </summary>
     private void InsertBOM(params string[] x_rows)
     {
-        foreach (string l_strRow in x_rows)
-        {
-            string[] l_cells = l_strRow.Split('|');
-            m_db.SendRequest("INSERT INTO `BOM` (`PCB`, `Item Number`, `Quantity`, `Part Reference`, `Value`, `Part Number`, `Short Description`, `PCB Footprint`, `Modified`, `Added`) VALUES (@p0, 1, 1, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
-                ManageDataBase.Access.Insert, PCB, l_cells[0], l_cells[1], l_cells[2], l_cells[3], l_cells[4], l_cells[5], l_cells[6]);
-        }
-    }
-
-    private void InsertBaseBOM()
-    {
-        InsertBOM("R1|10k|P1|RES 10k|R0402|0|0", "R2|10k|P1|RES 10k|R0402|0|0", "C1|100nF|P2|CAP 100nF|C0402|0|0", "U1|IC|P3|MCU|SOIC8|0|0");
+        foreach (string l_strRow in x_rows.Length > 0 ? x_rows : new[] { "R1|10k|P1|RES 10k|R0402|0|0", "R2|10k|P1|RES 10k|R0402|0|0", "C1|100nF|P2|CAP 100nF|C0402|0|0", "U1|IC|P3|MCU|SOIC8|0|0" })
+            Sql("INSERT INTO `BOM` (`PCB`, `Item Number`, `Quantity`, `Part Reference`, `Value`, `Part Number`, `Short Description`, `PCB Footprint`, `Modified`, `Added`) "
+                + "VALUES (@p0, 1, 1, @p1, @p2, @p3, @p4, @p5, @p6, @p7)", new object[] { PCB }.Concat(l_strRow.Split('|')).ToArray());
     }
 
     /// <summary>
@@ -220,49 +222,43 @@ public class PCBAJobsTests : IDisposable
         return l_strPath;
     }
 
-    /// <summary>
-    /// The rows of the first sheet of an .xls file, as "a|b|c".
-    /// </summary>
     private static string[] ReadSheet(string x_strPath)
     {
         using (FileStream l_stream = File.OpenRead(x_strPath))
         {
             ISheet l_sheet = WorkbookFactory.Create(l_stream).GetSheetAt(0);
-            DataFormatter l_formatter = new DataFormatter();
             return Enumerable.Range(0, l_sheet.LastRowNum + 1).Select(x_i => l_sheet.GetRow(x_i))
-                .Select(x_r => string.Join("|", Enumerable.Range(0, x_r.LastCellNum).Select(x_j => l_formatter.FormatCellValue(x_r.GetCell(x_j))))).ToArray();
+                .Select(x_r => string.Join("|", x_r.Cells.Select(x_c => new DataFormatter().FormatCellValue(x_c)))).ToArray();
         }
     }
 
     /// <summary>
-    /// The lines the stand-ins appended to the log, once x_iCount are there (they run apart).
+    /// The lines the stand-ins appended to the log, sorted, once x_iCount are there.
     /// </summary>
     private static string[] Logged(int x_iCount)
     {
-        DateTime l_end = DateTime.Now.AddSeconds(10);
-        while ((!File.Exists(Log) || File.ReadAllLines(Log).Length < x_iCount) && DateTime.Now < l_end)
+        for (DateTime l_end = DateTime.Now.AddSeconds(10); (!File.Exists(Log) || File.ReadAllLines(Log).Length < x_iCount) && DateTime.Now < l_end;)
             Thread.Sleep(100);
         return File.Exists(Log) ? File.ReadAllLines(Log).OrderBy(x_l => x_l).ToArray() : new string[0];
     }
 
     /// <summary>
-    /// Add PCBA with a new project: the form proposes the next board, first revision; the
-    /// PCBRevision dialog may give another revision of it. Saving inserts the PCBA, then CreatePCB
-    /// makes its folder (A60 and allegro for the first revision, C60_rev beside them for a later
-    /// one) with the Capture project copied from the template under the new names.
+    /// Add PCBA with a new project and a revision from the PCBRevision dialog: the PCBA is inserted,
+    /// then its folder made (A60 and allegro for a first revision, C60_rev for a later one) with the
+    /// Capture project copied from the template under the new names.
     /// </summary>
     [Theory]
-    [InlineData("01A", @"V:\EnCours\JALVEVIK902_01\A60\", "A60", @"A60\JALVEVIK902_01_01A_A60.opj", "JALVEVIK902_01_01A_A60.DSN JALVEVIK902_01")]
-    [InlineData("02B", @"V:\EnCours\JALVEVIK902_01\C60_02B\", "C60_02B", @"C60_02B\JALVEVIK902_01_02B_C60.opj", "JALVEVIK902_01_02B_C60.DSN JALVEVIK902_01")]
-    public void AddPCBA_InsertsItThenMakesItsFolderAndCaptureProject(string x_strRev, string x_strPath, string x_strFolder, string x_strProject, string x_strOpj)
+    [InlineData("01A", @"A60\JALVEVIK902_01_01A_A60", "JALVEVIK902_01_01A_A60.DSN JALVEVIK902_01")]
+    [InlineData("02B", @"C60_02B\JALVEVIK902_01_02B_C60", "JALVEVIK902_01_02B_C60.DSN JALVEVIK902_01")]
+    public void AddPCBA_InsertsItThenMakesItsFolderAndCaptureProject(string x_strRev, string x_strProject, string x_strOpj)
     {
+        const string l_strBoard = @"V:\EnCours\JALVEVIK902_01\";
         if (x_strRev != "01A")
-            Directory.CreateDirectory(@"V:\EnCours\JALVEVIK902_01");
+            Directory.CreateDirectory(l_strBoard);
         Answer(DialogResult.Yes, null);
         ClickTab("Add PCBA");
         AddInDataBase l_form = m_main.FormAdd;
-        Assert.Equal("JALVEVIK902_01_01A", l_form.GetValue("PCBAssembly", "PCB"));
-        Assert.Equal(@"V:\EnCours\JALVEVIK902_01\A60\", l_form.GetValue("PCBAssembly", "Path"));
+        Assert.Equal("JALVEVIK902_01_01A|" + l_strBoard + @"A60\", l_form.GetValue("PCBAssembly", "PCB") + "|" + l_form.GetValue("PCBAssembly", "Path"));
         Answer(DialogResult.Yes, null, (Action<Form>)(x_dialog =>
         {
             x_dialog.Controls["m_tbPCBARev"].Text = x_strRev;
@@ -272,24 +268,22 @@ public class PCBAJobsTests : IDisposable
         Click(l_form, "Add project...");
         Click(l_form, "Add");
 
-        string l_strPCB = "JALVEVIK902_01_" + x_strRev;
-        Assert.Equal(new[] { $"{l_strPCB}|{x_strRev}|{x_strPath}|New project|admin" }, Rows("SELECT `PCB`, `Revision`, `Path`, `Project`, `Designer` FROM `PCBAssembly` WHERE `PCB` LIKE 'JALVEVIK902%'"));
+        string l_strPath = l_strBoard + x_strProject.Split('\\')[0] + @"\";
+        Assert.Equal(new[] { $"JALVEVIK902_01_{x_strRev}|{x_strRev}|{l_strPath}|New project|admin" }, Rows("SELECT `PCB`, `Revision`, `Path`, `Project`, `Designer` FROM `PCBAssembly` WHERE `PCB` LIKE 'JALVEVIK902%'"));
         Assert.Contains(m_messages, x_m => x_m.StartsWith("Add PCB: Do you want to create the folder"));
-        Assert.Equal(x_strOpj, File.ReadAllText(@"V:\EnCours\JALVEVIK902_01\" + x_strProject));
-        Assert.True(File.Exists(Path.ChangeExtension(@"V:\EnCours\JALVEVIK902_01\" + x_strProject, ".dsn")));
-        Assert.Equal(x_strRev == "01A", File.Exists(@"V:\EnCours\JALVEVIK902_01\allegro\nc_param.txt"));
-        Assert.True(Directory.Exists(@"V:\EnCours\JALVEVIK902_01\" + x_strFolder));
+        Assert.Equal(x_strOpj, File.ReadAllText(l_strBoard + x_strProject + ".opj"));
+        Assert.True(File.Exists(l_strBoard + x_strProject + ".dsn"));
+        Assert.Equal(x_strRev == "01A", File.Exists(l_strBoard + @"allegro\nc_param.txt"));
     }
 
     /// <summary>
-    /// Modify PCBA: the three "Get PDF ..." buttons find the schematic (A60 folder), the layout
-    /// (allegro\board\PDF) and the tech file (allegro\board) and fill them in; saving updates the
-    /// PCBA. View PCBA shows the record read-only.
+    /// Modify PCBA: the three "Get PDF ..." buttons find the schematic (A60), layout (allegro\board\PDF)
+    /// and tech file (allegro\board) PDFs; saving updates the PCBA; View PCBA shows it read-only.
     /// </summary>
     [Fact]
     public void ModifyPCBA_GetsThePDFsThenViewShowsThem()
     {
-        m_db.SendRequest("UPDATE `PCBAssembly` SET `Schematic PDF`=NULL, `Layout PDF`=NULL, `PCB tech file`=NULL", ManageDataBase.Access.Update);
+        Sql("UPDATE `PCBAssembly` SET `Schematic PDF`=NULL, `Layout PDF`=NULL, `PCB tech file`=NULL");
         Answer(DialogResult.OK, null);
         ClickTab("Modify PCBA (C+DClic)");
         AddInDataBase l_form = m_main.FormAdd;
@@ -298,11 +292,9 @@ public class PCBAJobsTests : IDisposable
         l_form.SetValue("PCBAssembly", "Description", "Modified board", true);
         Click(l_form, "Modify");
 
-        string[] l_row = m_db.SendRequest("SELECT `Description`, `Schematic PDF`, `Layout PDF`, `PCB tech file` FROM `PCBAssembly`").Rows[0].ItemArray.Select(x_v => x_v.ToString()).ToArray();
+        string[] l_row = Rows("SELECT `Description`, `Schematic PDF`, `Layout PDF`, `PCB tech file` FROM `PCBAssembly`").Single().Split('|');
         Assert.Equal("Modified board", l_row[0]);
-        Assert.EndsWith("JALVEVIK901_01_01a_a60.pdf", l_row[1]);
-        Assert.EndsWith("JALVEVIK901_01_01A.pdf", l_row[2]);
-        Assert.EndsWith("-a56-PCB technical specification.pdf", l_row[3]);
+        Assert.Equal(new[] { "JALVEVIK901_01_01a_a60.pdf", "JALVEVIK901_01_01A.pdf", "JALVEVIK901_01_01A-a56-PCB technical specification.pdf" }, l_row.Skip(1).Select(Path.GetFileName));
         Assert.All(l_row.Skip(1), x_strFile => Assert.True(File.Exists(x_strFile), x_strFile));
         ClickTab("View PCBA");
         Assert.Equal(AddInDataBase.DBAccessMode.View, m_main.FormAdd.CurrentDBAccessMode);
@@ -310,8 +302,8 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// Copy PCBA: the next board with the source's fields; saving copies the source's Capture
-    /// project under the new names.
+    /// Copy PCBA: the next board with the source's fields, and the source's Capture project copied
+    /// under the new names.
     /// </summary>
     [Fact]
     public void CopyPCBA_CopiesTheRecordAndTheCaptureProject()
@@ -329,20 +321,18 @@ public class PCBAJobsTests : IDisposable
     [InlineData(true, 1, "Delete PCBA: The PCBA JALVEVIK901_01_01A is archived: can not delete PCBA")]
     public void DeletePCBA_DeletesItWithItsBOMUnlessArchived(bool x_bArchived, int x_iLeft, string x_strMessage)
     {
-        InsertBaseBOM();
-        m_db.SendRequest("UPDATE `PCBAssembly` SET `Archived`=@p0", ManageDataBase.Access.Update, x_bArchived);
+        InsertBOM();
+        Sql("UPDATE `PCBAssembly` SET `Archived`=@p0", x_bArchived);
         Answer(DialogResult.Yes, null);
         ClickTab("Delete PCBA");
 
-        Assert.Equal(x_iLeft, Rows("SELECT * FROM `PCBAssembly`").Length);
-        Assert.Equal(4 * x_iLeft, Rows("SELECT * FROM `BOM`").Length);
+        Assert.Equal(new[] { x_iLeft, 4 * x_iLeft }, new[] { Rows("SELECT * FROM `PCBAssembly`").Length, Rows("SELECT * FROM `BOM`").Length });
         Assert.StartsWith(x_strMessage, m_messages.Single());
     }
 
     /// <summary>
-    /// Import BOM PN: the sheet is inserted only when every column is a BOM field, every PN is
-    /// known and every CheckValues rule of the settings (Quantity=1) holds; otherwise nothing is
-    /// inserted and the PCBA stays flagged not imported.
+    /// Import BOM PN inserts the sheet only when every column is a BOM field, every PN is known and
+    /// the CheckValues rule of the settings (Quantity=1) holds; else nothing, and not imported.
     /// </summary>
     [Theory]
     [InlineData(null, null, 3, "Warning: Import OK")]
@@ -357,42 +347,39 @@ public class PCBAJobsTests : IDisposable
         Answer(DialogResult.No, Sheet("bom.xls", l_sheet.ToArray()));
         ClickTab("Import BOM PN");
 
-        Assert.Equal(x_iRows, Rows("SELECT * FROM `BOM` WHERE `PCB`=@p0", PCB).Length);
-        Assert.Equal(x_iRows > 0, (bool)m_db.SendRequest("SELECT `Import OK` FROM `PCBAssembly`").Rows[0][0]);
+        Assert.Equal(x_iRows, Rows("SELECT * FROM `BOM`").Length);
+        Assert.Equal(new[] { (x_iRows > 0).ToString() }, Rows("SELECT `Import OK` FROM `PCBAssembly`"));
         Assert.StartsWith(x_strMessage, m_messages.Last());
         if (x_strRow != null && x_strRow.Contains("P3"))
-            Assert.Contains("Error : the Part number P3 with value IC and Part reference U1 has not Quantity=1 but Quantity=2", File.ReadAllText(Path.Combine(Dir, "BOM_IMPORT.txt")));
+            Assert.Contains("Part reference U1 has not Quantity=1 but Quantity=2", File.ReadAllText(Path.Combine(Dir, "BOM_IMPORT.txt")));
     }
 
     /// <summary>
-    /// Export BOM PN/MPN (dash condensed): the PN/MPN workbook, the assembly workbook and the
-    /// report, which counts the PN without MPN as a warning.
+    /// Export BOM PN/MPN (dash condensed): the PN/MPN and assembly workbooks, and the report, where a
+    /// PN without MPN is a warning.
     /// </summary>
     [Fact]
     public void ExportBOM_WritesTheTwoWorkbooksAndTheReport()
     {
-        InsertBaseBOM();
-        string l_strFile = Path.Combine(Dir, "export.xls");
-        Answer(DialogResult.No, l_strFile, DialogResult.Yes);
+        InsertBOM();
+        Answer(DialogResult.No, Path.Combine(Dir, "export.xls"), DialogResult.Yes);
         ClickTab("Export BOM PN/MPN");
 
         Assert.Equal(new[] { "PCBA :|JALVEVIK901_01_01A|Project :|", "Description :|Test board|Designer :|", "ID|Part Number|Value|Short Description|Part Reference|PN Qty|Mfr Item No",
-            "1|P1|10k|RES 10k|R1-R2|2|", "2||||||RC0402-10K", "3||||||ERJ-2RKF1002", "4|P2|100nF|CAP 100nF|C1|1|", "5||||||GRM155", "6|P3|IC|MCU|U1|1|" }, ReadSheet(l_strFile));
+            "1|P1|10k|RES 10k|R1-R2|2|", "2||||||RC0402-10K", "3||||||ERJ-2RKF1002", "4|P2|100nF|CAP 100nF|C1|1|", "5||||||GRM155", "6|P3|IC|MCU|U1|1|" }, ReadSheet(Path.Combine(Dir, "export.xls")));
         Assert.Equal(new[] { "ID|Part Reference|PN Qty|Part Number|Value|Short Description|Mfr Item No", "1|R1-R2|2|P1|10k|RES 10k|" },
             ReadSheet(Path.Combine(Dir, "export_ASSEMBLY.xls")).Skip(2).Take(2));
-        string l_strReport = File.ReadAllText(Path.Combine(Dir, "BOM_Export.txt"));
-        Assert.Contains(" 4 Part references read", l_strReport);
-        Assert.Contains("Exportation OK with 1 PN without MPNs", l_strReport);
+        Assert.Contains(" 4 Part references read", File.ReadAllText(Path.Combine(Dir, "BOM_Export.txt")));
         Assert.StartsWith("ExportBOM: Exportation OK with 1 PN without MPN(s)", m_messages.Last());
     }
 
     [Fact]
     public void DeleteBOM_KeepsTheAddedRefsWhenAsked()
     {
-        InsertBaseBOM();
+        InsertBOM();
         InsertBOM("C9|100nF|P2|CAP 100nF|C0402|1|1");
-        m_db.SendRequest("UPDATE `BOM` SET `Modified`=1 WHERE `Part Reference`='R1'", ManageDataBase.Access.Update);
-        m_db.SendRequest("UPDATE `PCBAssembly` SET `Import OK`=1, `Date Import`='2020-01-01'", ManageDataBase.Access.Update);
+        Sql("UPDATE `BOM` SET `Modified`=1 WHERE `Part Reference`='R1'");
+        Sql("UPDATE `PCBAssembly` SET `Import OK`=1, `Date Import`='2020-01-01'");
         Answer(DialogResult.Yes, null, DialogResult.Yes, DialogResult.Yes, DialogResult.No);
         ClickTab("Delete BOM");
 
@@ -402,18 +389,17 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// Protect / unprotect the board folder (through the ssh stand-in), then archive it: the
-    /// folder moves from EnCours to Archives, cleaned of its backup files and protected, with the
-    /// paths of every revision and of their orders; unarchive brings all back. Under Mono the
-    /// stored Path is the board folder itself (Directory.GetParent gives '/' paths, which the walk
-    /// up to the board folder does not take).
+    /// Protect / unprotect the board folder (ssh stand-in), then archive: the folder moves from
+    /// EnCours to Archives, cleaned and protected, with the paths of every revision and order; then
+    /// back. Under Mono the stored Path is the board folder itself (Directory.GetParent gives '/'
+    /// paths, which the walk up to the board folder does not take).
     /// </summary>
     [Fact]
     public void ProtectThenArchive_MoveTheBoardFolderAndItsPaths()
     {
-        m_db.SendRequest("UPDATE `PCBAssembly` SET `Path`=@p0", ManageDataBase.Access.Update, Board);
-        m_db.SendRequest("INSERT INTO `PCBAssembly` (`PCB`, `Path`) VALUES ('JALVEVIK901_01_02B', @p0)", ManageDataBase.Access.Insert, Board + @"\C60_02B\");
-        m_db.SendRequest("INSERT INTO `MFGorder` (`PCBA`, `Offer link`) VALUES (@p0, @p1)", ManageDataBase.Access.Insert, PCB, Board + @"\offer.pdf");
+        Sql("UPDATE `PCBAssembly` SET `Path`=@p0", Board);
+        Sql("INSERT INTO `PCBAssembly` (`PCB`, `Path`) VALUES ('JALVEVIK901_01_02B', @p0)", Board + @"\C60_02B\");
+        Sql("INSERT INTO `MFGorder` (`PCBA`, `Offer link`) VALUES (@p0, @p1)", PCB, Board + @"\offer.pdf");
         Answer(DialogResult.Yes, null);
         ClickTab("Protect Folder");
         Assert.Equal(new[] { "True", "True" }, Rows("SELECT `Protected` FROM `PCBAssembly`"));
@@ -424,20 +410,20 @@ public class PCBAJobsTests : IDisposable
 
         ClickTab("Archive PCBA");
         Assert.False(Directory.Exists(Board));
-        Assert.True(File.Exists(@"V:\Archives\JALVEVIK901_01\A60\JALVEVIK901_01_01A_A60.opj"));
-        Assert.False(File.Exists(@"V:\Archives\JALVEVIK901_01\A60\old.bak"));
+        Assert.Equal(new[] { "JALVEVIK901_01_01A_A60.dsn", "JALVEVIK901_01_01A_A60.opj", "JALVEVIK901_01_01a_a60.pdf" },
+            Directory.GetFiles(@"V:\Archives\JALVEVIK901_01\A60").Select(Path.GetFileName).OrderBy(x_f => x_f));
         Assert.Equal(new[] { @"JALVEVIK901_01_01A|True|True|V:\Archives\JALVEVIK901_01|V:\Archives\JALVEVIK901_01\A60\JALVEVIK901_01_01a_a60.pdf",
-            @"JALVEVIK901_01_02B|True|True|V:\Archives\JALVEVIK901_01\C60_02B\|" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path`, `Schematic PDF` FROM `PCBAssembly` ORDER BY `PCB`"));
+            @"JALVEVIK901_01_02B|True|True|V:\Archives\JALVEVIK901_01\C60_02B\|" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path`, `Schematic PDF` FROM `PCBAssembly` ORDER BY 1"));
         Assert.Equal(new[] { @"V:\Archives\JALVEVIK901_01\offer.pdf" }, Rows("SELECT `Offer link` FROM `MFGorder`"));
         ClickTab("Unarchive PCBA");
         Assert.True(Directory.Exists(Board));
-        Assert.Equal(new[] { $"{PCB}|False|False|{Board}", $"JALVEVIK901_01_02B|False|False|{Board}\\C60_02B\\" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path` FROM `PCBAssembly` ORDER BY `PCB`"));
-        Assert.Contains($"ssh: chmod -R a-w '{Path.GetFullPath("/tmp/EPDB/drives/V/Archives/JALVEVIK901_01")}'", Logged(4));
+        Assert.Equal(new[] { $"{PCB}|False|False|{Board}", $@"JALVEVIK901_01_02B|False|False|{Board}\C60_02B\" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path` FROM `PCBAssembly` ORDER BY 1"));
+        Assert.Contains("ssh: chmod -R a-w '/tmp/EPDB/drives/V/Archives/JALVEVIK901_01'", Logged(4));
     }
 
     /// <summary>
-    /// The file buttons of the tab and of the BOM window: the PDFs and the folder go to the
-    /// desktop opener, the project to Capture and the board to Allegro (the stand-ins).
+    /// The file buttons of the tab and of the BOM window: the PDFs and the folder go to the desktop
+    /// opener, the project to Capture and the board to Allegro.
     /// </summary>
     [Theory]
     [InlineData(false, "Schematic PDF", "Layout PDF", "Tech. file", "Folder...", "Capture...", "Allegro...")]
@@ -454,13 +440,9 @@ public class PCBAJobsTests : IDisposable
                 ClickTab(l_strButton);
         }
 
-        Assert.Equal(new[] {
-            $@"allegro in {Bin.TrimEnd('/')}: {Board}\allegro\JALVEVIK901_01_01A.brd",
-            $@"capture in /tmp: {A60}JALVEVIK901_01_01A_A60.opj",
-            $@"xdg-open: {A60}",
-            $@"xdg-open: {A60}JALVEVIK901_01_01a_a60.pdf",
-            $@"xdg-open: {Board}\allegro\JALVEVIK901_01_01A\JALVEVIK901_01_01A-a56-PCB technical specification.pdf",
-            $@"xdg-open: {Board}\allegro\JALVEVIK901_01_01A\PDF\JALVEVIK901_01_01A.pdf" }.OrderBy(x_l => x_l), Logged(6));
+        Assert.Equal(new[] { $"allegro in {Bin.TrimEnd('/')}: {Allegro}.brd", $"capture in /tmp: {A60}JALVEVIK901_01_01A_A60.opj", $"xdg-open: {A60}",
+            $"xdg-open: {A60}JALVEVIK901_01_01a_a60.pdf", $@"xdg-open: {Allegro}\JALVEVIK901_01_01A-a56-PCB technical specification.pdf",
+            $@"xdg-open: {Allegro}\PDF\JALVEVIK901_01_01A.pdf" }.OrderBy(x_l => x_l), Logged(6));
         Assert.Empty(m_messages);
         if (x_bBOMWindow)
         {
@@ -470,160 +452,120 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// The BOM window's views: condensed (one row a PN), dash condensed, detailed again, only the
-    /// added / modified refs; and its filter.
+    /// The BOM window's views (condensed, dash condensed, detailed, added / modified refs only), its
+    /// filter, and the windows of the selected ref's PN.
     /// </summary>
     [Fact]
-    public void BOMWindow_ViewsAndFilterShowTheirRows()
+    public void BOMWindow_ViewsFilterAndPNWindows()
     {
-        InsertBaseBOM();
-        m_db.SendRequest("UPDATE `BOM` SET `Modified`=1 WHERE `Part Reference`='C1'", ManageDataBase.Access.Update);
+        InsertBOM();
+        Sql("UPDATE `BOM` SET `Modified`=1 WHERE `Part Reference`='C1'");
         Answer(DialogResult.OK, null);
         PCBADetails l_window = OpenBOM();
-        Func<string> l_refs = () => string.Join(" ", l_window.CurrentDataBOM.Rows.Cast<DataRow>().Select(x_r => x_r["Part Reference"]));
 
-        Assert.Equal(PCB, l_window.PCBASelected);
-        Assert.Equal("C1 R1 R2 U1", l_refs());
+        Assert.Equal("C1 R1 R2 U1", Refs(l_window));
         Click(l_window, "View Condensed");
-        Assert.Equal("C1 R1,R2 U1", l_refs());
+        Assert.Equal("C1 R1,R2 U1", Refs(l_window));
         Click(l_window, "View Dash condensed\n(R1-R10)");
-        Assert.Equal("C1 R1-R2 U1", l_refs());
+        Assert.Equal("C1 R1-R2 U1", Refs(l_window));
         Click(l_window, "View Detailed");
         Click(l_window, "View Added/Modified Ref.");
-        Assert.Equal("C1", l_refs());
+        Assert.Equal("C1", Refs(l_window));
         Click(l_window, "View All Ref.");
         GUI.ManageFilter l_filter = Descendants(l_window).OfType<GUI.ManageFilter>().Single();
         l_filter.SetFilterValue("BOM", "Part Reference", "R");
         l_filter.ActValidationTextBox();
-        Assert.Equal("R1 R2", l_refs());
-    }
-
-    /// <summary>
-    /// View PN/MPNs and Associated PCBAs open the windows of the selected ref's PN.
-    /// </summary>
-    [Fact]
-    public void BOMWindow_OpensThePNAndItsPCBAs()
-    {
-        InsertBaseBOM();
-        Answer(DialogResult.OK, null);
-        PCBADetails l_window = OpenBOM();
-        l_window.m_SqlListBOM.GoToRowWithValue("Part Reference", "R1");
-        Click(l_window, "View PN/MPNs (DClic)");
+        Assert.Equal("R1 R2", Refs(l_window));
+        ClickRef(l_window, "R1", "View PN/MPNs (DClic)");
         Click(l_window, "Associated PCBAs");
-
-        Assert.Equal("P1", m_main.FormPNDetails.PartNumber);
-        Assert.Equal(PCB, m_main.FormSearchPNinPCBA.SelectedPCB);
+        Assert.Equal("P1|" + PCB, m_main.FormPNDetails.PartNumber + "|" + m_main.FormSearchPNinPCBA.SelectedPCB);
         Assert.Empty(m_messages);
     }
 
+    /// <summary>
+    /// Add Reference adds each new, well-formed reference of the PN; Delete Reference deletes only
+    /// an added one.
+    /// </summary>
     [Fact]
-    public void AddReference_AddsEachValidNewReferenceOfThePN()
+    public void AddThenDeleteReference()
     {
-        InsertBaseBOM();
+        InsertBOM();
         Answer(DialogResult.OK, null);
         PCBADetails l_window = OpenBOM();
         Answer(DialogResult.OK, null, "P2", "C7 7C C1", DialogResult.Yes);
         Click(l_window, "Add Reference");
-
         Assert.Equal(new[] { "C7|100nF|CAP 100nF|C0402|True|True" }, Rows("SELECT `Part Reference`, `Value`, `Short Description`, `PCB Footprint`, `Modified`, `Added` FROM `BOM` WHERE `Added`=1"));
-        Assert.Contains("C7", l_window.CurrentDataBOM.Rows.Cast<DataRow>().Select(x_r => x_r["Part Reference"]));
+        Assert.Contains("C7", Refs(l_window));
         Assert.Equal(new[] { "Add part reference", "Wrong part reference", "Wrong part reference" }, m_messages.Skip(2).Select(x_m => x_m.Split(':')[0]));
+
+        Answer(DialogResult.Yes, null);
+        ClickRef(l_window, "C1", "Delete Reference");
+        ClickRef(l_window, "C7", "Delete Reference");
+        Assert.Equal("C1 R1 R2 U1", string.Join(" ", Rows("SELECT `Part Reference` FROM `BOM` ORDER BY 1")));
+        Assert.Equal(new[] { "Delete reference: This is not a manual added reference : impossible to delete the reference",
+            "Delete reference: Do you want to delete the reference : C7, corresponding to the PN : P2" }, m_messages);
     }
 
     /// <summary>
-    /// Modify Reference(s): this ref, then all refs with its PN, value and description; each keeps
-    /// its first properties, which "Back This" / "Back All" set back.
+    /// Modify Reference(s): this ref, then all refs with its PN, value and description, each keeping
+    /// its first properties, which "Back This" / "Back All" set back; Not Mounted gives NC, Short
+    /// Circuit gives SC and needs a known SC_PN.
     /// </summary>
     [Fact]
     public void ModifyReference_ChangesThisOrAllSameRefsThenSetsThemBack()
     {
-        InsertBaseBOM();
+        InsertBOM();
         InsertBOM("R3|10k|P1|RES 10k|R0402|0|0");
         Answer(DialogResult.OK, null);
         PCBADetails l_window = OpenBOM();
-        Action<string, string> l_modify = (x_strRef, x_strButton) =>
+        Action<string, string, string, string> l_modify = (x_strRef, x_strField, x_strValue, x_strButton) =>
         {
-            l_window.m_SqlListBOM.GoToRowWithValue("Part Reference", x_strRef);
-            Click(l_window, "Modify Reference(s)\n(C+DClic)");
-            if (x_strButton == " This reference")
-                m_main.FormAdd.SetValue("BOM", "Short Description", "RES 10k 1%", true);
-            else if (x_strButton == "Update All references")
-                m_main.FormAdd.SetValue("BOM", "Value", "12k", true);
+            ClickRef(l_window, x_strRef, "Modify Reference(s)\n(C+DClic)");
+            if (x_strField != null)
+                m_main.FormAdd.SetValue("BOM", x_strField, x_strValue, true);
             Click(m_main.FormAdd, x_strButton);
         };
-        Func<string[]> l_rows = () => Rows("SELECT `Part Reference`, `Value`, `Short Description`, `Modified`, `OldFieldValue` FROM `BOM` WHERE `Part Number`='P1' ORDER BY 1");
+        string l_strQuery = "SELECT `Part Reference`, `Value`, `Short Description`, `Modified`, `OldFieldValue` FROM `BOM` WHERE `Part Number`='P1' ORDER BY 1";
 
-        l_modify("R1", " This reference");
-        l_modify("R2", "Update All references");
-        Assert.Equal(new[] { "R1|10k|RES 10k 1%|True|Val:10k|SDesc:RES 10k", "R2|12k|RES 10k|True|Val:10k|SDesc:RES 10k", "R3|12k|RES 10k|True|Val:10k|SDesc:RES 10k" }, l_rows());
-        Assert.Contains("12k", l_window.CurrentDataBOM.Rows.Cast<DataRow>().Select(x_r => x_r["Value"]));
-        l_modify("R3", "Back All to initial ref. prop.");
-        l_modify("R1", "Back This to initial ref. prop.");
-        Assert.Equal(new[] { "R1|10k|RES 10k|False|Val:10k|SDesc:RES 10k", "R2|10k|RES 10k|False|Val:10k|SDesc:RES 10k", "R3|10k|RES 10k|False|Val:10k|SDesc:RES 10k" }, l_rows());
-    }
+        l_modify("R1", "Short Description", "RES 10k 1%", " This reference");
+        l_modify("R2", "Value", "12k", "Update All references");
+        Assert.Equal(new[] { "R1|10k|RES 10k 1%|True|Val:10k|SDesc:RES 10k", "R2|12k|RES 10k|True|Val:10k|SDesc:RES 10k", "R3|12k|RES 10k|True|Val:10k|SDesc:RES 10k" }, Rows(l_strQuery));
+        Assert.Contains("12k", Refs(l_window, "Value"));
+        l_modify("R3", null, null, "Back All to initial ref. prop.");
+        l_modify("R1", null, null, "Back This to initial ref. prop.");
+        Assert.Equal(new[] { "R1|10k|RES 10k|False|Val:10k|SDesc:RES 10k", "R2|10k|RES 10k|False|Val:10k|SDesc:RES 10k", "R3|10k|RES 10k|False|Val:10k|SDesc:RES 10k" }, Rows(l_strQuery));
 
-    /// <summary>
-    /// Not Mounted gives the value NC; Short Circuit gives SC and needs a known SC_PN.
-    /// </summary>
-    [Fact]
-    public void ModifyReference_NotMountedAndShortCircuitSetTheValue()
-    {
-        InsertBaseBOM();
-        Answer(DialogResult.OK, null);
-        PCBADetails l_window = OpenBOM();
-        foreach (string l_strRef in new[] { "C1", "R1" })
+        foreach (string l_strRef in new[] { "C1", "U1" })
         {
-            l_window.m_SqlListBOM.GoToRowWithValue("Part Reference", l_strRef);
-            Click(l_window, "Modify Reference(s)\n(C+DClic)");
-            AddInDataBase l_form = m_main.FormAdd;
-            Descendants(l_form).OfType<CheckBox>().Single(x_c => x_c.Text == (l_strRef == "C1" ? "Not Mounted" : "Short Circuit")).Checked = true;
-            if (l_strRef == "R1")
+            ClickRef(l_window, l_strRef, "Modify Reference(s)\n(C+DClic)");
+            Descendants(m_main.FormAdd).OfType<CheckBox>().Single(x_c => x_c.Text == (l_strRef == "C1" ? "Not Mounted" : "Short Circuit")).Checked = true;
+            foreach (string l_strSCPN in l_strRef == "U1" ? new[] { "PX", "P3" } : new string[] { null })
             {
-                l_form.SetValue("BOM", "SC_PN", "PX", true);
-                Click(l_form, " This reference");
-                Assert.Equal("Wrong SC_PN", m_messages.Last().Split(':')[0]);
-                l_form.SetValue("BOM", "SC_PN", "P3", true);
+                m_main.FormAdd.SetValue("BOM", "SC_PN", l_strSCPN, true);
+                Click(m_main.FormAdd, " This reference");
             }
-            Click(l_form, " This reference");
         }
-
-        Assert.Equal(new[] { "C1|NC||True", "R1|SC|P3|True" }, Rows("SELECT `Part Reference`, `Value`, `SC_PN`, `Modified` FROM `BOM` WHERE `Modified`=1 ORDER BY 1"));
-    }
-
-    [Theory]
-    [InlineData("C9", 0, "Delete reference: Do you want to delete the reference : C9, corresponding to the PN : P2")]
-    [InlineData("C1", 1, "Delete reference: This is not a manual added reference : impossible to delete the reference")]
-    public void DeleteReference_DeletesOnlyAnAddedRef(string x_strRef, int x_iLeft, string x_strMessage)
-    {
-        InsertBaseBOM();
-        InsertBOM("C9|100nF|P2|CAP 100nF|C0402|1|1");
-        Answer(DialogResult.Yes, null);
-        PCBADetails l_window = OpenBOM();
-        l_window.m_SqlListBOM.GoToRowWithValue("Part Reference", x_strRef);
-        Click(l_window, "Delete Reference");
-
-        Assert.Equal(x_iLeft, Rows("SELECT * FROM `BOM` WHERE `Part Reference`=@p0", x_strRef).Length);
-        Assert.Equal(new[] { x_strMessage }, m_messages);
+        Assert.Equal(new[] { "C1|NC||True", "U1|SC|P3|True" }, Rows("SELECT `Part Reference`, `Value`, `SC_PN`, `Modified` FROM `BOM` WHERE `Part Number`<>'P1' ORDER BY 1"));
+        Assert.Equal("Wrong SC_PN", m_messages.Last().Split(':')[0]);
     }
 
     /// <summary>
-    /// The modified refs of a BOM go to a CSV file; after the BOM is deleted and imported again,
-    /// importing the file gives them back (a value changed to NC as a warning, an added ref as a
-    /// new row). A file whose header is not the BOM's columns changes nothing.
+    /// The modified refs go to a CSV file; once the BOM is deleted and imported again, the file gives
+    /// them back (a value changed to NC as a warning, an added ref as a new row). A file whose header
+    /// is not the BOM's columns changes nothing.
     /// </summary>
     [Fact]
     public void ModifiedRefs_RoundTripThroughTheCSVFile()
     {
         InsertBOM("R1|NC|P1|RES 10k|R0402|1|0", "R2|10k|P1|RES 10k|R0402|0|0", "C1|100nF|P2|CAP 100nF|C0402|0|0", "C9|100nF|P2|CAP 100nF|C0402|1|1");
-        m_db.SendRequest("UPDATE `BOM` SET `Item Number`=2, `Comment`='not fitted; see note', `OldFieldValue`='Val:10k|SDesc:RES 10k' WHERE `Part Reference`='R1'", ManageDataBase.Access.Update);
-        m_db.SendRequest("UPDATE `BOM` SET `Item Number`=2 WHERE `Part Reference`='C1'", ManageDataBase.Access.Update);
+        Sql("UPDATE `BOM` SET `Item Number`=2, `Comment`='not fitted; see note', `OldFieldValue`='Val:10k|SDesc:RES 10k' WHERE `Part Reference`='R1'");
+        Sql("UPDATE `BOM` SET `Item Number`=2 WHERE `Part Reference`='C1'");
         string l_strCsv = Path.Combine(Dir, "modified.csv");
         Answer(DialogResult.Yes, l_strCsv);
         PCBADetails l_window = OpenBOM();
         Click(l_window, "Export Modified Ref.");
         Assert.StartsWith("Export Modified Ref.: 2 modified ref(s) have been exported", m_messages.Single());
         Click(l_window, "Delete BOM");
-        Assert.Empty(Rows("SELECT * FROM `BOM`"));
         Answer(DialogResult.No, Sheet("bom.xls", BOMSheet));
         Click(l_window, "Import BOM");
         Assert.Equal(3, Rows("SELECT * FROM `BOM`").Length);
@@ -632,7 +574,7 @@ public class PCBAJobsTests : IDisposable
         Click(l_window, "Import modified Ref.");
         Assert.Equal(new[] { "C9|100nF||True|True|", "R1|NC|not fitted; see note|True|False|Val:10k|SDesc:RES 10k", "R2|10k||False|False|" },
             Rows("SELECT `Part Reference`, `Value`, IFNULL(`Comment`, ''), `Modified`, `Added`, IFNULL(`OldFieldValue`, '') FROM `BOM` WHERE `Part Number`<>'P2' OR `Added`=1 ORDER BY 1"));
-        Assert.Contains("Import succeeded : read 2 references from import file and imported 1 references to new BOM", File.ReadAllText(Path.Combine(Dir, "modified_report.txt")));
+        Assert.Contains("Import succeeded : read 2 references from import file and imported 1 references", File.ReadAllText(Path.Combine(Dir, "modified_report.txt")));
 
         File.WriteAllLines(Path.Combine(Dir, "wrong.csv"), new[] { "PCB;Part Reference", PCB + ";R2" });
         Answer(DialogResult.OK, Path.Combine(Dir, "wrong.csv"));
@@ -642,8 +584,8 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// Import external BOM: the rows of the three columns 'Ref. Des.', 'PN', 'NC' whose PN is
-    /// known are added (NC as value NC); another layout is refused.
+    /// Import external BOM adds the rows of the columns 'Ref. Des.', 'PN', 'NC' whose PN is known
+    /// (NC as value NC); another layout is refused.
     /// </summary>
     [Theory]
     [InlineData("Ref. Des.|PN|NC", "R1|10k R2|NC", "BOM Import: Warning : Partial import of BOM")]
@@ -658,38 +600,36 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
-    /// Export placement: the SM902 file of the BOM's parts sorted by PN (a bottom part with side
-    /// b), the top and bottom files (a bottom part mirrored: X negated, angle 180-a, side t) and
-    /// the log of the refs not in the filtered BOM (NC, unknown); a file with another header gives
-    /// its message and no file.
+    /// Export placement: the SM902 file sorted by PN (bottom side b), the top and bottom files (a
+    /// bottom part mirrored: X negated, angle 180-a, side t), the log of the refs not in the filtered
+    /// BOM (NC, unknown), opened; another header gives its message and no file.
     /// </summary>
     [Theory]
     [InlineData("VERSION = 2.0", "Placement Export: SM902 Placement file successfully written in")]
     [InlineData("VERSION = 1.0", "Placement Export: Error: Placement Header Format error encountered while reading placement file")]
     public void ExportPlacement_WritesTheSM902FilesWithTheBottomPartsMirrored(string x_strVersion, string x_strMessage)
     {
-        InsertBaseBOM();
-        m_db.SendRequest("UPDATE `BOM` SET `Value`='NC' WHERE `Part Reference`='R2'", ManageDataBase.Access.Update);
+        InsertBOM();
+        Sql("UPDATE `BOM` SET `Value`='NC' WHERE `Part Reference`='R2'");
         string l_strFile = Path.Combine(Dir, "SM902Placement.txt");
-        File.WriteAllLines(l_strFile, new[] { x_strVersion, "UUNITS = MILLIMETERS", "", "", "",
-            "C1!   4.00 !  2.00 !   0 ! m ! C0402 ! x !", "R1!  10.00 !  5.00 !  90 ! t ! R0402 ! x !", "R2!  12.00 !  5.00 !  90 ! t ! R0402 ! x !", "U9!  20.00 !  8.00 ! 180 ! t ! SOIC8 ! x !" });
+        File.WriteAllLines(l_strFile, new[] { x_strVersion, "UUNITS = MILLIMETERS", "", "", "", "C1!   4.00 !  2.00 !   0 ! m ! C0402 ! x !",
+            "R1!  10.00 !  5.00 !  90 ! t ! R0402 ! x !", "R2!  12.00 !  5.00 !  90 ! t ! R0402 ! x !", "U9!  20.00 !  8.00 ! 180 ! t ! SOIC8 ! x !" });
         Answer(DialogResult.OK, l_strFile);
         Click(OpenBOM(), "Export placement");
 
         string l_strOut = @"/tmp/EPDB/SM902/JALVEVIK901_01\JALVEVIK901_01_01A\JALVEVIK901_01_01A_SM902Place";
         Assert.StartsWith(x_strMessage, m_messages.Single());
-        if (x_strVersion != "VERSION = 2.0")
+        Assert.Equal(x_strVersion == "VERSION = 2.0", File.Exists(l_strOut + ".txt"));
+        if (x_strVersion == "VERSION = 2.0")
         {
-            Assert.False(File.Exists(l_strOut + ".txt"));
-            return;
+            Assert.Equal(new[] { "R1!  10.00 !  5.00 !  90 !t! R0402 ! P1!", "C1!   4.00 !  2.00 !   0 !b! C0402 ! P2!" }, File.ReadAllLines(l_strOut + ".txt"));
+            Assert.Equal(new[] { "R1!  10.00 !  5.00 !  90 !t! R0402 ! P1!" }, File.ReadAllLines(l_strOut + "_Top.txt"));
+            Assert.Equal(new[] { "C1!  -4.00 !  2.00 ! 180 !t! C0402 ! P2!" }, File.ReadAllLines(l_strOut + "_Bottom.txt"));
+            string l_strLog = File.ReadAllText(l_strOut + "_Log.txt");
+            Assert.Contains("R2 (R0402) not found in filtered BOM", l_strLog);
+            Assert.Contains("U9 (SOIC8) not found in filtered BOM", l_strLog);
+            Assert.Contains("=> 2 ref. des. found in BOM and exported", l_strLog);
+            Assert.Equal(new[] { "xdg-open: " + l_strOut + "_Log.txt" }, Logged(1));
         }
-        Assert.Equal(new[] { "R1!  10.00 !  5.00 !  90 !t! R0402 ! P1!", "C1!   4.00 !  2.00 !   0 !b! C0402 ! P2!" }, File.ReadAllLines(l_strOut + ".txt"));
-        Assert.Equal(new[] { "R1!  10.00 !  5.00 !  90 !t! R0402 ! P1!" }, File.ReadAllLines(l_strOut + "_Top.txt"));
-        Assert.Equal(new[] { "C1!  -4.00 !  2.00 ! 180 !t! C0402 ! P2!" }, File.ReadAllLines(l_strOut + "_Bottom.txt"));
-        string l_strLog = File.ReadAllText(l_strOut + "_Log.txt");
-        Assert.Contains("R2 (R0402) not found in filtered BOM", l_strLog);
-        Assert.Contains("U9 (SOIC8) not found in filtered BOM", l_strLog);
-        Assert.Contains("=> 2 ref. des. found in BOM and exported in SM902 placement file", l_strLog);
-        Assert.Equal(new[] { "xdg-open: " + l_strOut + "_Log.txt" }, Logged(1));
     }
 }

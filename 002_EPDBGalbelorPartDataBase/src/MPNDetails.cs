@@ -114,12 +114,14 @@ namespace EPDB_GalbelorPartDataBase
             m_lbTitleMPN.ForeColor = Color.FromArgb(255, 192, 128);
             m_lbTitleMPN.Location = new Point(260, 16);
             m_lbTitleMPN.Name = "m_lbTitleMPN";
+            m_lbTitleMPN.UseMnemonic = false;
             // 
             // m_lbDesc
             // 
             m_lbDesc.AutoSize = true;
             m_lbDesc.Location = new Point(12, 50);
             m_lbDesc.Name = "m_lbDesc";
+            m_lbDesc.UseMnemonic = false;
             // 
             // m_SqlListMPN
             // 

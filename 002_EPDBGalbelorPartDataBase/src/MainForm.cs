@@ -12,7 +12,7 @@ namespace EPDB_GalbelorPartDataBase
     /// The main window: logs the user in, holds the services and settings every window uses, the
     /// part number and PCBA tabs, the admin tab, and the last opened window of each kind.
     /// </summary>
-    public partial class MainForm : Form
+    public partial class MainForm : Form, IMessageFilter
     {
         public ManageDataBase DVPELEC { get; private set; }
         public IniParameters IniParameters { get; private set; }
@@ -77,6 +77,8 @@ namespace EPDB_GalbelorPartDataBase
             InitializeComponent();
             DVPELEC = x_DataBase;
             m_EventForm = new MainEventForm(this);
+            Application.AddMessageFilter(this);
+            FormClosed += (sender, e) => Application.RemoveMessageFilter(this);
         }
 
         /// <summary>
@@ -228,6 +230,21 @@ namespace EPDB_GalbelorPartDataBase
         private void m_BtnChangeUser_Click(object sender, EventArgs e)
         {
             m_EventForm.ChangeUser();
+        }
+
+        /// <summary>
+        /// A click in a window makes it again the one of its kind, as activating it does (a window
+        /// is not activated by a click on every system).
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            const int WM_LBUTTONDOWN = 0x0201;
+            Form l_form = m.Msg == WM_LBUTTONDOWN ? Control.FromHandle(m.HWnd)?.FindForm() : null;
+            if (l_form != null && m_ChildForms.ContainsKey(l_form.GetType()))
+            {
+                m_ChildForms[l_form.GetType()] = l_form;
+            }
+            return false;
         }
 
         private T GetChild<T>() where T : Form

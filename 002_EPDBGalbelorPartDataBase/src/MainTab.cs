@@ -68,15 +68,18 @@ namespace EPDB_GalbelorPartDataBase
         }
 
         /// <summary>
-        /// Reloads the list with the filter's condition ("1" when the filter is empty).
+        /// Reloads the list with the filter's condition ("1" when the filter is empty); the row
+        /// selected before is selected again, found by its first column.
         /// </summary>
         public void RefreshList()
         {
+            string l_strSelected = m_SqlList.GetData(0, m_SqlList.CurrentRowSelect);
             if (m_Filter.Condition == "")
             {
                 m_Filter.Condition = "1";
             }
             m_SqlList.RefreshAll(m_Filter.Condition);
+            m_SqlList.GoToRowWithValue(m_SqlList.GetColumnName(0), l_strSelected);
         }
 
         public string GetSelectedValue(string x_strColumn)

@@ -162,12 +162,14 @@ namespace EPDB_GalbelorPartDataBase
             m_lbTitlePN.ForeColor = Color.FromArgb(255, 192, 128);
             m_lbTitlePN.Location = new Point(330, 16);
             m_lbTitlePN.Name = "m_lbTitlePN";
+            m_lbTitlePN.UseMnemonic = false;
             // 
             // m_lbDesc
             // 
             m_lbDesc.AutoSize = true;
             m_lbDesc.Location = new Point(82, 50);
             m_lbDesc.Name = "m_lbDesc";
+            m_lbDesc.UseMnemonic = false;
             // 
             // m_PictureCase
             // 

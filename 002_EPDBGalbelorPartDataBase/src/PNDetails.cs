@@ -138,7 +138,9 @@ namespace EPDB_GalbelorPartDataBase
         /// </summary>
         public void InitData()
         {
-            DataTable l_dt = m_ConnectedDataBase.SendRequest("SELECT `PartNumber`.*, `ECADStatus`.`ECAD status`, `MultiSourceStatus`.`Multi-source status`, `WorkflowStatus`.`Workflow Status` FROM `PartNumber` "
+            // The status labels are renamed: a DataTable does not tell "ECAD status" from "ECAD Status".
+            DataTable l_dt = m_ConnectedDataBase.SendRequest("SELECT `PartNumber`.*, `ECADStatus`.`ECAD status` AS `ECAD`, `MultiSourceStatus`.`Multi-source status` AS `MultiSource`, "
+                + "`WorkflowStatus`.`Workflow Status` AS `Workflow` FROM `PartNumber` "
                 + "LEFT JOIN `ECADStatus` ON `ECADStatus`.`ID`=`PartNumber`.`ECAD Status` LEFT JOIN `MultiSourceStatus` ON `MultiSourceStatus`.`ID`=`PartNumber`.`Multi-Source Status` "
                 + "LEFT JOIN `WorkflowStatus` ON `WorkflowStatus`.`ID`=`PartNumber`.`WorkflowStatus` WHERE `PartNumber`.`Part Number`=@p0", ManageDataBase.Access.Read, m_strPN);
             if (l_dt.Rows.Count > 0)
@@ -147,7 +149,7 @@ namespace EPDB_GalbelorPartDataBase
                 m_strCase = l_row["Case"].ToString();
                 m_strShortDesc = l_row["Short Description"].ToString();
                 m_lbDesc.Text = $"{m_strShortDesc}\nValue : {l_row["Value"]}    Part Type : {l_row["Part Type"]}    Case : {m_strCase}";
-                m_lbStatus.Text = $"ECAD status : {l_row["ECAD status"]}    Multi-source status : {l_row["Multi-source status"]}    Workflow status : {l_row["Workflow Status"]} ({l_row["WorkflowUser"]})";
+                m_lbStatus.Text = $"ECAD status : {l_row["ECAD"]}    Multi-source status : {l_row["MultiSource"]}    Workflow status : {l_row["Workflow"]} ({l_row["WorkflowUser"]})";
             }
             else
             {
@@ -214,14 +216,17 @@ namespace EPDB_GalbelorPartDataBase
             m_lbTitlePN.ForeColor = Color.FromArgb(255, 192, 128);
             m_lbTitlePN.Location = new Point(300, 16);
             m_lbTitlePN.Name = "m_lbTitlePN";
+            m_lbTitlePN.UseMnemonic = false;
             // 
             // m_lbDesc, m_lbStatus
             // 
             m_lbDesc.AutoSize = true;
             m_lbDesc.Location = new Point(82, 50);
             m_lbDesc.Name = "m_lbDesc";
+            m_lbDesc.UseMnemonic = false;
             m_lbStatus.AutoSize = true;
             m_lbStatus.Name = "m_lbStatus";
+            m_lbStatus.UseMnemonic = false;
             // 
             // m_PictureCase
             // 
