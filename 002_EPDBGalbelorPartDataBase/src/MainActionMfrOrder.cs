@@ -76,7 +76,7 @@ namespace EPDB_GalbelorPartDataBase
             return !check;
         }
 
-        private void ActionRefreshMFGOrder(bool x_BOMorderOnly = false)
+        public void ActionRefreshMFGOrder(bool x_BOMorderOnly = false)
         {
             m_Main.FormViewStockPN?.RefreshAll();
             m_Main.FormPCBAStockDetails?.UpdateParams();

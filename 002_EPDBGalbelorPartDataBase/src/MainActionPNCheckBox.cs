@@ -54,7 +54,7 @@ namespace EPDB_GalbelorPartDataBase
                         if (x_Form.CheckStock())
                         {
                             x_Form.Close();
-                            RefreshLists();
+                            m_Main.m_ActMfrOrder.ActionRefreshMFGOrder(true);
                         }
                     },
                     m_bEnable = true,
@@ -74,17 +74,6 @@ namespace EPDB_GalbelorPartDataBase
                     m_icon = Resources.Delete
                 });
             return btnList;
-        }
-
-        /// <summary>
-        /// Refreshes the windows showing the stock or the prepared parts, as the manufacturing
-        /// order does after a change of its BOMorder
-        /// </summary>
-        private void RefreshLists()
-        {
-            m_Main.FormViewStockPN?.RefreshAll();
-            m_Main.FormPCBAStockDetails?.UpdateParams();
-            m_Main.FormManufacturingOrder?.RefreshMfrList(true);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace EPDB_GalbelorPartDataBase
                         if (m_Main.FormPNReturnBox.UpdateStock())
                         {
                             m_Main.FormPNReturnBox.Close();
-                            RefreshLists();
+                            m_Main.m_ActMfrOrder.ActionRefreshMFGOrder(true);
                             ReturnOtherPN(x_SqlListOpener, l_strNextPN);
                         }
                     },
@@ -113,7 +113,7 @@ namespace EPDB_GalbelorPartDataBase
                         if (m_Main.FormPNReturnBox.CleanAllPotReturn())
                         {
                             m_Main.FormPNReturnBox.Close();
-                            RefreshLists();
+                            m_Main.m_ActMfrOrder.ActionRefreshMFGOrder(true);
                         }
                     },
                     m_bEnable = true,
@@ -149,7 +149,7 @@ namespace EPDB_GalbelorPartDataBase
                         if (m_Main.FormPNReturnBox.UpdateStock())
                         {
                             m_Main.FormPNReturnBox.Close();
-                            RefreshLists();
+                            m_Main.m_ActMfrOrder.ActionRefreshMFGOrder(true);
                         }
                     },
                     m_bEnable = true,
@@ -159,17 +159,6 @@ namespace EPDB_GalbelorPartDataBase
                     m_icon = Resources.Check
                 });
             return btnList;
-        }
-
-        /// <summary>
-        /// Refreshes the windows showing the stock or the prepared parts, as the manufacturing
-        /// order does after a change of its BOMorder
-        /// </summary>
-        private void RefreshLists()
-        {
-            m_Main.FormViewStockPN?.RefreshAll();
-            m_Main.FormPCBAStockDetails?.UpdateParams();
-            m_Main.FormManufacturingOrder?.RefreshMfrList(true);
         }
 
         /// <summary>
