@@ -391,13 +391,11 @@ public class PCBAJobsTests : IDisposable
     /// <summary>
     /// Protect / unprotect the board folder (ssh stand-in), then archive: the folder moves from
     /// EnCours to Archives, cleaned and protected, with the paths of every revision and order; then
-    /// back. Under Mono the stored Path is the board folder itself (Directory.GetParent gives '/'
-    /// paths, which the walk up to the board folder does not take).
+    /// back. The stored Path is the A60 folder: the code walks up to the board folder.
     /// </summary>
     [Fact]
     public void ProtectThenArchive_MoveTheBoardFolderAndItsPaths()
     {
-        Sql("UPDATE `PCBAssembly` SET `Path`=@p0", Board);
         Sql("INSERT INTO `PCBAssembly` (`PCB`, `Path`) VALUES ('JALVEVIK901_01_02B', @p0)", Board + @"\C60_02B\");
         Sql("INSERT INTO `MFGorder` (`PCBA`, `Offer link`) VALUES (@p0, @p1)", PCB, Board + @"\offer.pdf");
         Answer(DialogResult.Yes, null);
@@ -412,12 +410,12 @@ public class PCBAJobsTests : IDisposable
         Assert.False(Directory.Exists(Board));
         Assert.Equal(new[] { "JALVEVIK901_01_01A_A60.dsn", "JALVEVIK901_01_01A_A60.opj", "JALVEVIK901_01_01a_a60.pdf" },
             Directory.GetFiles(@"V:\Archives\JALVEVIK901_01\A60").Select(Path.GetFileName).OrderBy(x_f => x_f));
-        Assert.Equal(new[] { @"JALVEVIK901_01_01A|True|True|V:\Archives\JALVEVIK901_01|V:\Archives\JALVEVIK901_01\A60\JALVEVIK901_01_01a_a60.pdf",
+        Assert.Equal(new[] { @"JALVEVIK901_01_01A|True|True|V:\Archives\JALVEVIK901_01\A60\|V:\Archives\JALVEVIK901_01\A60\JALVEVIK901_01_01a_a60.pdf",
             @"JALVEVIK901_01_02B|True|True|V:\Archives\JALVEVIK901_01\C60_02B\|" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path`, `Schematic PDF` FROM `PCBAssembly` ORDER BY 1"));
         Assert.Equal(new[] { @"V:\Archives\JALVEVIK901_01\offer.pdf" }, Rows("SELECT `Offer link` FROM `MFGorder`"));
         ClickTab("Unarchive PCBA");
         Assert.True(Directory.Exists(Board));
-        Assert.Equal(new[] { $"{PCB}|False|False|{Board}", $@"JALVEVIK901_01_02B|False|False|{Board}\C60_02B\" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path` FROM `PCBAssembly` ORDER BY 1"));
+        Assert.Equal(new[] { $"{PCB}|False|False|{A60}", $@"JALVEVIK901_01_02B|False|False|{Board}\C60_02B\" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path` FROM `PCBAssembly` ORDER BY 1"));
         Assert.Contains("ssh: chmod -R a-w '/tmp/EPDB/drives/V/Archives/JALVEVIK901_01'", Logged(4));
     }
 

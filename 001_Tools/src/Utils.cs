@@ -102,7 +102,8 @@ namespace Tools
         /// </summary>
         public static bool ProtectPath(string x_strPath, string x_strTempPath, string x_strWindowsUser, bool x_bProtect, string x_strSSHPath, string x_strLinuxProjectPath)
         {
-            string l_strLinuxPath = x_strLinuxProjectPath.TrimEnd('/') + "/" + x_strPath.Substring(x_strPath.IndexOf('\\') + 1).Replace('\\', '/').TrimEnd('/');
+            // The path's drive (V:\ or, in a path Mono gave back, V:/) stands for the server's root.
+            string l_strLinuxPath = x_strLinuxProjectPath.TrimEnd('/') + "/" + Regex.Replace(x_strPath, @"^.*?[A-Za-z]:[\\/]", "").Replace('\\', '/').TrimEnd('/');
             ProcessStartInfo l_StartInfo = new ProcessStartInfo(x_strSSHPath, string.Format("\"chmod -R {0} '{1}'\"", x_bProtect ? "a-w" : "u+w", l_strLinuxPath)) { UseShellExecute = false };
             using (Process l_process = StartProcess(l_StartInfo))
             {

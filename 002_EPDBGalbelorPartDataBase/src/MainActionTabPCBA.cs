@@ -818,13 +818,13 @@ namespace EPDB_GalbelorPartDataBase
 
 					// This is the same walk up to the "JALVEVIK" folder as in ToggleArchive, so
 					// protection covers every revision subfolder of the board.
-					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\')[l_strFolderPath.Split('\\').Length - 1].Contains("JALVEVIK"))
+					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\', '/')[l_strFolderPath.Split('\\', '/').Length - 1].Contains("JALVEVIK"))
 						l_strFolderPath = Directory.GetParent(l_strFolderPath).FullName;
 
 					// From here on, l_bProtected holds the target state, not the current one.
 					l_bProtected = !l_bProtected;
 
-					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\').Length > 1)
+					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\', '/').Length > 1)
 					{
 						if (x_bWarning)
 						{
@@ -923,7 +923,7 @@ namespace EPDB_GalbelorPartDataBase
 					// the whole board folder is archived, not only its A60 or C60 subfolder. If no
 					// segment matches, the loop stops at a short root path, and the Exists and
 					// segment-count test below rejects it.
-					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\')[l_strFolderPath.Split('\\').Length - 1].Contains("JALVEVIK"))
+					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\', '/')[l_strFolderPath.Split('\\', '/').Length - 1].Contains("JALVEVIK"))
 						l_strFolderPath = Directory.GetParent(l_strFolderPath).FullName;
 
 					l_bArchived = !l_bArchived;
@@ -933,7 +933,7 @@ namespace EPDB_GalbelorPartDataBase
 					// destination equal to the source.
 					l_strDestFolderPath = l_bArchived ? Regex.Replace(l_strFolderPath, "EnCours", "Archives", RegexOptions.IgnoreCase) : Regex.Replace(l_strFolderPath, "Archives", "EnCours", RegexOptions.IgnoreCase);
 
-					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\').Length > 1)
+					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\', '/').Length > 1)
 					{
 						DialogResult l_res = MessageBox.Show(string.Format("Do you want to {0} the file '{1}' with {2} attached BOM{3} to '{4}'", l_bArchived ? "archive" : "unarchive", l_strFolderPath, l_iNbBom, l_iNbBom > 1 ? "s" : "", l_strDestFolderPath),
 														 "Toggle archive", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
