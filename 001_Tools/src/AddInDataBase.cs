@@ -378,10 +378,7 @@ namespace Tools
         public void AddButtonArea(int x_iNbBtnPerCol, int x_iWidthButton, List<STParamsButton> x_buttons)
         {
             Panel l_panel = new Panel { Location = new Point(10, ContentBottom()) };
-            CreateButtonArea l_area = new CreateButtonArea(l_panel) { NbBtnPerCol = x_iNbBtnPerCol, WidthButton = x_iWidthButton };
-            l_area.CreateButton(x_buttons.Count);
-            l_area.ChangeParameter(x_buttons);
-            l_panel.Size = l_area.GetSize();
+            new CreateButtonArea(l_panel) { NbBtnPerCol = x_iNbBtnPerCol, WidthButton = x_iWidthButton }.CreateButton(x_buttons);
             Controls.Add(l_panel);
             Fit();
         }

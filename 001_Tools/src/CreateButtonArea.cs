@@ -48,6 +48,17 @@ namespace GUI
             Place();
         }
 
+        /// <summary>
+        /// Adds a button for each parameter, gives it its parameters and sizes the panel to the
+        /// buttons.
+        /// </summary>
+        public void CreateButton(List<STParamsButton> x_params)
+        {
+            CreateButton(x_params.Count);
+            ChangeParameter(x_params);
+            m_Panel.Size = GetSize();
+        }
+
         private void Place()
         {
             int l_iX = PaddingHorizontal;

@@ -96,7 +96,7 @@ namespace Tools
         /// </summary>
         public static string CurrentDate
         {
-            get { return DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
+            get { return CurrentSQLDate; }
         }
     }
 

@@ -41,8 +41,8 @@ namespace Tools
         /// </summary>
         public static int GetStockIDNb(ManageDataBase x_db, string x_strStockID, string x_strCabinet, string x_strDrawer, string x_strBox, out string x_strOther)
         {
-            string[] l_strPN = x_db.SendRequest("SELECT `Part Number` FROM `Stock` WHERE `Cabinet/Shelf`=@p0 AND `Drawer`=@p1 AND `Box`=@p2 AND NOT (`ID` <=> @p3)",
-                ManageDataBase.Access.Read, x_strCabinet, x_strDrawer, x_strBox, x_strStockID).Rows.Cast<DataRow>().Select(x_r => x_r[0].ToString()).ToArray();
+            string[] l_strPN = ManageDataTable.DataColumn(x_db.SendRequest("SELECT `Part Number` FROM `Stock` WHERE `Cabinet/Shelf`=@p0 AND `Drawer`=@p1 AND `Box`=@p2 AND NOT (`ID` <=> @p3)",
+                ManageDataBase.Access.Read, x_strCabinet, x_strDrawer, x_strBox, x_strStockID), "Part Number");
             x_strOther = string.Join(", ", l_strPN);
             return l_strPN.Length;
         }
@@ -62,6 +62,16 @@ namespace Tools
                 x_conds.Add(new Condition { Table = "Stock", Restriction = "Cabinet/Shelf=!PT" });
             string l_strExtra = string.Join(" AND ", l_extra);
             return (x_conds.Count > 0 && l_strExtra != "" ? " AND " : "") + l_strExtra;
+        }
+
+        /// <summary>
+        /// The whole condition of the filter on Stock ("" when it has none).
+        /// </summary>
+        public string CreateCondition(ExtraFilter x_filter)
+        {
+            List<Condition> l_conds = new List<Condition>();
+            string l_strExtra = CreateExtraCondition(l_conds, x_filter);
+            return MySQLRequestCreator.CreateCondition(l_conds.ToArray(), true) + l_strExtra;
         }
 
         private static void AddStateCondition(List<Condition> x_conds, List<string> x_extra, CheckState x_state, string x_strFlag, string x_strField, string x_strCriteria)
@@ -84,9 +94,7 @@ namespace Tools
         /// </summary>
         public DataTable SumStockPN(string[] x_PNs, ExtraFilter x_filter)
         {
-            List<Condition> l_conds = new List<Condition>();
-            string l_strCond = CreateExtraCondition(l_conds, x_filter);
-            l_strCond = MySQLRequestCreator.CreateCondition(l_conds.ToArray(), true) + l_strCond;
+            string l_strCond = CreateCondition(x_filter);
             string l_strIn = x_PNs.Length == 0 ? "NULL" : string.Join(",", x_PNs.Select((x_pn, x_i) => "@p" + x_i));
             return m_DataBase.SendRequest("SELECT `Stock`.`Part Number`, SUM(`Stock`.`Stock`) AS `Stock Qty` FROM `Stock` WHERE `Stock`.`Part Number` IN (" + l_strIn + ")"
                 + (l_strCond == "" ? "" : " AND (" + l_strCond + ")") + " GROUP BY `Stock`.`Part Number`", ManageDataBase.Access.Read, x_PNs);

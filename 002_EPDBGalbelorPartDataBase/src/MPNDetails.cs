@@ -20,7 +20,6 @@ namespace EPDB_GalbelorPartDataBase
         private Label m_lbTitleMPN;
         private Label m_lbDesc;
         private Panel m_PanelBtnBottom;
-        private CreateButtonArea m_BtnAreaBottom;
 
         /// <summary>
         /// The PNs the MPN is attached to.
@@ -57,10 +56,7 @@ namespace EPDB_GalbelorPartDataBase
             m_RequestSimplifier = new RequestSimplifier(x_DataBase);
             m_strMPNID = x_strMPNID;
 
-            m_BtnAreaBottom = new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 };
-            m_BtnAreaBottom.CreateButton(x_BtnBottom.Count);
-            m_BtnAreaBottom.ChangeParameter(x_BtnBottom);
-            m_PanelBtnBottom.Size = m_BtnAreaBottom.GetSize();
+            new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 }.CreateButton(x_BtnBottom);
 
             SqlListParameters l_Params = Utils.ChangeSqlListParameters(x_Params, new Dictionary<string, string> { { "$CurrentMPN", x_strMPNID } });
             m_SqlListMPN.Params = l_Params.SqlList;

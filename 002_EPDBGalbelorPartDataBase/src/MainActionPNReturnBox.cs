@@ -52,15 +52,7 @@ namespace EPDB_GalbelorPartDataBase
             btnList.Add(
                 new STParamsButton
                 {
-                    m_ActButton = () =>
-                    {
-                        string l_strPN = x_SqlListOpener.GetPreviousData("Part Number");
-                        if (l_strPN != null)
-                        {
-                            m_Main.FormPNReturnBox.Close();
-                            ReturnOtherPN(x_SqlListOpener, l_strPN);
-                        }
-                    },
+                    m_ActButton = () => GoToOtherPN(x_SqlListOpener, x_SqlListOpener.GetPreviousData("Part Number")),
                     m_bEnable = true,
                     m_iIndex = 1,
                     m_strBtnText = "< Previous"
@@ -68,15 +60,7 @@ namespace EPDB_GalbelorPartDataBase
             btnList.Add(
                 new STParamsButton
                 {
-                    m_ActButton = () =>
-                    {
-                        string l_strPN = x_SqlListOpener.GetNextData("Part Number");
-                        if (l_strPN != null)
-                        {
-                            m_Main.FormPNReturnBox.Close();
-                            ReturnOtherPN(x_SqlListOpener, l_strPN);
-                        }
-                    },
+                    m_ActButton = () => GoToOtherPN(x_SqlListOpener, x_SqlListOpener.GetNextData("Part Number")),
                     m_bEnable = true,
                     m_iIndex = 2,
                     m_strBtnText = "Next >"
@@ -159,6 +143,19 @@ namespace EPDB_GalbelorPartDataBase
                     m_icon = Resources.Check
                 });
             return btnList;
+        }
+
+        /// <summary>
+        /// Closes the box and opens the return of another PN of the opener list; nothing when
+        /// there is none
+        /// </summary>
+        private void GoToOtherPN(SmartSqlList x_SqlListOpener, string x_strPN)
+        {
+            if (x_strPN != null)
+            {
+                m_Main.FormPNReturnBox.Close();
+                ReturnOtherPN(x_SqlListOpener, x_strPN);
+            }
         }
 
         /// <summary>

@@ -34,9 +34,7 @@ namespace EPDB_GalbelorPartDataBase
                 WidthButton = 150,
                 NbBtnPerCol = 3,
             };
-            ButtonArea.CreateButton(x_Buttons.Count);
-            ButtonArea.ChangeParameter(x_Buttons);
-            m_PanelButtons.Size = ButtonArea.GetSize();
+            ButtonArea.CreateButton(x_Buttons);
 
             m_Filter.ClearAllFilter();
             m_Filter.ConnectedDatabase = x_DataBase;

@@ -31,9 +31,6 @@ namespace EPDB_GalbelorPartDataBase
         private Panel m_PanelBtnNav;
         private Panel m_PanelBtnAdd;
         private Panel m_PanelBtnBottom;
-        private CreateButtonArea m_BtnAreaNav;
-        private CreateButtonArea m_BtnAreaAdd;
-        private CreateButtonArea m_BtnAreaBottom;
 
         /// <summary>
         /// The mating PNs (column "ID" = MatesWith.ID).
@@ -83,9 +80,9 @@ namespace EPDB_GalbelorPartDataBase
             new ToolTip().SetToolTip(m_PictureCase, "Double-click to view the case of the selected PN");
             m_PictureCase.DoubleClick += (sender, e) => x_ActViewCase(SelCase);
 
-            m_BtnAreaNav = CreateArea(m_PanelBtnNav, x_Nav, 1, 100);
-            m_BtnAreaAdd = CreateArea(m_PanelBtnAdd, x_BtnAdd, 1, 130);
-            m_BtnAreaBottom = CreateArea(m_PanelBtnBottom, x_BtnBottom, 3, 160);
+            new CreateButtonArea(m_PanelBtnNav) { NbBtnPerCol = 1, WidthButton = 100 }.CreateButton(x_Nav);
+            new CreateButtonArea(m_PanelBtnAdd) { NbBtnPerCol = 1, WidthButton = 130 }.CreateButton(x_BtnAdd);
+            new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 }.CreateButton(x_BtnBottom);
 
             SqlListParameters l_Params = Utils.ChangeSqlListParameters(x_Params, new Dictionary<string, string> { { "$CurrentPN", x_strPN } });
             m_strRequestSwapped = MySQLRequestCreator.SelectInMultitable(l_Params.SqlList).Replace("`PartNumber1`", "`PartNumber0`").Replace("`PartNumber2`", "`PartNumber1`").Replace("`PartNumber0`", "`PartNumber2`");
@@ -97,15 +94,6 @@ namespace EPDB_GalbelorPartDataBase
 
             RefreshList();
             Show();
-        }
-
-        private static CreateButtonArea CreateArea(Panel x_panel, List<STParamsButton> x_buttons, int x_iNbBtnPerCol, int x_iWidth)
-        {
-            CreateButtonArea l_area = new CreateButtonArea(x_panel) { NbBtnPerCol = x_iNbBtnPerCol, WidthButton = x_iWidth };
-            l_area.CreateButton(x_buttons.Count);
-            l_area.ChangeParameter(x_buttons);
-            x_panel.Size = l_area.GetSize();
-            return l_area;
         }
 
         /// <summary>

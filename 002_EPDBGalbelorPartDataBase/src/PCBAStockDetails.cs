@@ -26,14 +26,12 @@ namespace EPDB_GalbelorPartDataBase
             PotRet
         }
 
-        private ManageDataBase m_ConnectedDataBase;
         private RequestSimplifier m_RequestSimplifier;
         private string m_strPCB;
         private StockView m_TView = StockView.Details;
         private SqlListParameters m_ParamsPCBA;
         private Dictionary<StockView, SqlListParameters> m_dicParams;
         private Dictionary<StockView, ExportExcel> m_dicExport;
-        private CreateButtonArea m_BtnArea;
 
         //controls
         private Label m_lbTitle;
@@ -61,7 +59,6 @@ namespace EPDB_GalbelorPartDataBase
             MainActionPCBAStockDetails x_Act, ExportExcel x_XlDetails, ExportExcel x_XlSum, ExportExcel x_XlInPrep, ExportExcel x_XlPotRet, ExportExcel x_XlAll)
         {
             InitializeComponent();
-            m_ConnectedDataBase = x_DataBase;
             m_RequestSimplifier = new RequestSimplifier(x_DataBase);
             m_strPCB = x_strPCB;
             m_lbTitle.Text = "PCBA STOCK DETAILS : " + x_strPCB;
@@ -80,14 +77,7 @@ namespace EPDB_GalbelorPartDataBase
             m_SqlListStock.ConnectedDataBase = x_DataBase;
             m_SqlListStock.ActionOnList = x_Act.InitActionSqlListStock();
 
-            List<STParamsButton> l_params = x_Act.InitListPCBAStockDetails();
-            m_BtnArea = new CreateButtonArea(m_PanelBtn);
-            m_BtnArea.PaddingHorizontal = 10;
-            m_BtnArea.WidthButton = 120;
-            m_BtnArea.NbBtnPerCol = 1;
-            m_BtnArea.CreateButton(l_params.Count);
-            m_BtnArea.ChangeParameter(l_params);
-            m_PanelBtn.Size = m_BtnArea.GetSize();
+            new CreateButtonArea(m_PanelBtn) { PaddingHorizontal = 10, WidthButton = 120, NbBtnPerCol = 1 }.CreateButton(x_Act.InitListPCBAStockDetails());
 
             UpdateParams();
             Show();

@@ -19,7 +19,6 @@ namespace EPDB_GalbelorPartDataBase
         private RequestSimplifier m_RequestSimplifier;
         private ManageStock m_StockManagement;
         private MainActionPNCheckBox m_Act;
-        private CreateButtonArea m_BtnArea;
         private string m_strDN;
         private string m_strMFGOrder;
         /// <summary>
@@ -100,15 +99,7 @@ namespace EPDB_GalbelorPartDataBase
             m_SqlListPotReturn.Params = l_ParamsPotReturn.SqlList;
             m_SqlListPotReturn.m_ParamsSmartList = l_ParamsPotReturn.SmartSqlList;
 
-            List<STParamsButton> l_ParamsBtn = x_Act.InitListPNCheckBox(this);
-            m_BtnArea = new CreateButtonArea(m_PanelBtn);
-            m_BtnArea.NbBtnPerCol = 1;
-            m_BtnArea.HeightButton = 25;
-            m_BtnArea.PaddingVertical = 0;
-            m_BtnArea.WidthButton = 120;
-            m_BtnArea.CreateButton(l_ParamsBtn.Count);
-            m_BtnArea.ChangeParameter(l_ParamsBtn);
-            m_PanelBtn.Size = m_BtnArea.GetSize();
+            new CreateButtonArea(m_PanelBtn) { NbBtnPerCol = 1, HeightButton = 25, PaddingVertical = 0, WidthButton = 120 }.CreateButton(x_Act.InitListPNCheckBox(this));
 
             RefreshData(false);
             Show();
@@ -121,9 +112,7 @@ namespace EPDB_GalbelorPartDataBase
         public void RefreshData(bool x_bKeepSelection)
         {
             int l_iRow = m_SqlListStock.CurrentRowSelect;
-            List<Condition> l_conds = new List<Condition>();
-            string l_strExtra = m_StockManagement.CreateExtraCondition(l_conds, m_extraFilter);
-            m_SqlListStock.RefreshAll(MySQLRequestCreator.CreateCondition(l_conds.ToArray(), true) + l_strExtra);
+            m_SqlListStock.RefreshAll(m_StockManagement.CreateCondition(m_extraFilter));
             if (x_bKeepSelection)
                 m_SqlListStock.GoToRow(l_iRow, false);
             m_SqlListPotReturn.RefreshAll("");

@@ -32,10 +32,6 @@ namespace EPDB_GalbelorPartDataBase
         private Panel m_PanelBtnStock;
         private Panel m_PanelBtnTools;
         private Panel m_PanelBtnBottom;
-        private CreateButtonArea m_BtnAreaLastTools;
-        private CreateButtonArea m_BtnAreaStock;
-        private CreateButtonArea m_BtnAreaTools;
-        private CreateButtonArea m_BtnAreaBottom;
 
         /// <summary>
         /// The stock locations of the PN.
@@ -96,13 +92,10 @@ namespace EPDB_GalbelorPartDataBase
             m_lbTitlePN.Text = x_strPN;
             m_PictureCase.DoubleClick += (sender, e) => x_ActViewCase();
 
-            m_BtnAreaLastTools = CreateArea(m_PanelBtnLastTools, x_BtnLastTools, 100);
-            m_BtnAreaStock = CreateArea(m_PanelBtnStock, x_BtnStock, 130);
-            m_BtnAreaTools = CreateArea(m_PanelBtnTools, x_BtnTools, 130);
-            m_BtnAreaBottom = new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 };
-            m_BtnAreaBottom.CreateButton(x_BtnBottom.Count);
-            m_BtnAreaBottom.ChangeParameter(x_BtnBottom);
-            m_PanelBtnBottom.Size = m_BtnAreaBottom.GetSize();
+            new CreateButtonArea(m_PanelBtnLastTools) { NbBtnPerCol = x_BtnLastTools.Count, WidthButton = 100 }.CreateButton(x_BtnLastTools);
+            new CreateButtonArea(m_PanelBtnStock) { NbBtnPerCol = x_BtnStock.Count, WidthButton = 130 }.CreateButton(x_BtnStock);
+            new CreateButtonArea(m_PanelBtnTools) { NbBtnPerCol = x_BtnTools.Count, WidthButton = 130 }.CreateButton(x_BtnTools);
+            new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 }.CreateButton(x_BtnBottom);
 
             Dictionary<string, string> l_dicPN = new Dictionary<string, string> { { "$CurrentPN", x_strPN } };
             InitList(m_SqlListStock, Utils.ChangeSqlListParameters(x_ParamsStock, l_dicPN), x_ActListPN, "location(s)");
@@ -110,18 +103,6 @@ namespace EPDB_GalbelorPartDataBase
 
             InitData();
             Show();
-        }
-
-        /// <summary>
-        /// A column of buttons in the panel.
-        /// </summary>
-        private static CreateButtonArea CreateArea(Panel x_panel, List<STParamsButton> x_buttons, int x_iWidth)
-        {
-            CreateButtonArea l_area = new CreateButtonArea(x_panel) { NbBtnPerCol = x_buttons.Count, WidthButton = x_iWidth };
-            l_area.CreateButton(x_buttons.Count);
-            l_area.ChangeParameter(x_buttons);
-            x_panel.Size = l_area.GetSize();
-            return l_area;
         }
 
         private void InitList(SmartSqlList x_list, SqlListParameters x_Params, ActionSQlList x_Act, string x_strDesc)

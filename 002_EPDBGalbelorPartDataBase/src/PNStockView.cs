@@ -42,8 +42,6 @@ namespace EPDB_GalbelorPartDataBase
         private SmartSqlList m_SqlListInPrep;
         private SmartSqlList m_SqlListPotRet;
         private SmartSqlList m_SqlListOnOrder;
-        private CreateButtonArea m_BtnAreaNav;
-        private CreateButtonArea m_BtnArea;
 
         /// <summary>
         /// Runs on a double-click on the case picture.
@@ -95,15 +93,8 @@ namespace EPDB_GalbelorPartDataBase
             m_bOnOrder = x_bOnOrder;
             m_strReservedCondition = x_reserved == CheckState.Indeterminate ? "" : MySQLRequestCreator.CreateCondition("Stock", "Reserved", x_reserved == CheckState.Checked ? "1" : "0");
 
-            m_BtnAreaNav = new CreateButtonArea(m_PanelBtnNav) { NbBtnPerCol = 1, WidthButton = 100 };
-            m_BtnAreaNav.CreateButton(x_Nav.Count);
-            m_BtnAreaNav.ChangeParameter(x_Nav);
-            m_PanelBtnNav.Size = m_BtnAreaNav.GetSize();
-
-            m_BtnArea = new CreateButtonArea(m_PanelBtn) { NbBtnPerCol = x_Btn.Count, WidthButton = 130 };
-            m_BtnArea.CreateButton(x_Btn.Count);
-            m_BtnArea.ChangeParameter(x_Btn);
-            m_PanelBtn.Size = m_BtnArea.GetSize();
+            new CreateButtonArea(m_PanelBtnNav) { NbBtnPerCol = 1, WidthButton = 100 }.CreateButton(x_Nav);
+            new CreateButtonArea(m_PanelBtn) { NbBtnPerCol = x_Btn.Count, WidthButton = 130 }.CreateButton(x_Btn);
 
             Dictionary<string, string> l_dicPN = new Dictionary<string, string> { { "$CurrentPN", x_strPN } };
             InitList(m_SqlListStock, x_DataBase, Utils.ChangeSqlListParameters(x_Stock, l_dicPN), "location(s)");

@@ -30,8 +30,6 @@ namespace EPDB_GalbelorPartDataBase
         private ManageFilter m_Filter;
         private SmartSqlList m_SqlList;
         private Panel m_PanelBtnBottom;
-        private CreateButtonArea m_BtnAreaNav;
-        private CreateButtonArea m_BtnAreaBottom;
 
         /// <summary>
         /// The case of the PN shown.
@@ -66,10 +64,7 @@ namespace EPDB_GalbelorPartDataBase
             new ToolTip().SetToolTip(m_PictureCase, "Case : " + m_strCase + "\nDouble-click to view the case");
             m_PictureCase.DoubleClick += (sender, e) => x_ActViewCase();
 
-            m_BtnAreaNav = new CreateButtonArea(m_PanelBtnNav) { NbBtnPerCol = 1, WidthButton = 100 };
-            m_BtnAreaNav.CreateButton(x_Nav.Count);
-            m_BtnAreaNav.ChangeParameter(x_Nav);
-            m_PanelBtnNav.Size = m_BtnAreaNav.GetSize();
+            new CreateButtonArea(m_PanelBtnNav) { NbBtnPerCol = 1, WidthButton = 100 }.CreateButton(x_Nav);
 
             m_Filter.ClearAllFilter();
             m_Filter.ConnectedDatabase = x_DataBase;
@@ -85,10 +80,7 @@ namespace EPDB_GalbelorPartDataBase
             m_SqlList.ActionOnList = x_ActList;
             m_SqlList.Desc = "PCBA(s)";
 
-            m_BtnAreaBottom = new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 1, WidthButton = 160, PaddingHorizontal = 30 };
-            m_BtnAreaBottom.CreateButton(x_BtnBottom.Count);
-            m_BtnAreaBottom.ChangeParameter(x_BtnBottom);
-            m_PanelBtnBottom.Size = m_BtnAreaBottom.GetSize();
+            new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 1, WidthButton = 160, PaddingHorizontal = 30 }.CreateButton(x_BtnBottom);
 
             RefreshList(m_Filter.Condition);
             Show();
