@@ -1,9 +1,10 @@
 #!/usr/bin/env bash
-# Starts EPDB against the database that setup.sh made (builds it first if needed), under Xvfb when
+# Starts EPDB: setup.sh first (it skips what is done), then builds if needed, under Xvfb when
 # there is no display. The SM902 cabinets are a serial device: socat stands in for them, making the
 # ports /tmp/SM902PT and /tmp/SM902CA named in EPDB.ini and appending what the program sends them
 # to /tmp/SM902PT.log and /tmp/SM902CA.log (stubs/SM902/serialpty.c lets Mono open them).
 cd "$(dirname "$0")"
+bash setup.sh || exit 1
 EXE=002_EPDBGalbelorPartDataBase/bin/Debug/EPDB_GalbelorPartDataBase.exe
 [ -f $EXE ] || dotnet build 002_EPDBGalbelorPartDataBase/EPDB_GalbelorPartDataBase.csproj | tail -3
 for p in PT CA; do

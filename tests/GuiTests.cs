@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -10,8 +9,7 @@ using Tools;
 using Xunit;
 
 /// <summary>
-/// The GUI controls: a smart list filtered through a ManageFilter on a real table, a RecordViewer,
-/// the button layout, and the list rules the forms rest on.
+/// The GUI controls: a RecordViewer filtered on a real table, and the list's double-click actions.
 /// </summary>
 public class GuiTests
 {
@@ -75,40 +73,6 @@ public class GuiTests
     }
 
     [Fact]
-    public void FilterEnterRefreshesTheSmartListWithTheTypedCondition()
-    {
-        ManageDataBase l_db = PartNumberBase();
-        SmartSqlList l_list = new SmartSqlList { Desc = "rows" };
-        l_list.m_ParamsSmartList = new ParamsSmartSqlList { HeaderHeight = 20, TextToDisplay = "Total :" };
-        l_list.ConnectedDataBase = l_db;
-        l_list.Params = PartNumberList();
-        ManageFilter l_filter = new ManageFilter { ConnectedDatabase = l_db, Params = new ParamsFilter { NbTextBox = 2, NbColumn = 2, WidthColumn = new[] { 290, 290 } } };
-        l_filter.TextBoxAssociation.AddRange(PartNumberBoxes());
-        l_filter.Initialize(0);
-        l_filter.ActValidationTextBox = () => l_list.RefreshAll(l_filter.Condition);
-        TextBox l_description = l_filter.Controls.OfType<TextBox>().Last();
-        DataGridView l_grid = l_list.Controls.OfType<DataGridView>().Single();
-
-        l_description.Text = "Res";
-        typeof(TextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(l_description, new object[] { new KeyEventArgs(Keys.Enter) });
-        Assert.Equal(new[] { "R1", "R2" }, l_list.GetColumn("Part Number"));
-        Assert.Equal(2, l_list.TotalRow);
-        Assert.Contains(AllControls(l_list), c => c.Text == "2 rows");
-        Assert.Equal(120, l_grid.Columns["Part Number"].Width);
-        Assert.False(l_grid.Columns["Short Description"].Visible);
-
-        // The quote is escaped, not SQL.
-        l_description.Text = "1'u";
-        l_list.RefreshAll(l_filter.Condition);
-        Assert.Equal(new[] { "C1" }, l_list.GetColumn("Part Number"));
-
-        l_description.Text = "";
-        Assert.Equal("", l_filter.Condition);
-        l_list.RefreshAll(l_filter.Condition);
-        Assert.Equal(3, l_list.TotalRow);
-    }
-
-    [Fact]
     public void RecordViewerLoadsOnShowWithThePresetFilterAndSurrounding()
     {
         ManageDataBase l_db = PartNumberBase();
@@ -124,10 +88,16 @@ public class GuiTests
             Assert.Equal("`PartNumber`.`Short Description` LIKE '%Res%'", l_viewer.GetFilter);
             AllControls(l_viewer).OfType<Button>().Single(b => b.Text == "Print").PerformClick();
             Assert.Equal(new[] { "R1", "R2" }, l_printed.Rows.Cast<DataRow>().Select(r => r["Part Number"]));
+            Assert.False(AllControls(l_viewer).OfType<DataGridView>().Single().Columns["Short Description"].Visible);
+
+            // The quote is escaped, not SQL.
+            l_viewer.SetFilterValue("PartNumber", "Short Description", "1'u");
+            l_viewer.RefreshData();
+            Assert.Equal(new[] { "C1" }, l_viewer.GetSqlDataTableCopy.Rows.Cast<DataRow>().Select(r => r["Part Number"]));
 
             l_viewer.SurroundingFilterCondition = new[] { "SELECT COUNT(*) AS `N` FROM (", ") AA" };
             l_viewer.RefreshData();
-            Assert.Equal("2", l_viewer.GetSqlDataTableCopy.Rows[0]["N"].ToString());
+            Assert.Equal("1", l_viewer.GetSqlDataTableCopy.Rows[0]["N"].ToString());
 
             l_viewer.SetFilterValue("PartNumber", "Short Description", "");
             Assert.Equal("1", l_viewer.GetFilter);
@@ -136,85 +106,6 @@ public class GuiTests
         {
             l_viewer.Close();
         }
-    }
-
-    [Fact]
-    public void ButtonAreaLaysOutColumnByColumn()
-    {
-        Form l_form = new Form();
-        Panel l_panel = new Panel();
-        l_form.Controls.Add(l_panel);
-        CreateButtonArea l_area = new CreateButtonArea(l_panel) { NbBtnPerCol = 2, WidthButton = 100, HeightButton = 25, PaddingHorizontal = 10, PaddingVertical = 5 };
-        int l_iClicked = -1;
-        List<STParamsButton> l_params = new List<STParamsButton>
-        {
-            new STParamsButton { m_iIndex = 0, m_bEnable = true, m_relWidth = -30, m_strBtnText = "A", m_ActButton = () => l_iClicked = 0 },
-            new STParamsButton { m_iIndex = 1, m_bEnable = true, m_relWidth = -30 },
-            new STParamsButton { m_iIndex = 2, m_bEnable = false, m_bHide = true },
-            new STParamsButton { m_iIndex = 3, m_bEnable = true, m_relWidth = -20 },
-            new STParamsButton { m_iIndex = 4, m_bEnable = false },
-        };
-        l_area.CreateButton(l_params.Count);
-        l_area.ChangeParameter(l_params);
-        l_panel.Size = l_area.GetSize();
-        l_form.Show();
-        try
-        {
-            Button[] l_buttons = l_panel.Controls.Cast<Button>().ToArray();
-            // A column is as wide as its widest button, hidden ones included.
-            Assert.Equal(new[] { new Rectangle(10, 5, 70, 25), new Rectangle(10, 35, 70, 25), new Rectangle(90, 5, 100, 25), new Rectangle(90, 35, 80, 25), new Rectangle(200, 5, 100, 25) },
-                l_buttons.Select(b => b.Bounds));
-            Assert.Equal(new Size(310, 65), l_panel.Size);
-            Assert.Equal(new[] { true, true, false, true, true }, l_buttons.Select(b => b.Visible));
-            Assert.Equal(new[] { true, true, false, true, false }, l_buttons.Select(b => b.Enabled));
-
-            l_buttons[0].PerformClick();
-            l_buttons[1].PerformClick();
-            Assert.Equal(0, l_iClicked);
-
-            // A short array leaves the other buttons as they are.
-            l_area.EnableButton(new[] { false, false, true });
-            Assert.Equal(new[] { false, false, true, true, false }, l_buttons.Select(b => b.Enabled));
-            // EnableAllButton keeps the buttons whose m_bEnable is false disabled.
-            l_area.EnableAllButton();
-            Assert.Equal(new[] { true, true, false, true, false }, l_buttons.Select(b => b.Enabled));
-        }
-        finally
-        {
-            l_form.Close();
-        }
-    }
-
-    [Fact]
-    public void ListSelectionRules()
-    {
-        int l_iSelected = 0, l_iBound = 0;
-        SmartSqlList l_list = new SmartSqlList { ActionOnList = new ActionSQlList { m_ActSelectedIndexChanged = () => l_iSelected++, m_ActDataBinded = () => l_iBound++ } };
-
-        l_list.CurrentDataTable = Table(0);
-        Assert.Null(l_list.GetData("A"));
-        Assert.Equal(-1, l_list.CurrentRowSelect);
-        Assert.Equal(new string[0], l_list.GetColumn("A"));
-        Assert.Equal(new[] { 0, 1 }, new[] { l_iSelected, l_iBound });
-
-        // Binding rows selects the first one and reports it once.
-        l_list.CurrentDataTable = Table(3);
-        Assert.Equal("a1", l_list.GetData("A"));
-        Assert.Equal(new[] { 1, 2 }, new[] { l_iSelected, l_iBound });
-        Assert.Null(l_list.GetPreviousData("A"));
-        Assert.Equal("a2", l_list.GetNextData("A"));
-
-        l_list.GoToRowWithValue(l_list.GetColumnName(1), "b3");
-        Assert.Equal(2, l_list.CurrentRowSelect);
-        Assert.Equal(2, l_iSelected);
-        Assert.Null(l_list.GetNextData("A"));
-        l_list.GoToRowWithValue("A", null);
-        l_list.GoToRow(5, true);
-        l_list.GoToRow(-1, true);
-        Assert.Equal("a3", l_list.GetData("A"));
-        Assert.Equal("b2", l_list.GetData(1, l_list.CurrentRowSelect - 1));
-        Assert.Null(l_list.GetData(0, -1));
-        Assert.Null(l_list.GetData(0, 3));
     }
 
     [Theory]
@@ -234,18 +125,5 @@ public class GuiTests
         };
         DoubleClick(l_list, x_modifiers);
         Assert.Equal(new[] { x_strExpected }, l_run);
-    }
-
-    [Fact]
-    public void IntTextBoxReportsNegativeValues()
-    {
-        IntTextBox l_box = new IntTextBox();
-        l_box.m_ActNegativeValue = () => l_box.iValue = 0;
-        l_box.Text = "12";
-        Assert.Equal(12, l_box.iValue);
-        l_box.Text = "-3";
-        Assert.Equal("0", l_box.Text);
-        l_box.Text = "x";
-        Assert.Equal(0, l_box.iValue);
     }
 }

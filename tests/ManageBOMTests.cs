@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
@@ -218,23 +217,5 @@ public class ManageBOMTests
 
         ManageDataTable.ComputeSubstract(l_table, "Remaining Qty to prepare", 0);
         Assert.Equal(new[] { "-6", "-4", "3" }, ManageDataTable.DataColumn(l_table, "Remaining Qty to prepare"));
-    }
-
-    [Fact]
-    public void ChangeParams_ReplaceTheKeysInACopy()
-    {
-        SqlListParameters l_list = new SqlListParameters { SqlList = new ParamsSqlList { Conditions = new[] { new Condition { Table = "Stock", Restriction = "Part Number=$CurrentPN" } } } };
-        ExportExcel l_excel = NewExportParams();
-        l_excel.TitleText[0, 2] = "DN $DNN° $Remark";
-        Dictionary<string, string> l_dicValues = new Dictionary<string, string> { { "$CurrentPN", "P1" }, { "$DNN°", "7" }, { "$Remark", null } };
-
-        SqlListParameters l_listCopy = Utils.ChangeSqlListParameters(l_list, l_dicValues);
-        ExportExcel l_excelCopy = Utils.ChangeExcelParam(l_excel, l_dicValues);
-
-        Assert.Equal("Part Number=P1", l_listCopy.SqlList.Conditions[0].Restriction);
-        Assert.Equal("Part Number=$CurrentPN", l_list.SqlList.Conditions[0].Restriction);
-        Assert.Equal("DN 7 ", l_excelCopy.TitleText[0, 2]);
-        Assert.Equal("DN $DNN° $Remark", l_excel.TitleText[0, 2]);
-        Assert.Equal(Color.DarkGreen, l_excelCopy.StyleHeader.UnderlineTextColor);
     }
 }

@@ -261,6 +261,8 @@ public class MfrOrderTests : IDisposable
         ManufacturingOrder l_mo = OpenOrders();
         SetQtyFilter(l_mo, x_strFilter);
         Assert.Equal(x_strRows, string.Join("|", Rows(l_mo, x_strColumn)));
+        // A longer list does not run under the bottom button panel.
+        Assert.Same(l_mo.m_SqlListDelivery, l_mo.GetChildAtPoint(new System.Drawing.Point(10, l_mo.m_SqlListDelivery.Bottom - 5)));
     }
 
     [Fact]
@@ -442,7 +444,7 @@ public class MfrOrderTests : IDisposable
         Click(l_sd, x_strView);
         Assert.Equal(x_strRows, string.Join("|", l_sd.m_SqlListStock.CurrentDataTable.Rows.Cast<DataRow>().Select(r => r["Part Number"] + ":" + r[x_strColumn]).OrderBy(x => x)));
         Click(l_sd, "Export");
-        Assert.True(File.Exists(Path.Combine(StockDir, PCB + "_Stock_" + l_sd.CurrentView + ".xls")));
+        Assert.Single(Directory.GetFiles(StockDir, PCB + "_Stock_*.xls"));
     }
 
     [Fact]

@@ -277,6 +277,32 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
+    /// Add PCBA on an existing board loads it (the form turns to Modify); a new revision from
+    /// "Set revisions ..." makes the form add again: a new row and its folder, the board unchanged.
+    /// </summary>
+    [Fact]
+    public void AddPCBA_ANewRevisionOfAnExistingBoardIsAdded()
+    {
+        Answer(DialogResult.Yes, null);
+        ClickTab("Add PCBA");
+        AddInDataBase l_form = m_main.FormAdd;
+        l_form.SetValue("PCBAssembly", "PCB", PCB);
+        TextBox l_key = Descendants(l_form).OfType<TextBox>().First(x_t => x_t.Text == PCB);
+        typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(l_key, new object[] { EventArgs.Empty });
+        Assert.Equal(AddInDataBase.DBAccessMode.Update, l_form.CurrentDBAccessMode);
+        Answer(DialogResult.Yes, null, (Action<Form>)(x_dialog =>
+        {
+            x_dialog.Controls["m_tbPCBARev"].Text = "02B";
+            x_dialog.DialogResult = DialogResult.OK;
+        }));
+        Click(l_form, "Set revisions ...");
+        Click(l_form, "Add");
+
+        Assert.Equal(new[] { $"{PCB}|01A|{A60}", $@"JALVEVIK901_01_02B|02B|{Board}\C60_02B\" }, Rows("SELECT `PCB`, `Revision`, `Path` FROM `PCBAssembly` ORDER BY 1"));
+        Assert.True(File.Exists(Board + @"\C60_02B\JALVEVIK901_01_02B_C60.opj"));
+    }
+
+    /// <summary>
     /// Modify PCBA: the three "Get PDF ..." buttons find the schematic (A60), layout (allegro\board\PDF)
     /// and tech file (allegro\board) PDFs; saving updates the PCBA; View PCBA shows it read-only.
     /// </summary>
@@ -344,7 +370,7 @@ public class PCBAJobsTests : IDisposable
         List<string> l_sheet = BOMSheet.Select((x_r, i) => x_strColumn == null ? x_r : x_r + (i == 0 ? "|" + x_strColumn : "|x")).ToList();
         if (x_strRow != null)
             l_sheet.Add(x_strRow);
-        Answer(DialogResult.No, Sheet("bom.xls", l_sheet.ToArray()));
+        Answer(DialogResult.Yes, Sheet("bom.xls", l_sheet.ToArray()));
         ClickTab("Import BOM PN");
 
         Assert.Equal(x_iRows, Rows("SELECT * FROM `BOM`").Length);
@@ -352,6 +378,8 @@ public class PCBAJobsTests : IDisposable
         Assert.StartsWith(x_strMessage, m_messages.Last());
         if (x_strRow != null && x_strRow.Contains("P3"))
             Assert.Contains("Part reference U1 has not Quantity=1 but Quantity=2", File.ReadAllText(Path.Combine(Dir, "BOM_IMPORT.txt")));
+        if (x_iRows > 0)
+            Assert.Equal(new[] { $@"xdg-open: {Dir}\BOM_IMPORT.txt" }, Logged(1));
     }
 
     /// <summary>
@@ -362,7 +390,7 @@ public class PCBAJobsTests : IDisposable
     public void ExportBOM_WritesTheTwoWorkbooksAndTheReport()
     {
         InsertBOM();
-        Answer(DialogResult.No, Path.Combine(Dir, "export.xls"), DialogResult.Yes);
+        Answer(DialogResult.Yes, Path.Combine(Dir, "export.xls"));
         ClickTab("Export BOM PN/MPN");
 
         Assert.Equal(new[] { "PCBA :|JALVEVIK901_01_01A|Project :|", "Description :|Test board|Designer :|", "ID|Part Number|Value|Short Description|Part Reference|PN Qty|Mfr Item No",
@@ -371,6 +399,7 @@ public class PCBAJobsTests : IDisposable
             ReadSheet(Path.Combine(Dir, "export_ASSEMBLY.xls")).Skip(2).Take(2));
         Assert.Contains(" 4 Part references read", File.ReadAllText(Path.Combine(Dir, "BOM_Export.txt")));
         Assert.StartsWith("ExportBOM: Exportation OK with 1 PN without MPN(s)", m_messages.Last());
+        Assert.Equal(new[] { $@"xdg-open: {Dir}\BOM_Export.txt" }, Logged(1));
     }
 
     [Fact]
@@ -573,6 +602,7 @@ public class PCBAJobsTests : IDisposable
         Assert.Equal(new[] { "C9|100nF||True|True|", "R1|NC|not fitted; see note|True|False|Val:10k|SDesc:RES 10k", "R2|10k||False|False|" },
             Rows("SELECT `Part Reference`, `Value`, IFNULL(`Comment`, ''), `Modified`, `Added`, IFNULL(`OldFieldValue`, '') FROM `BOM` WHERE `Part Number`<>'P2' OR `Added`=1 ORDER BY 1"));
         Assert.Contains("Import succeeded : read 2 references from import file and imported 1 references", File.ReadAllText(Path.Combine(Dir, "modified_report.txt")));
+        Assert.Equal(new[] { $@"xdg-open: {Dir}\modified_report.txt" }, Logged(1));
 
         File.WriteAllLines(Path.Combine(Dir, "wrong.csv"), new[] { "PCB;Part Reference", PCB + ";R2" });
         Answer(DialogResult.OK, Path.Combine(Dir, "wrong.csv"));
@@ -590,11 +620,15 @@ public class PCBAJobsTests : IDisposable
     [InlineData("Ref|PN|NC", "", ": The 3 columns 'Ref. Des.', 'PN' and 'NC' doesn't exist")]
     public void ImportExternalBOM_AddsTheKnownPNsOfTheThreeColumns(string x_strHeader, string x_strRows, string x_strMessage)
     {
-        Answer(DialogResult.No, Sheet("external.xls", x_strHeader, "R1|P1|", "R2|P1|NC", "C1|PX|"));
-        Click(OpenBOM(), "Import external BOM");
+        Answer(DialogResult.Yes, Sheet("external.xls", x_strHeader, "R1|P1|", "R2|P1|NC", "C1|PX|"));
+        PCBADetails l_window = OpenBOM();
+        Click(l_window, "Import external BOM");
 
         Assert.Equal(x_strRows, string.Join(" ", Rows("SELECT `Part Reference`, `Value` FROM `BOM` ORDER BY 1")));
         Assert.StartsWith(x_strMessage, m_messages.Last());
+        Assert.Equal(l_window.m_SqlListBOM.TotalRow, l_window.m_SqlListBOM.Controls.OfType<DataGridView>().Single().DisplayedRowCount(false));
+        if (x_strRows != "")
+            Assert.Equal(new[] { $@"xdg-open: {Dir}\BOM_IMPORT.txt" }, Logged(1));
     }
 
     /// <summary>

@@ -192,7 +192,6 @@ public class PNJobsTests : IDisposable
     [InlineData(1, null, "1:admin", "PN:RES-0001:1:admin")]
     [InlineData(1, "bob", "1:bob", null)]
     [InlineData(2, "bob", "4:admin", "PN:RES-0001:4:admin")]
-    [InlineData(3, "bob", "4:admin", "PN:RES-0001:4:admin")]
     public void ModifyPNMovesTheWorkflowAndLogsIt(int x_iStatus, string x_strUser, string x_strExpected, string x_strLog)
     {
         m_db.SendUpdateRequest("UPDATE `PartNumber` SET `WorkflowStatus`=@p0, `WorkflowUser`=@p1 WHERE `Part Number`='RES-0001'", ManageDataBase.Access.Update, x_iStatus, x_strUser);

@@ -84,6 +84,17 @@ public class SearchStockTests : IDisposable
     }
 
     /// <summary>
+    /// Opens the PN details of the PN from the PN tab, then its stock window.
+    /// </summary>
+    private PNStockView ViewStockFromDetails(string x_strPN)
+    {
+        m_main.MTabPN.GetList().GoToRowWithValue("Part Number", x_strPN);
+        m_main.m_ActTabPN.PNDetails(x_strPN, m_main.MTabPN.GetList());
+        Click(m_main.FormPNDetails, "Show stock (DClic)");
+        return m_main.FormViewStockPN;
+    }
+
+    /// <summary>
     /// "New Location" in the stock window, the place typed in the form, then "Add".
     /// </summary>
     private AddInDataBase AddLocation(PNStockView x_view, string x_strCabinet, string x_strDrawer, string x_strBox)
@@ -143,14 +154,18 @@ public class SearchStockTests : IDisposable
         Assert.Equal(new[] { "PCBADetails: PCBA 'JALVEVIK999_01A' not found\nPlease select a PCBA or check if it exists" }, Support.Messages);
     }
 
+    /// <summary>
+    /// The new location shows in the stock window and in the open PN details window.
+    /// </summary>
     [Fact]
     public void NewLocationAddsAStockRow()
     {
-        PNStockView l_view = ViewStock("RES-0001");
+        PNStockView l_view = ViewStockFromDetails("RES-0001");
         AddInDataBase l_form = AddLocation(l_view, "PT", "3", "5");
         Assert.True(l_form.IsDisposed);
         Assert.Equal("20", m_db.SendRequest("SELECT `Stock` FROM `Stock` WHERE `Part Number`='RES-0001' AND `Cabinet/Shelf`='PT' AND `Drawer`='3' AND `Box`='5'").Rows[0][0].ToString());
         Assert.Equal(new[] { "PT" }, List(l_view, "m_SqlListStock").GetColumn("Cabinet/Shelf"));
+        Assert.Equal(new[] { "SHELF A", "PT" }, m_main.FormPNDetails.m_SqlListStock.GetColumn("Cabinet/Shelf"));
     }
 
     [Fact]
@@ -164,14 +179,11 @@ public class SearchStockTests : IDisposable
     }
 
     /// <summary>
-    /// The place rules: PT drawer 1..42 and box 1..12, carousel drawer 1..66 and box 1..90, each
-    /// place free of other rows; other shelves are free-form.
+    /// A carousel place must be free of other rows (the ranges are PaterNosterTests'); other
+    /// shelves are free-form.
     /// </summary>
     [Theory]
-    [InlineData("PT", "43", "1", "PT Stock Location drawer '43'")]
-    [InlineData("PT", "1", "13", "PT Stock Location box '13'")]
     [InlineData("CA_418_01", "10", "1", "'CA_418_01/10/1'")]
-    [InlineData("CA_418_01", "67", "1", "CA Stock Location drawer '67'")]
     [InlineData("CA_418_02", "10", "1", null)]
     [InlineData("SHELF B", "3", "4", null)]
     public void StockPlaceRules(string x_strCabinet, string x_strDrawer, string x_strBox, string x_strError)
@@ -225,10 +237,13 @@ public class SearchStockTests : IDisposable
         Assert.Equal(x_iOnOrder, List(l_view, "m_SqlListOnOrder").TotalRow);
     }
 
+    /// <summary>
+    /// The stock window opened from PN details walks the list PN details was opened from.
+    /// </summary>
     [Fact]
     public void NextAndPreviousShowTheNeighbourPNsOfTheOpenerList()
     {
-        PNStockView l_first = ViewStock("RES-0002");
+        PNStockView l_first = ViewStockFromDetails("RES-0002");
         Click(l_first, "Next >");
         Assert.True(l_first.IsDisposed);
         Assert.Equal("RES-0003", m_main.FormViewStockPN.CurrentPN);
@@ -241,7 +256,8 @@ public class SearchStockTests : IDisposable
     }
 
     /// <summary>
-    /// In a BOM a PN takes several rows: next skips them to the next PN.
+    /// In a BOM a PN takes several rows: next, in the PCBAs of a PN opened from its details,
+    /// skips them to the next PN of the BOM.
     /// </summary>
     [Fact]
     public void NextSkipsTheRowsOfTheSamePN()
@@ -249,7 +265,8 @@ public class SearchStockTests : IDisposable
         m_main.m_ActSearchPNinPCBA.PCBADetails("JALVEVIK100_01A");
         SmartSqlList l_bom = m_main.FormPCBADetails.m_SqlListBOM;
         l_bom.GoToRowWithValue("Part Reference", "R1");
-        m_main.m_ActTabPN.SearchPNinPCBA(m_main.FormPCBADetails.PartNumberSelected, l_bom);
+        Click(m_main.FormPCBADetails, "View PN/MPNs (DClic)");
+        Click(m_main.FormPNDetails, "Associated PCBAs");
         Click(m_main.FormSearchPNinPCBA, "Next >");
         Assert.Equal("R3", l_bom.GetData("Part Reference"));
         Assert.Equal(new[] { "JALVEVIK100_01A", "JALVEVIK102_01A" }, List(m_main.FormSearchPNinPCBA, "m_SqlList").GetColumn("PCB"));

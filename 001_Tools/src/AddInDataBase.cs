@@ -61,6 +61,7 @@ namespace Tools
         private Control m_lastControl;
         private FlowLayoutPanel m_panelBottom;
         private Button m_btnSave;
+        private bool m_bAutoModify;
         private ToolTip m_toolTip = new ToolTip();
 
         /// <summary>
@@ -119,7 +120,20 @@ namespace Tools
             {
                 string l_strKey = Read(m_boxes[0]);
                 if (AutoFillOnChangeMode && CurrentDBAccessMode == DBAccessMode.Insert && FillWithPK(l_strKey))
+                {
                     ChangeMode(l_strKey);
+                    m_bAutoModify = true;
+                }
+            };
+            // A form that switched itself to modify saves as an add again once its key changes.
+            m_boxes[0].Control.TextChanged += delegate
+            {
+                if (m_bAutoModify && Read(m_boxes[0]) != m_strPKValue)
+                {
+                    m_bAutoModify = false;
+                    CurrentDBAccessMode = DBAccessMode.Insert;
+                    m_btnSave.Text = "Add";
+                }
             };
             x_addComponents?.Invoke(this);
 

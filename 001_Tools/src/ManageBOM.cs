@@ -496,7 +496,7 @@ namespace Tools
                 {
                     try
                     {
-                        System.Diagnostics.Process.Start(l_strFileExcel);
+                        Utils.OpenFile(l_strFileExcel);
                     }
                     catch (System.IO.FileNotFoundException)
                     {
@@ -800,7 +800,7 @@ namespace Tools
                 {
                     try
                     {
-                        System.Diagnostics.Process.Start(l_strFileExcel);
+                        Utils.OpenFile(l_strFileExcel);
                     }
                     catch (System.IO.FileNotFoundException)
                     {
@@ -1032,7 +1032,7 @@ namespace Tools
                 {
                     try
                     {
-                        System.Diagnostics.Process.Start(l_strPath);
+                        Utils.OpenFile(l_strPath);
                     }
                     catch (System.IO.FileNotFoundException)
                     {

@@ -149,12 +149,12 @@ namespace GUI
         }
 
         /// <summary>
-        /// Takes the given width and the height of the rows, at most x_max.Height.
+        /// Takes the given size whatever its rows: the rows bound later scroll in it, and are never
+        /// hidden under what the window placed below the list.
         /// </summary>
         public void AdjustSize(Size x_max)
         {
-            int l_iRowsHeight = m_Grid.ColumnHeadersHeight + m_Grid.Rows.GetRowsHeight(DataGridViewElementStates.Visible) + SystemInformation.HorizontalScrollBarHeight + 4;
-            Size = new Size(x_max.Width, Math.Min(x_max.Height, Height - m_Grid.Height + l_iRowsHeight));
+            Size = x_max;
         }
 
         /// <summary>

@@ -508,7 +508,7 @@ namespace EPDB_GalbelorPartDataBase
                 try
                 {
                     System.IO.File.WriteAllText(strReportFilePath, _sb.ToString());
-                    System.Diagnostics.Process.Start(strReportFilePath);
+                    Utils.OpenFile(strReportFilePath);
                 }
                 catch (System.IO.FileNotFoundException)
                 {

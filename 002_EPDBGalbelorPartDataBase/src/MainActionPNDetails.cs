@@ -15,6 +15,10 @@ namespace EPDB_GalbelorPartDataBase
     public class MainActionPNDetails
     {
         private MainForm m_Main;
+        /// <summary>
+        /// The list the PN details window was opened from, which its Previous / Next walk.
+        /// </summary>
+        private SmartSqlList m_SqlSelectionList;
 
         public MainActionPNDetails(MainForm x_Main)
         {
@@ -122,7 +126,7 @@ namespace EPDB_GalbelorPartDataBase
             {
                 new STParamsButton
                 {
-                    m_ActButton = () => m_Main.m_ActTabPN.ViewStockPn(m_Main.FormPNDetails.PartNumber, m_Main.FormPNDetails.m_SqlListStock),
+                    m_ActButton = () => m_Main.m_ActTabPN.ViewStockPn(m_Main.FormPNDetails.PartNumber, m_SqlSelectionList),
                     m_bEnable = true,
                     m_iIndex = 0,
                     m_strBtnText = "Show stock (DClic)",
@@ -184,6 +188,7 @@ namespace EPDB_GalbelorPartDataBase
         /// </summary>
         public List<STParamsButton> InitListPNDetailsLastTools(SmartSqlList x_SqlSelectionList)
         {
+            m_SqlSelectionList = x_SqlSelectionList;
             return m_Main.m_ActSearchPNinPCBA.InitActionSelectInList(delegate (string x_strPN)
             {
                 m_Main.FormPNDetails?.Close();
@@ -253,7 +258,7 @@ namespace EPDB_GalbelorPartDataBase
             });
             l_listButtons.Add(new STParamsButton
             {
-                m_ActButton = () => m_Main.m_ActTabPN.SearchPNinPCBA(m_Main.FormPNDetails.PartNumber, m_Main.FormPNDetails.m_SqlListStock),
+                m_ActButton = () => m_Main.m_ActTabPN.SearchPNinPCBA(m_Main.FormPNDetails.PartNumber, m_SqlSelectionList),
                 m_bEnable = true,
                 m_iIndex = 6,
                 m_strBtnText = "Associated PCBAs",
@@ -270,7 +275,7 @@ namespace EPDB_GalbelorPartDataBase
         {
             return new ActionSQlList
             {
-                m_ActDClickSqlList = () => m_Main.m_ActTabPN.ViewStockPn(m_Main.FormPNDetails.PartNumber, m_Main.FormPNDetails.m_SqlListStock),
+                m_ActDClickSqlList = () => m_Main.m_ActTabPN.ViewStockPn(m_Main.FormPNDetails.PartNumber, m_SqlSelectionList),
             };
         }
 

@@ -29,7 +29,7 @@ namespace EPDB_GalbelorPartDataBase
             {
                 new STParamsButton
                 {
-                    m_ActButton = () => { PNStockView l_form = m_Main.FormViewStockPN; NewStockPN(l_form.CurrentPN, l_form.RefreshAll); },
+                    m_ActButton = () => { PNStockView l_form = m_Main.FormViewStockPN; NewStockPN(l_form.CurrentPN, () => MainActionTabPN.refreshAllOpenedPNLists(m_Main)); },
                     m_bEnable = true,
                     m_iIndex = 0,
                     m_strBtnText = "New Location",
@@ -71,7 +71,7 @@ namespace EPDB_GalbelorPartDataBase
         private void EditSelected()
         {
             PNStockView l_form = m_Main.FormViewStockPN;
-            EditStockPN(l_form.CurrentPN, l_form.SelectedStockID, l_form.RefreshAll);
+            EditStockPN(l_form.CurrentPN, l_form.SelectedStockID, () => MainActionTabPN.refreshAllOpenedPNLists(m_Main));
         }
 
         /// <summary>

@@ -49,11 +49,6 @@ namespace EPDB_GalbelorPartDataBase
             get { return m_SqlListStock.GetData("Part Number"); }
         }
 
-        public StockView CurrentView
-        {
-            get { return m_TView; }
-        }
-
         public PCBAStockDetails(ManageDataBase x_DataBase, string x_strPCB, SqlListParameters x_ParamsPCBA, ActionSQlList x_ActPCBA,
             SqlListParameters x_All, SqlListParameters x_Details, SqlListParameters x_Sum, SqlListParameters x_InPrep, SqlListParameters x_PotRet,
             MainActionPCBAStockDetails x_Act, ExportExcel x_XlDetails, ExportExcel x_XlSum, ExportExcel x_XlInPrep, ExportExcel x_XlPotRet, ExportExcel x_XlAll)

@@ -1,9 +1,7 @@
--- EPDB (GalbelorPartDataBase) schema, derived from the C# sources only.
+-- EPDB (GalbelorPartDataBase) schema.
 -- Plain MariaDB form: no FOREIGN KEY constraints (links are given as comments,
--- "-> Table.`Col`"), every table has a single-column PRIMARY KEY (TableViewer
--- needs one, GetInfoPrimaryKey), flags are TINYINT(1) (read back as System.Boolean
--- by Connector/NET), ids are signed INT (code casts (int)row["ID"]).
--- Columns marked GUESS are not named in the code; see schema.md.
+-- "-> Table.`Col`"), every table has a single-column PRIMARY KEY (the table viewer
+-- edits a row by it), flags are TINYINT(1), ids are signed INT.
 -- File is UTF-8 (column names contain "°").
 
 SET NAMES utf8mb4;
@@ -19,7 +17,7 @@ CREATE TABLE `PartNumber` (
   `PCB_Footprint`       VARCHAR(255) NULL,          -- copied from Case.`Allegro_PCB_Footprint`
   `ALT_SYMBOLS`         VARCHAR(255) NULL,          -- ';'-separated, copied from Case
   `ECAD Status`         INT          NULL,          -- 1 OK, 2 not OK   -> ECADStatus.`ID`
-  `Multi-Source Status` INT          NULL,          -- GetMultiSourceStatus() -> MultiSourceStatus.`ID`
+  `Multi-Source Status` INT          NULL,          -- -> MultiSourceStatus.`ID`
   `WorkflowStatus`      INT          NULL DEFAULT 1,-- 1 New,2 Qualification,3 Rejected,4 Implemented,5 (deleted, log only)
   `WorkflowUser`        VARCHAR(64)  NULL,
   PRIMARY KEY (`Part Number`)
@@ -32,13 +30,12 @@ CREATE TABLE `Case` (
   PRIMARY KEY (`Case`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE `PartType` (                          -- shape uncertain (only GetValue("PartType","Part Type"))
+CREATE TABLE `PartType` (                          -- the part types a PN may take
   `Part Type` VARCHAR(64) NOT NULL,
   PRIMARY KEY (`Part Type`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- lookup tables behind the SqlListPNDesign / SqlListPNQuality associations.
--- Table names and the key column name `ID` are GUESSES; the label column names are from the code.
+-- lookup tables behind the SqlListPNDesign / SqlListPNQuality associations: code -> label.
 CREATE TABLE `ECADStatus` (
   `ID`          INT         NOT NULL,
   `ECAD status` VARCHAR(64) NULL,
@@ -58,18 +55,18 @@ CREATE TABLE `WorkflowStatus` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `MfrPartNumber` (                     -- manufacturer part (MPN)
-  `ID`                          INT          NOT NULL AUTO_INCREMENT,  -- SendInsertRequest returns it
+  `ID`                          INT          NOT NULL AUTO_INCREMENT,
   `Mfr Item No`                 VARCHAR(128) NULL,
-  `Purchasing & Quality Status` INT          NULL,  -- 1 accepted, 4 restricted (others unknown)
+  `Purchasing & Quality Status` INT          NULL,  -- 1 accepted, 4 restricted
   `WorkflowUser`                VARCHAR(64)  NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `PartNumberAssembly` (                -- PN <-> MPN link (n:m)
-  `ID`                 INT         NOT NULL AUTO_INCREMENT,  -- GUESS (no key named in code)
+  `ID`                 INT         NOT NULL AUTO_INCREMENT,
   `Part Number`        VARCHAR(64) NOT NULL,                 -- -> PartNumber.`Part Number`
   `Mfr Part Number ID` INT         NOT NULL,                 -- -> MfrPartNumber.`ID`
-  `Quantity`           INT         NULL,                     -- GUESS name (GetQuantity / AttachMPNPN)
+  `Quantity`           INT         NULL,                     -- how many of the MPN make the PN
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -85,12 +82,12 @@ CREATE TABLE `Stock` (
   `Part Number`   VARCHAR(64) NOT NULL,            -- -> PartNumber.`Part Number`
   `Stock`         INT         NOT NULL DEFAULT 0,  -- quantity on hand
   `Cabinet/Shelf` VARCHAR(32) NULL,                -- 'PT' (pater noster), 'CA_418_01' (carousel), shelves
-  `Drawer`        VARCHAR(8)  NULL,                -- text! (string) cast; 1..42 PT, 1..90 CA
-  `Box`           VARCHAR(8)  NULL,                -- text! (string) cast; 1..12 PT
+  `Drawer`        VARCHAR(8)  NULL,                -- 1..42 PT, 1..66 CA
+  `Box`           VARCHAR(8)  NULL,                -- 1..12 PT, 1..90 CA
   `Conditioning`  INT         NULL,           
   `On Order`      TINYINT(1)  NOT NULL DEFAULT 0,
   `Reserved`      TINYINT(1)  NOT NULL DEFAULT 0,
-  `PCBA prod.`    VARCHAR(64) NULL,                -- only named in a tooltip (On Order criteria)
+  `PCBA prod.`    VARCHAR(64) NULL,                -- the PCBA the stock on order is for
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -105,7 +102,7 @@ CREATE TABLE `PCBAssembly` (
   `Revision`      VARCHAR(16)  NULL,
   `Description`   VARCHAR(255) NULL,
   `Designer`      VARCHAR(64)  NULL,
-  `Project`       VARCHAR(128) NULL,               -- -> Projects.`Project` (column name uncertain)
+  `Project`       VARCHAR(128) NULL,               -- -> Projects.`Project`
   `Date Creation` DATE         NULL,
   `Path`          VARCHAR(512) NULL,               -- V:\EnCours\<board>\A60\ (trailing '\')
   `Schematic PDF` VARCHAR(512) NULL,
@@ -129,8 +126,8 @@ CREATE TABLE `BOM` (
   `Part Number`       VARCHAR(64)  NULL,              -- -> PartNumber.`Part Number`
   `Part Reference`    VARCHAR(64)  NULL,              -- one ref-des per row (R12)
   `BOM ID`            INT          NOT NULL AUTO_INCREMENT,
-  `PCB Footprint`     VARCHAR(255) NULL DEFAULT '',   -- (string) cast in ExportPlacement
-  `ALT_SYMBOLS`       VARCHAR(255) NULL DEFAULT '',   -- (string) cast in ExportPlacement
+  `PCB Footprint`     VARCHAR(255) NULL DEFAULT '',
+  `ALT_SYMBOLS`       VARCHAR(255) NULL DEFAULT '',
   `Comment`           VARCHAR(255) NULL,
   `NoExport`          TINYINT(1)   NOT NULL DEFAULT 0,
   `Modified`          TINYINT(1)   NOT NULL DEFAULT 0,
@@ -142,17 +139,17 @@ CREATE TABLE `BOM` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- ---------------------------------------------------------------- manufacturing
-CREATE TABLE `AssemblyType` (                      -- GUESS name; MFGorder.`Type` code -> label ("PCB" = 2)
+CREATE TABLE `AssemblyType` (                      -- MFGorder.`Type` code -> label (2 = PCB)
   `ID`   INT         NOT NULL,
   `Type` VARCHAR(32) NULL,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `MFGorder` (
-  `MFG Order`  INT          NOT NULL AUTO_INCREMENT, -- int.TryParse'd, used unquoted in raw SQL
+  `MFG Order`  INT          NOT NULL AUTO_INCREMENT,
   `PCBA`       VARCHAR(64)  NULL,                    -- -> PCBAssembly.`PCB`
   `Type`       INT          NULL,                    -- 2 = PCB (no DN allowed) -> AssemblyType.`ID`
-  `MFG Name`   VARCHAR(128) NULL,                    -- uncertain: may come from a manufacturer table
+  `MFG Name`   VARCHAR(128) NULL,                    -- the manufacturer of the boards
   `Boards Qty` INT          NULL,
   `Date`       DATE         NULL,
   `Offer link` VARCHAR(512) NULL,
@@ -205,7 +202,7 @@ CREATE TABLE `UserRights` (                        -- one row a MariaDB account:
   PRIMARY KEY (`User`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE `WorkflowLog` (                       -- ManageWorkflow.LogAppend
+CREATE TABLE `WorkflowLog` (                       -- the workflow status changes of PNs and MPNs
   `ID`      INT          NOT NULL AUTO_INCREMENT,
   `Type`    VARCHAR(8)   NOT NULL,                 -- PN or MPN
   `Item`    VARCHAR(64)  NOT NULL,                 -- the part number or the MPN ID

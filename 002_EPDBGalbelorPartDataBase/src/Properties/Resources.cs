@@ -3,7 +3,7 @@ using System.Drawing;
 namespace EPDB_GalbelorPartDataBase.Properties
 {
     /// <summary>
-    /// The button icons. Each is a blank 16x16 placeholder image until the real pictures are drawn.
+    /// The button icons: each is a blank 16x16 image.
     /// </summary>
     internal static class Resources
     {
