@@ -254,9 +254,12 @@ namespace GUI
             CurrentDataTable = x_dataTable;
         }
 
+        /// <summary>
+        /// AdjustSize, under the name the table viewer calls.
+        /// </summary>
         public void MaxSize(Size x_max)
         {
-            Size = x_max;
+            AdjustSize(x_max);
         }
 
         /// <summary>
