@@ -57,24 +57,7 @@ public class CheckReturnTests : IDisposable
     private void Start(string x_strPTPort = "/nonexistent/SM902PT")
     {
         File.WriteAllText(m_strIni, $"[DataBase]\nServer={Support.Server}\nPort=3306\nName=EPDB_t_check\n[Hardware]\nSM902driveEnable=true\nSM902PTdrivePort={x_strPTPort}\nSM902CAdrivePort=/nonexistent/SM902CA\n");
-        Support.Answer(DialogResult.None);
-        EventHandler l_logIn = (s, e) =>
-        {
-            LogIn l_form = Application.OpenForms.OfType<LogIn>().FirstOrDefault();
-            if (l_form == null || l_form.DialogResult == DialogResult.OK)
-                return;
-            l_form.Controls["m_tbUser"].Text = Support.User;
-            l_form.Controls["m_tbPassword"].Text = Support.Password;
-            l_form.DialogResult = DialogResult.OK;
-        };
-        Application.Idle += l_logIn;
-        m_main = new MainForm(new IniParameters(m_strIni));
-        m_main.Show();
-        DateTime l_end = DateTime.Now.AddSeconds(30);
-        while (m_main.MTabPN == null && DateTime.Now < l_end)
-            Application.DoEvents();
-        Application.Idle -= l_logIn;
-        Support.Answer(DialogResult.OK);
+        m_main = Support.StartLoggedIn(() => new MainForm(new IniParameters(m_strIni)));
     }
 
     private static IEnumerable<Control> All(Control x_parent) => x_parent.Controls.Cast<Control>().SelectMany(x_c => new[] { x_c }.Concat(All(x_c)));

@@ -35,25 +35,7 @@ public class MfrOrderTests : IDisposable
             "('RES-0001', 100, 'B', '1', '1', 1), ('CAP-0001', 5, 'PT', '1', '2', 0)");
         Sql("INSERT INTO `MFGorder` (`MFG Order`, `PCBA`, `MFG Name`, `Boards Qty`) VALUES (7, @p0, 'Maker', 10)", PCB);
         Sql("INSERT INTO `BL` (`DN N°`, `MFG Order`, `Sent`) VALUES (1, 7, 0)");
-
-        Support.Answer(DialogResult.None);
-        EventHandler l_logIn = (s, e) =>
-        {
-            LogIn l_box = Application.OpenForms.OfType<LogIn>().FirstOrDefault();
-            if (l_box == null)
-                return;
-            l_box.Controls["m_tbUser"].Text = Support.User;
-            l_box.Controls["m_tbPassword"].Text = Support.Password;
-            l_box.DialogResult = DialogResult.OK;
-        };
-        Application.Idle += l_logIn;
-        m_main = new MainForm(m_db);
-        m_main.Show();
-        DateTime l_end = DateTime.Now.AddSeconds(30);
-        while (m_main.MTabPN == null && DateTime.Now < l_end)
-            Application.DoEvents();
-        Application.Idle -= l_logIn;
-        Support.Answer(DialogResult.OK);
+        m_main = Support.StartLoggedIn(() => new MainForm(m_db));
     }
 
     public void Dispose()

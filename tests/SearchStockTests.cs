@@ -25,27 +25,7 @@ public class SearchStockTests : IDisposable
             "('JALVEVIK100_01A', 2, 'RES-0002', 'R3'), ('JALVEVIK101_01A', 1, 'RES-0001', 'R7'), ('JALVEVIK102_01A', 1, 'RES-0002', 'R1')", ManageDataBase.Access.Insert);
         m_db.SendRequest("INSERT INTO `Stock` (`Part Number`, `Stock`, `Cabinet/Shelf`, `Drawer`, `Box`, `On Order`, `Reserved`) VALUES ('RES-0002', 5, 'PT', '3', '4', 0, 0), " +
             "('RES-0002', 7, 'CA_418_01', '10', '1', 0, 1), ('RES-0001', 100, 'SHELF A', '1', '1', 1, 0)", ManageDataBase.Access.Insert);
-
-        // Logs in as admin when the main window asks.
-        EventHandler l_logIn = (sender, e) =>
-        {
-            LogIn l_box = Application.OpenForms.OfType<LogIn>().FirstOrDefault(x_f => x_f.DialogResult == DialogResult.None);
-            if (l_box != null)
-            {
-                l_box.Controls["m_tbUser"].Text = Support.User;
-                l_box.Controls["m_tbPassword"].Text = Support.Password;
-                l_box.DialogResult = DialogResult.OK;
-            }
-        };
-        Support.Answer(DialogResult.None);
-        Application.Idle += l_logIn;
-        m_main = new MainForm(m_db);
-        m_main.Show();
-        DateTime l_end = DateTime.Now.AddSeconds(30);
-        while (m_main.MTabPN == null && DateTime.Now < l_end)
-            Application.DoEvents();
-        Application.Idle -= l_logIn;
-        Support.Answer(DialogResult.OK);
+        m_main = Support.StartLoggedIn(() => new MainForm(m_db));
     }
 
     public void Dispose()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using EPDB_GalbelorPartDataBase;
 using MySqlConnector;
 using Tools;
 using Xunit;
@@ -49,6 +50,32 @@ public static class Support
         Assert.True(l_dataBase.Connect(User, Password));
         Answer(DialogResult.OK);
         return l_dataBase;
+    }
+
+    /// <summary>
+    /// Shows the main window that x_create makes, logs in as admin when it asks, and returns it
+    /// once its tabs are built; message boxes are then answered OK.
+    /// </summary>
+    public static MainForm StartLoggedIn(Func<MainForm> x_create)
+    {
+        Answer(DialogResult.None);
+        EventHandler l_logIn = (s, e) =>
+        {
+            LogIn l_box = Application.OpenForms.OfType<LogIn>().FirstOrDefault(x_f => x_f.DialogResult == DialogResult.None);
+            if (l_box == null)
+                return;
+            l_box.Controls["m_tbUser"].Text = User;
+            l_box.Controls["m_tbPassword"].Text = Password;
+            l_box.DialogResult = DialogResult.OK;
+        };
+        Application.Idle += l_logIn;
+        MainForm l_main = x_create();
+        l_main.Show();
+        for (DateTime l_end = DateTime.Now.AddSeconds(30); l_main.MTabPN == null && DateTime.Now < l_end;)
+            Application.DoEvents();
+        Application.Idle -= l_logIn;
+        Answer(DialogResult.OK);
+        return l_main;
     }
 
     /// <summary>
