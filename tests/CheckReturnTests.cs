@@ -84,9 +84,15 @@ public class CheckReturnTests : IDisposable
             if (l_box == null || !l_box.Visible || l_texts.Count == 0)
                 return;
             string l_strText = l_texts.Dequeue();
-            if (l_texts.Count == 0)
+            Button l_button = All(l_box).OfType<Button>().First(x_b => x_b.Text == l_strText);
+            // A button that does not show in full in the box cannot be clicked: the box is closed.
+            bool l_bShown = l_box.ClientRectangle.Contains(l_box.RectangleToClient(l_button.RectangleToScreen(l_button.ClientRectangle)));
+            if (l_texts.Count == 0 || !l_bShown)
                 Application.Idle -= l_click;
-            Click(l_box, l_strText);
+            if (l_bShown)
+                l_button.PerformClick();
+            else
+                l_box.Close();
         };
         Application.Idle += l_click;
     }

@@ -298,8 +298,8 @@ namespace EPDB_GalbelorPartDataBase
             // label.
             m_SqlListStock.RefreshData("`On Order`=0 AND `Cabinet/Shelf`='PT'");
             // The list fills the height left above the button panel, keeping a 10 pixel margin.
-            int iSizeY = Height - m_SqlListStock.Location.Y - m_PanelBtnBottom.Size.Height - 10;
-            m_SqlListStock.AdjustSize(new Size(Size.Width, iSizeY));
+            int iSizeY = ClientSize.Height - m_SqlListStock.Location.Y - m_PanelBtnBottom.Size.Height - 10;
+            m_SqlListStock.AdjustSize(new Size(ClientSize.Width - m_SqlListStock.Location.X, iSizeY));
             EnableButtons();
             // Must follow AdjustSize, because the panel is placed right under the list's new
             // height.
