@@ -216,7 +216,7 @@ public class CheckReturnTests : IDisposable
 
                 Assert.Null(m_main.m_ActPNCheckBox.ChoosePTStock("P1", "20 x P1 from A1/1/1"));
                 l_reader.Wait(5000);
-                Assert.Equal("2L3\x03" + "2A5\x03", Encoding.ASCII.GetString(l_bytes, 0, l_iRead));
+                Assert.Equal("\u0002L3\x03" + "\u0002A5\x03", Encoding.ASCII.GetString(l_bytes, 0, l_iRead));
             }
         }
         finally

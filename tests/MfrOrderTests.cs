@@ -283,12 +283,28 @@ public class MfrOrderTests : IDisposable
         Assert.Equal(x_strRows, string.Join("|", Rows(l_mo, "Stock Qty").Where(r => !r.EndsWith(":0"))));
     }
 
-    [Fact]
-    public void QtyKOFilterKeepsThePNsShortOfStock()
+    /// <summary>
+    /// RES-0001 needs 20 of 30, CAP-0001 10 of 5; the percent is read and written in a culture
+    /// whose decimal separator is a comma.
+    /// </summary>
+    [Theory]
+    [InlineData("Qty KO", "")]
+    [InlineData("Stock Level KO % (>crit)", "25")]
+    public void QtyKOFilterKeepsThePNsShortOfStock(string x_strFilter, string x_strCriteria)
     {
-        ManufacturingOrder l_mo = OpenOrders();
-        ((ComboBox)All(l_mo).OfType<ComboBox>().First(c => c.Items.Contains("Qty KO"))).Text = "Qty KO";
-        Assert.Equal(new[] { "CAP-0001:5" }, Rows(l_mo, "Stock Qty"));
+        System.Globalization.CultureInfo l_culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try
+        {
+            ManufacturingOrder l_mo = OpenOrders();
+            l_mo.Controls.Find("m_TBCriteria", true).Single().Text = x_strCriteria;
+            ((ComboBox)All(l_mo).OfType<ComboBox>().First(c => c.Items.Contains("Qty KO"))).Text = x_strFilter;
+            Assert.Equal(new[] { "CAP-0001:5" }, Rows(l_mo, "Stock Qty"));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = l_culture;
+        }
     }
 
     [Fact]

@@ -328,6 +328,19 @@ public class PCBAJobsTests : IDisposable
     }
 
     /// <summary>
+    /// Get layout PDF on a board folder without a PDF folder tells so.
+    /// </summary>
+    [Fact]
+    public void GetLayoutPDF_TellsWhenTheBoardHasNoPDFFolder()
+    {
+        Directory.Delete(Allegro + @"\PDF", true);
+        Answer(DialogResult.OK, null);
+        ClickTab("Modify PCBA (C+DClic)");
+        Click(m_main.FormAdd, "Get PDF ...", 1);
+        Assert.StartsWith("Get layout PDF: No layout PDF found in ", m_messages.Single());
+    }
+
+    /// <summary>
     /// Copy PCBA: the next board with the source's fields, and the source's Capture project copied
     /// under the new names.
     /// </summary>
@@ -446,6 +459,19 @@ public class PCBAJobsTests : IDisposable
         Assert.True(Directory.Exists(Board));
         Assert.Equal(new[] { $"{PCB}|False|False|{A60}", $@"JALVEVIK901_01_02B|False|False|{Board}\C60_02B\" }, Rows("SELECT `PCB`, `Archived`, `Protected`, `Path` FROM `PCBAssembly` ORDER BY 1"));
         Assert.Contains("ssh: chmod -R a-w '/tmp/EPDB/drives/V/Archives/JALVEVIK901_01'", Logged(4));
+    }
+
+    /// <summary>
+    /// Archive of a board whose path holds no board folder tells that the path is not found.
+    /// </summary>
+    [Fact]
+    public void Archive_RefusesAPathWithoutTheBoardFolder()
+    {
+        Sql("UPDATE `PCBAssembly` SET `Path`=@p0", @"V:\EnCours\Other\A60\");
+        Answer(DialogResult.Yes, null);
+        ClickTab("Archive PCBA");
+        Assert.Equal(new[] { "Toggle archive: PCBA path not found\nArchive/Unarchive action can't be done" }, m_messages);
+        Assert.True(Directory.Exists(Board));
     }
 
     /// <summary>
@@ -585,7 +611,7 @@ public class PCBAJobsTests : IDisposable
     public void ModifiedRefs_RoundTripThroughTheCSVFile()
     {
         InsertBOM("R1|NC|P1|RES 10k|R0402|1|0", "R2|10k|P1|RES 10k|R0402|0|0", "C1|100nF|P2|CAP 100nF|C0402|0|0", "C9|100nF|P2|CAP 100nF|C0402|1|1");
-        Sql("UPDATE `BOM` SET `Item Number`=2, `Comment`='not fitted; see note', `OldFieldValue`='Val:10k|SDesc:RES 10k' WHERE `Part Reference`='R1'");
+        Sql("UPDATE `BOM` SET `Item Number`=2, `Comment`='not fitted; see 5\" note', `OldFieldValue`='Val:10k|SDesc:RES 10k 1/2\"' WHERE `Part Reference`='R1'");
         Sql("UPDATE `BOM` SET `Item Number`=2 WHERE `Part Reference`='C1'");
         string l_strCsv = Path.Combine(Dir, "modified.csv");
         Answer(DialogResult.Yes, l_strCsv);
@@ -599,9 +625,9 @@ public class PCBAJobsTests : IDisposable
 
         Answer(DialogResult.OK, l_strCsv);
         Click(l_window, "Import modified Ref.");
-        Assert.Equal(new[] { "C9|100nF||True|True|", "R1|NC|not fitted; see note|True|False|Val:10k|SDesc:RES 10k", "R2|10k||False|False|" },
+        Assert.Equal(new[] { "C9|100nF||True|True|", "R1|NC|not fitted; see 5\" note|True|False|Val:10k|SDesc:RES 10k", "R2|10k||False|False|" },
             Rows("SELECT `Part Reference`, `Value`, IFNULL(`Comment`, ''), `Modified`, `Added`, IFNULL(`OldFieldValue`, '') FROM `BOM` WHERE `Part Number`<>'P2' OR `Added`=1 ORDER BY 1"));
-        Assert.Contains("Import succeeded : read 2 references from import file and imported 1 references", File.ReadAllText(Path.Combine(Dir, "modified_report.txt")));
+        Assert.Contains("Import succeeded : read 2 references from import file and imported 2 references", File.ReadAllText(Path.Combine(Dir, "modified_report.txt")));
         Assert.Equal(new[] { $@"xdg-open: {Dir}\modified_report.txt" }, Logged(1));
 
         File.WriteAllLines(Path.Combine(Dir, "wrong.csv"), new[] { "PCB;Part Reference", PCB + ";R2" });
@@ -643,6 +669,7 @@ public class PCBAJobsTests : IDisposable
     {
         InsertBOM();
         Sql("UPDATE `BOM` SET `Value`='NC' WHERE `Part Reference`='R2'");
+        Sql("UPDATE `BOM` SET `ALT_SYMBOLS`=NULL WHERE `Part Reference`='C1'");
         string l_strFile = Path.Combine(Dir, "SM902Placement.txt");
         File.WriteAllLines(l_strFile, new[] { x_strVersion, "UUNITS = MILLIMETERS", "", "", "", "C1!   4.00 !  2.00 !   0 ! m ! C0402 ! x !",
             "R1!  10.00 !  5.00 !  90 ! t ! R0402 ! x !", "R2!  12.00 !  5.00 !  90 ! t ! R0402 ! x !", "U9!  20.00 !  8.00 ! 180 ! t ! SOIC8 ! x !" });

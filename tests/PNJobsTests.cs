@@ -137,11 +137,12 @@ public class PNJobsTests : IDisposable
     }
 
     [Theory]
-    [InlineData("", "Resistor")]
-    [InlineData("RES-0100", "")]
-    public void AddPNIsRefusedWithoutPartNumberOrPartType(string x_strPN, string x_strPartType)
+    [InlineData("Add PN", "", "Resistor")]
+    [InlineData("Add PN", "RES-0100", "")]
+    [InlineData("Copy PN", "RES-0100", "")]
+    public void AddAndCopyPNAreRefusedWithoutPartNumberOrPartType(string x_strButton, string x_strPN, string x_strPartType)
     {
-        Click(m_main.MTabPN, "Add PN");
+        ClickOnPN("RES-0001", x_strButton);
         m_main.FormAdd.SetValue("PartNumber", "Part Number", x_strPN);
         m_main.FormAdd.SetValue("PartType", "Part Type", x_strPartType);
         Click(m_main.FormAdd, "Add");
@@ -243,6 +244,8 @@ public class PNJobsTests : IDisposable
     public void CopyPNCopiesItsMPNsByMode(string x_strButton, DialogResult x_answer, string[] x_expected)
     {
         ClickOnPN("RES-0001", x_strButton);
+        // Another PN is selected while the copy form is open.
+        m_main.MTabPN.GetList().GoToRowWithValue("Part Number", "CON-0001");
         m_answer = x_answer;
         Click(m_main.FormAdd, "Add");
         Assert.Equal("Copied 1k", Field("PartNumber", "Part Number", "RES-0002", "Value"));

@@ -151,7 +151,7 @@ public class PaterNosterTests
     [Fact]
     public void DrivePTSendsTheBoxFrameThenTheDrawerFrame()
     {
-        Assert.Equal("2L3\x03" + "2A5\x03", DriveThroughPty("PT", "5", "3", 8));
+        Assert.Equal("\u0002L3\x03" + "\u0002A5\x03", DriveThroughPty("PT", "5", "3", 8));
     }
 
     [Fact]

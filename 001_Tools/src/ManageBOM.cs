@@ -140,8 +140,8 @@ namespace Tools
                         }
 
                         List<string> l_strlstFootprintAndAlt = new List<string>();
-                        l_strlstFootprintAndAlt.Add(((string)(l_PNData[0]["PCB Footprint"])).ToUpper());
-                        string l_strALTSYMBOLS = ((string)(l_PNData[0]["ALT_SYMBOLS"])).ToUpper();
+                        l_strlstFootprintAndAlt.Add(l_PNData[0]["PCB Footprint"].ToString().ToUpper());
+                        string l_strALTSYMBOLS = l_PNData[0]["ALT_SYMBOLS"].ToString().ToUpper();
                         if (!String.IsNullOrEmpty(l_strALTSYMBOLS))
                         {
                             string[] l_strSplitAlt = l_strALTSYMBOLS.Split (';');

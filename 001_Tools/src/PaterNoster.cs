@@ -80,14 +80,14 @@ namespace Tools
                 {
                     // The PT frame sends the raw input strings, not the parsed numbers, so leading
                     // zeros or spaces in x_box and x_drawer are sent as typed.
-                    string req = "2L" + x_box + "\x03"; // STX -> Box 
+                    string req = "\u0002L" + x_box + "\x03"; // STX -> Box 
                     com.Write(req);
 
                     // The box selection goes out first and this pause separates it from the drawer
                     // frame; the two frames are always sent in this order.
                     Thread.Sleep(200);
 
-                    req = "2A" + x_drawer + "\x03"; // STX -> Drawer
+                    req = "\u0002A" + x_drawer + "\x03"; // STX -> Drawer
                     com.Write(req);
                 }
                 else

@@ -67,7 +67,7 @@ namespace EPDB_GalbelorPartDataBase {
                 return;
 
             if( m_Main.RequestSimplifier.MatesIDExist( x_ID ) ) {
-                m_Main.DVPELEC.SendRequest( MySQLRequestCreator.DeleteTableRowFromCond( "MatesWith", MySQLRequestCreator.CreateCondition( "MatesWith", new string[] { "ID=" + x_ID } ) ), ManageDataBase.Access.READ );
+                m_Main.DVPELEC.SendRequest( MySQLRequestCreator.DeleteTableRowFromCond( "MatesWith", MySQLRequestCreator.CreateCondition( "MatesWith", new string[] { "ID=" + x_ID } ) ), ManageDataBase.Access.WRITE );
                 Refresh();
             } else {
                 MessageBox.Show( $"Mates With ID '{x_ID}' not found\nPlease select a Mates With PN or check if it exists", "Delete Mates With", MessageBoxButtons.OK, MessageBoxIcon.Hand );

@@ -377,7 +377,7 @@ namespace EPDB_GalbelorPartDataBase
                     x_strPartNumber, x_strPCB, x_iPotReturn, x_strDN, x_strMFGOrder,
                     m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxTextBox(x_strSqlListOpener), m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxBottom());
             }
-            else
+            else if (!pcbaExist)
                 MessageBox.Show("PCBA does not exist", "CheckPrepPN", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 

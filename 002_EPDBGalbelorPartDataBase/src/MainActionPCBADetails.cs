@@ -123,14 +123,14 @@ namespace EPDB_GalbelorPartDataBase
 
                 foreach (DataRow row in dt.Rows)
                 {
-                    // Wraps free-text columns in quotes so a ";" inside them stays in one cell
-                    // when the file is read back by CheckCsvLine. Only the in-memory table is
-                    // changed; nothing is written back to the database.
-                    row["Value"] = "\"" + row["Value"] + "\"";
-                    row["Short Description"] = "\"" + row["Short Description"] + "\"";
-                    row["PCB Footprint"] = "\"" + row["PCB Footprint"] + "\"";
-                    row["ALT_SYMBOLS"] = "\"" + row["ALT_SYMBOLS"] + "\"";
-                    row["Comment"] = "\"" + row["Comment"] + "\"";
+                    // Wraps free-text columns in quotes, their own quotes doubled, so a ";" inside
+                    // them stays in one cell when the file is read back by CheckCsvLine. Only the
+                    // in-memory table is changed; nothing is written back to the database.
+                    row["Value"] = "\"" + row["Value"].ToString().Replace("\"", "\"\"") + "\"";
+                    row["Short Description"] = "\"" + row["Short Description"].ToString().Replace("\"", "\"\"") + "\"";
+                    row["PCB Footprint"] = "\"" + row["PCB Footprint"].ToString().Replace("\"", "\"\"") + "\"";
+                    row["ALT_SYMBOLS"] = "\"" + row["ALT_SYMBOLS"].ToString().Replace("\"", "\"\"") + "\"";
+                    row["Comment"] = "\"" + row["Comment"].ToString().Replace("\"", "\"\"") + "\"";
                 }
 
                 // Datas
@@ -496,7 +496,7 @@ namespace EPDB_GalbelorPartDataBase
 
                     _sb.AppendLine();
                     _sb.AppendLine($"---------------------------------------------------");
-                    string strFinish = $"Import succeeded : read {_csvLines.Length - 1} references from import file and imported {iNbImported} references to new BOM";
+                    string strFinish = $"Import succeeded : read {_csvLines.Length - 1} references from import file and imported {iNbImported + iNbMatchWarning} references to new BOM";
                     _sb.AppendLine(strFinish);
 
                     Utils.DefaultCursor();
@@ -555,9 +555,10 @@ namespace EPDB_GalbelorPartDataBase
                     int iNbq = cs[i].Count(x => x == '"');
                     iIndex = i;
                     Ligne.Clear();
-                    // Keeps taking pieces until the quote count is even again. i then points at
-                    // the last piece used, so the i++ below moves past the whole merged cell.
-                    while (iNbq % 2 != 0)
+                    // Keeps taking pieces until the quote count is even again or the line ends. i
+                    // then points at the last piece used, so the i++ below moves past the whole
+                    // merged cell.
+                    while (iNbq % 2 != 0 && i < cs.Count() - 1)
                     {
                         Ligne.Append(cs[i] + ";");
                         i++;
@@ -587,12 +588,12 @@ namespace EPDB_GalbelorPartDataBase
                 Intermediate.Remove(Intermediate.Length - 1, 1);
                 int i = Intermediate.Length - 1;
                 // Scans from right to left, so removing a character never shifts the positions
-                // still to be checked. After a removal, i-- lands on the kept quote of that pair,
-                // and the next test compares it with the character before it.
+                // still to be checked. After a removal, i moves past the kept quote of that pair,
+                // so the next test compares the two characters before it.
                 while (i > 0)
                 {
                     if ((Intermediate[i] == '"') && (Intermediate[i - 1] == '"'))
-                        Intermediate.Remove(i, 1);
+                        Intermediate.Remove(i--, 1);
                     i--;
                 }
             }

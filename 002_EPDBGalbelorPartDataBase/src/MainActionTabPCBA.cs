@@ -470,11 +470,10 @@ namespace EPDB_GalbelorPartDataBase
 		{
 			if (Global.UserAccess.Update)
 			{
-				// The notice is shown only when more than one board is archived but unprotected,
-				// so a single such board goes unreported.
+				// The notice is shown when a board or more is archived but unprotected.
 				string[] l_strPCBANotif = m_Main.RequestSimplifier.WarningPCBA("The PCBA '$PCB' is archived but not protected");
 
-				if (l_strPCBANotif.Length > 1)
+				if (l_strPCBANotif.Length > 0)
 				{
 					MessageDetails.Show("Notification PCBA",
 						string.Format("There {0} {1} PCBA{2} which {3} archived\nand left unprotected, don't forget to re-protect {4}",
@@ -613,7 +612,7 @@ namespace EPDB_GalbelorPartDataBase
 						l_strDir = l_strDirs[0];
 
 					// Only the first PDF found is offered. If several match, the rest are ignored.
-					string[] l_strPaths = Directory.GetFiles(l_strDir + @"\PDF", l_PCB.PCBFullName + "*.pdf");
+					string[] l_strPaths = Directory.Exists(l_strDir + @"\PDF") ? Directory.GetFiles(l_strDir + @"\PDF", l_PCB.PCBFullName + "*.pdf") : new string[0];
 
 					if (l_strPaths.Length == 0)
 					{
@@ -819,12 +818,12 @@ namespace EPDB_GalbelorPartDataBase
 					// This is the same walk up to the "JALVEVIK" folder as in ToggleArchive, so
 					// protection covers every revision subfolder of the board.
 					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\', '/')[l_strFolderPath.Split('\\', '/').Length - 1].Contains("JALVEVIK"))
-						l_strFolderPath = Directory.GetParent(l_strFolderPath).FullName;
+						l_strFolderPath = Directory.GetParent(l_strFolderPath)?.FullName ?? "";
 
 					// From here on, l_bProtected holds the target state, not the current one.
 					l_bProtected = !l_bProtected;
 
-					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\', '/').Length > 1)
+					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries).Length > 1)
 					{
 						if (x_bWarning)
 						{
@@ -921,10 +920,10 @@ namespace EPDB_GalbelorPartDataBase
 
 					// Walks up from the stored Path until the last segment contains "JALVEVIK", so
 					// the whole board folder is archived, not only its A60 or C60 subfolder. If no
-					// segment matches, the loop stops at a short root path, and the Exists and
+					// segment matches, the loop stops at the root or an empty path, and the Exists and
 					// segment-count test below rejects it.
 					while (l_strFolderPath.Length > 1 && !l_strFolderPath.Split('\\', '/')[l_strFolderPath.Split('\\', '/').Length - 1].Contains("JALVEVIK"))
-						l_strFolderPath = Directory.GetParent(l_strFolderPath).FullName;
+						l_strFolderPath = Directory.GetParent(l_strFolderPath)?.FullName ?? "";
 
 					l_bArchived = !l_bArchived;
 
@@ -933,7 +932,7 @@ namespace EPDB_GalbelorPartDataBase
 					// destination equal to the source.
 					l_strDestFolderPath = l_bArchived ? Regex.Replace(l_strFolderPath, "EnCours", "Archives", RegexOptions.IgnoreCase) : Regex.Replace(l_strFolderPath, "Archives", "EnCours", RegexOptions.IgnoreCase);
 
-					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split('\\', '/').Length > 1)
+					if (Directory.Exists(l_strFolderPath) && l_strFolderPath.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries).Length > 1)
 					{
 						DialogResult l_res = MessageBox.Show(string.Format("Do you want to {0} the file '{1}' with {2} attached BOM{3} to '{4}'", l_bArchived ? "archive" : "unarchive", l_strFolderPath, l_iNbBom, l_iNbBom > 1 ? "s" : "", l_strDestFolderPath),
 														 "Toggle archive", MessageBoxButtons.YesNo, MessageBoxIcon.Question);

@@ -252,7 +252,7 @@ namespace EPDB_GalbelorPartDataBase
                 m_Main.FormAdd.OnAfterClosing += delegate ()
                 {
                     if (m_Main.FormAdd.HasBeenSentToDB)
-                        ActionOnRefreshPN(x_TCopyMPN, m_Main.MTabPN.GetSelectedValue("Part Number"));
+                        ActionOnRefreshPN(x_TCopyMPN, x_PNsource);
                 };
             }
             else
@@ -267,9 +267,9 @@ namespace EPDB_GalbelorPartDataBase
         /// </summary>
         private bool CopyPNCondition()
         {
-            bool l_bRet = true;
+            bool l_bRet = CheckPNandPartType();
             string l_PN = "";
-            if (CheckPNandPartType())
+            if (l_bRet)
             {
                 l_PN = m_Main.FormAdd.GetValue("PartNumber", "Part Number");
                 if (m_Main.RequestSimplifier.PNExist(l_PN))

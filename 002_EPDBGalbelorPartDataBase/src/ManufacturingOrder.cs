@@ -745,13 +745,13 @@ namespace EPDB_GalbelorPartDataBase
                 default:
                     if (m_CBFilter.Text.Contains("Stock Level KO %"))
                     {
-                        l_strCondition = $"(`Required Qty`-`In prep/Sent Qty`)>{(100f - l_fStock) / 100f}*`Stock Qty`";
+                        l_strCondition = $"(`Required Qty`-`In prep/Sent Qty`)>{((100f - l_fStock) / 100f).ToString(System.Globalization.CultureInfo.InvariantCulture)}*`Stock Qty`";
                         l_OnDataTable = true;
                         m_userFilter = $"Stock Level KO > {m_TBCriteria.Text}%";
                     }
                     else if (m_CBFilter.Text.Contains("Stock Level KO"))
                     {
-                        l_strCondition = $"(`Required Qty`-`Stock Qty`-`In prep/Sent Qty`)>'-{l_fStock}'";
+                        l_strCondition = $"(`Required Qty`-`Stock Qty`-`In prep/Sent Qty`)>'-{l_fStock.ToString(System.Globalization.CultureInfo.InvariantCulture)}'";
                         l_OnDataTable = true;
                         m_userFilter = $"Stock Level KO > {m_TBCriteria.Text}";
                     }
@@ -823,7 +823,7 @@ namespace EPDB_GalbelorPartDataBase
         {
             String l_str = "in(";
             String[] l_listMFGOrder = m_SqlListMfr.GetColumn("MFG Order");
-            l_str += l_listMFGOrder == null ? "'[Error no MFG Order Selected]'" : "";
+            l_str += l_listMFGOrder.Length == 0 ? "'[Error no MFG Order Selected]'" : "";
             for(int i = 0; i < l_listMFGOrder.Length; i++)
             {
                 l_str += $"'{l_listMFGOrder[i]}'";

@@ -192,6 +192,7 @@ namespace EPDB_GalbelorPartDataBase
         {
             if (m_SqlListStock.TotalRow > 0)
             {
+                m_TBReturned.Enabled = true;
                 m_BtnAreaTextBox.EnableAllButton();
                 m_BtnAreaBottom.EnableAllButton();
             }
