@@ -202,7 +202,7 @@ public class ManageBOMTests
     }
 
     [Fact]
-    public void ComputeSubstract_GivesRemainingThenQuantityToReturn()
+    public void ComputeSubtract_GivesRemainingThenQuantityToReturn()
     {
         DataTable l_table = new DataTable();
         l_table.Columns.Add("Required Qty", typeof(long));
@@ -212,10 +212,10 @@ public class ManageBOMTests
         l_table.Rows.Add(4L, DBNull.Value, DBNull.Value);
         l_table.Rows.Add(2L, 5L, 0L);
 
-        ManageDataTable.ComputeSubstract(l_table, "Required Qty", new[] { "In prep/Sent Qty", "Returned Qty" }, "Remaining Qty to prepare");
+        ManageDataTable.ComputeSubtract(l_table, "Required Qty", new[] { "In prep/Sent Qty", "Returned Qty" }, "Remaining Qty to prepare");
         Assert.Equal(new object[] { 6L, 4L, -3L }, ManageDataTable.DataColumn(l_table, "Remaining Qty to prepare").Select(long.Parse).Cast<object>());
 
-        ManageDataTable.ComputeSubstract(l_table, "Remaining Qty to prepare", 0);
+        ManageDataTable.ComputeSubtract(l_table, "Remaining Qty to prepare", 0);
         Assert.Equal(new[] { "-6", "-4", "3" }, ManageDataTable.DataColumn(l_table, "Remaining Qty to prepare"));
     }
 }

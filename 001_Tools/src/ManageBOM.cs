@@ -1047,14 +1047,14 @@ namespace Tools
 
         /// <summary>
         /// Column titles are "ID" followed by the first column of each table, in the order set by
-        /// OrdereringTable. The alias is used when present, and leading '$' characters are removed.
+        /// OrderingTable. The alias is used when present, and leading '$' characters are removed.
         /// </summary>
         private string[] InitHeaderText(ExportExcel x_Params)
         {
             List<Table> l_lstTable = new List<Table>();
             l_lstTable.AddRange(x_Params.BOMTable.Tables);                          //Add BOM table
             l_lstTable.AddRange(x_Params.TableToExport.Tables);                     //Add components tables
-            Table[] l_tabTableOrdered =    ManageDataTable.OrdereringTable(ManageDataTable.InitDictionnary(l_lstTable.ToArray()));
+            Table[] l_tabTableOrdered =    ManageDataTable.OrderingTable(ManageDataTable.InitDictionary(l_lstTable.ToArray()));
             string[] l_strReturn = new string[l_tabTableOrdered.Length+1];
 
             //Set up the ID filed at beninning of the line

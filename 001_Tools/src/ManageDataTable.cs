@@ -24,7 +24,7 @@ namespace Tools
         /// <summary>
         /// One single-column Table per column, keyed by the column's Index.
         /// </summary>
-        public static Dictionary<int, Table> InitDictionnary(Table[] x_Tables)
+        public static Dictionary<int, Table> InitDictionary(Table[] x_Tables)
         {
             Dictionary<int, Table> l_dicTables = new Dictionary<int, Table>();
             foreach (Table l_table in x_Tables)
@@ -35,7 +35,7 @@ namespace Tools
             return l_dicTables;
         }
 
-        public static Table[] OrdereringTable(Dictionary<int, Table> x_dicTables)
+        public static Table[] OrderingTable(Dictionary<int, Table> x_dicTables)
         {
             return x_dicTables.OrderBy(p => p.Key).Select(p => p.Value).ToArray();
         }
@@ -140,7 +140,7 @@ namespace Tools
         /// Sets x_strResultColumn (added if missing) to the column minus the sum of the x_strSubtract
         /// columns; an empty cell counts as 0.
         /// </summary>
-        public static DataTable ComputeSubstract(DataTable x_DataTable, string x_strColumn, string[] x_strSubtract, string x_strResultColumn)
+        public static DataTable ComputeSubtract(DataTable x_DataTable, string x_strColumn, string[] x_strSubtract, string x_strResultColumn)
         {
             if (!x_DataTable.Columns.Contains(x_strResultColumn))
                 x_DataTable.Columns.Add(x_strResultColumn, typeof(long));
@@ -153,7 +153,7 @@ namespace Tools
         /// Sets the column to x_iValue minus itself (e.g. a negative remaining quantity becomes the
         /// positive quantity to return).
         /// </summary>
-        public static DataTable ComputeSubstract(DataTable x_DataTable, string x_strColumn, int x_iValue)
+        public static DataTable ComputeSubtract(DataTable x_DataTable, string x_strColumn, int x_iValue)
         {
             foreach (DataRow l_row in x_DataTable.Rows)
                 l_row[x_strColumn] = x_iValue - ToInt64(l_row[x_strColumn]);

@@ -45,7 +45,7 @@ namespace EPDB_GalbelorPartDataBase
         private CreateButtonArea m_BtnAreaRight;
         private CreateButtonArea m_BtnAreaBottom;
         private MainActionMfrOrder m_ActMfrOrder;
-        private Dictionary<String, Action> m_DictionnaryEnBtn;
+        private Dictionary<String, Action> m_DictionaryEnBtn;
 
         private SearchMode m_TSearchMode = SearchMode.SearchPN;
         private String m_userFilter = "";
@@ -321,7 +321,7 @@ namespace EPDB_GalbelorPartDataBase
                 m_astrWrongSC_PN, MessageBoxIcon.Error, false
                 );
             }
-            InitDictionnaryEnableButton();
+            InitDictionaryEnableButton();
 
             ToolTip l_tt1 = new ToolTip();
             l_tt1.SetToolTip(m_CheckBoxOnOrder, "Enable to filter with 'On Order' stock : Checked=>Only OnOrder&Filter, Unchecked=>Exclude all OnOrder, Undetermined=>Standard Stock + OnOrder&Filter.\nFilter is on the 'PCBA prod.' field");
@@ -613,7 +613,7 @@ namespace EPDB_GalbelorPartDataBase
                 l_DataTableExtra.PrimaryKey = new DataColumn[] { l_DataTableExtra.Columns["Part Number"] };
                 l_DataTableExtra = ManageDataTable.ConvertToInt64(l_DataTableExtra);
                 l_DataTable.Merge(l_DataTableExtra);
-                l_DataTable = ManageDataTable.ComputeSubstract(l_DataTable, "Required Qty", new string[] { "In prep/Sent Qty" }, "Remaining Qty to prepare");
+                l_DataTable = ManageDataTable.ComputeSubtract(l_DataTable, "Required Qty", new string[] { "In prep/Sent Qty" }, "Remaining Qty to prepare");
                 l_DataTable = ManageDataTable.SetDefaultValue(l_DataTable);
             }
 
@@ -626,7 +626,7 @@ namespace EPDB_GalbelorPartDataBase
                 if (!IsDNSent) l_DataTable = l_DataTable.Clone();
                 else {
                     l_DataTable = l_DataTable.Select(l_strMissingInPrep).Any() ? l_DataTable.Select(l_strMissingInPrep).CopyToDataTable() : l_DataTable.Clone();
-                    l_DataTable = ManageDataTable.ComputeSubstract(l_DataTable, "Remaining Qty to prepare", 0);
+                    l_DataTable = ManageDataTable.ComputeSubtract(l_DataTable, "Remaining Qty to prepare", 0);
                 }
             }
             if (m_CBQtyFilter.Text == "All")
@@ -904,7 +904,7 @@ namespace EPDB_GalbelorPartDataBase
         {
             ExportExcel l_ParamsExcel = null;
             DataTable l_DataTableToExport = m_SqlListDelivery.CurrentDataTable.Copy();
-            Dictionary<string, string> l_dicoValue = IniDictionnaryWildChar();
+            Dictionary<string, string> l_dicoValue = InitDictionaryWildChar();
             String l_strFileName = "Error";
             switch (m_CBQtyFilter.Text)
             {
@@ -1012,79 +1012,79 @@ namespace EPDB_GalbelorPartDataBase
         /*****************************************************************************************
 		 * @brief init buttons that should be enabled
          *****************************************************************************************/
-        private void InitDictionnaryEnableButton () {
-            m_DictionnaryEnBtn = new Dictionary<string, Action>();
-            m_DictionnaryEnBtn.Add("All", () => {
+        private void InitDictionaryEnableButton () {
+            m_DictionaryEnBtn = new Dictionary<string, Action>();
+            m_DictionaryEnBtn.Add("All", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, IsDNNotSentAndSelected);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("Stock only", () => {
+            m_DictionaryEnBtn.Add("Stock only", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("Sent only (ALL DNs)", () => {
-                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
-                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
-                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
-                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
-                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, IsDNSent);
-            });
-            m_DictionnaryEnBtn.Add("Sent only", () => {
+            m_DictionaryEnBtn.Add("Sent only (ALL DNs)", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, IsDNSent);
             });
-            m_DictionnaryEnBtn.Add("In prep. only", () => {
+            m_DictionaryEnBtn.Add("Sent only", () => {
+                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
+                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
+                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
+                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
+                m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, IsDNSent);
+            });
+            m_DictionaryEnBtn.Add("In prep. only", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, IsDNNotSentAndSelected);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("In prep. only (ALL DNs)", () => {
+            m_DictionaryEnBtn.Add("In prep. only (ALL DNs)", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, IsDNNotSentAndSelected);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("Supplied by MFR", () => {
+            m_DictionaryEnBtn.Add("Supplied by MFR", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, true);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("Remaining", () => {
+            m_DictionaryEnBtn.Add("Remaining", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, IsDNNotSentAndSelected);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("Synthesis", () => {
+            m_DictionaryEnBtn.Add("Synthesis", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, IsDNNotSentAndSelected && !IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, IsDNNotSentAndSelected && IsDNToPT);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, IsDNNotSentAndSelected);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, false);
             });
-            m_DictionnaryEnBtn.Add("To return", () => {
+            m_DictionaryEnBtn.Add("To return", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonSetResetMFRSupply, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonReturnPN, IsDNSent);
             });
-            m_DictionnaryEnBtn.Add("Returned", () => {
+            m_DictionaryEnBtn.Add("Returned", () => {
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonDeletePreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPreparedPN, false);
                 m_BtnAreaBottom.EnableButton(m_ActMfrOrder.IndexButtonCheckPTPN, false);
@@ -1097,12 +1097,12 @@ namespace EPDB_GalbelorPartDataBase
 		 *****************************************************************************************/
         private void UpdateEnableButton()
         {
-            if(m_DictionnaryEnBtn.ContainsKey(m_CBQtyFilter.Text))m_DictionnaryEnBtn[m_CBQtyFilter.Text].Invoke();
+            if(m_DictionaryEnBtn.ContainsKey(m_CBQtyFilter.Text))m_DictionaryEnBtn[m_CBQtyFilter.Text].Invoke();
         }
         /*****************************************************************************************
 		 * @brief Init dictionnary of wild char for excel export
 		 *****************************************************************************************/
-        private Dictionary<String, String> IniDictionnaryWildChar()
+        private Dictionary<String, String> InitDictionaryWildChar()
         {
             Dictionary<String, String> l_dicoValue = new Dictionary<string, string>();
             l_dicoValue.Add("$MFGName", m_SqlListMfr.GetData("MFG Name"));
@@ -1665,7 +1665,7 @@ namespace EPDB_GalbelorPartDataBase
         }
         private void PrintPreparePTStock(DataTable x_DataTableToExport, String x_userFilter)
         {
-            Dictionary<string, string> l_dicoValue = IniDictionnaryWildChar();
+            Dictionary<string, string> l_dicoValue = InitDictionaryWildChar();
             ExportExcel l_ParamsExcel = Utils.ChangeExcelParam(m_ExcelParamsDN, l_dicoValue);
             l_ParamsExcel.LeftHeaderPDF = $@"PT Stock Prepared for DN N°{SelectedDN} / ORDER N°{SelectedMFGOrder}";
             l_ParamsExcel.WidthColumn = new float[] { 25, 60, 10, 10, 11, 35, 20, 0, 0 };

@@ -96,7 +96,7 @@ namespace EPDB_GalbelorPartDataBase
             m_SqlListStock.ConnectedDataBase = x_Main.DVPELEC;
             // "$CurrentPN" in the list query is replaced by this part number, so the list only
             // shows stock rows for the part the form was opened for.
-            m_SqlListStock.Params = Utils.ChangeSqlListParameters(x_ParamsListStock, InitDictionnaryWildChar(x_strPartNumber)).SqlList;
+            m_SqlListStock.Params = Utils.ChangeSqlListParameters(x_ParamsListStock, InitDictionaryWildChar(x_strPartNumber)).SqlList;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace EPDB_GalbelorPartDataBase
         /// Creates part number dictionnary wildchar
         /// </summary>
         /// <param name="x_strPartNumber">Part number</param>
-        Dictionary<string, string> InitDictionnaryWildChar(string x_strPartNumber)
+        Dictionary<string, string> InitDictionaryWildChar(string x_strPartNumber)
         {
             return new Dictionary<string, string>
             {

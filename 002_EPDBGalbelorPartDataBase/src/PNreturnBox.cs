@@ -121,7 +121,7 @@ namespace EPDB_GalbelorPartDataBase
             m_SqlListStock.ConnectedDataBase = m_ConnectedDataBase;
 
             // "$CurrentPN" uses CurrentPartNumber, so it must be assigned before this line.
-            m_SqlListStock.Params = Tools.Utils.ChangeSqlListParameters(x_ParamsListStock, InitDictionnaryWildChar()).SqlList;
+            m_SqlListStock.Params = Tools.Utils.ChangeSqlListParameters(x_ParamsListStock, InitDictionaryWildChar()).SqlList;
 
             //Init the text box
             m_lbQtyExpected.Text = m_iPotRetMax.ToString();
@@ -151,7 +151,7 @@ namespace EPDB_GalbelorPartDataBase
         /// Inits the stock list parameters
         /// </summary>
         /// <returns>The stock list parameters</returns>
-        private Dictionary<string, string> InitDictionnaryWildChar()
+        private Dictionary<string, string> InitDictionaryWildChar()
         {
             return new Dictionary<string, string>
             {
