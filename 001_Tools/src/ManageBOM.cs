@@ -43,10 +43,10 @@ namespace Tools
                         l_BaseLinePath = @"V:\EnCours";
                 }
             }
-            OpenFileDialog l_SelectBackupDialog = new OpenFileDialog();
-            l_SelectBackupDialog.InitialDirectory = l_BaseLinePath;
-            l_SelectBackupDialog.Filter = "Placement Files|*.txt";
-            if (l_SelectBackupDialog.ShowDialog() == DialogResult.OK)
+            OpenFileDialog l_SelectPlacementDialog = new OpenFileDialog();
+            l_SelectPlacementDialog.InitialDirectory = l_BaseLinePath;
+            l_SelectPlacementDialog.Filter = "Placement Files|*.txt";
+            if (l_SelectPlacementDialog.ShowDialog() == DialogResult.OK)
             {
                 // x_pcba must contain '_'. The part before the last '_' is the parent folder. For
                 // "ABC_01", the files go to x_SM902Path + "ABC\ABC_01\ABC_01_SM902Place*.txt".
@@ -74,7 +74,7 @@ namespace Tools
                         return;
                 }
                 Utils.WaitCursor();
-                string[] l_strFileSource = System.IO.File.ReadAllLines(l_SelectBackupDialog.FileName);
+                string[] l_strFileSource = System.IO.File.ReadAllLines(l_SelectPlacementDialog.FileName);
 
                 // Test points, VIS, NC and NoExport parts are filtered out here. Their placement
                 // lines are counted as not found and are not exported.
@@ -289,7 +289,7 @@ namespace Tools
         /// </summary>
         public ErrorType ImportExtBOM(string x_strPCB)
         {
-            ErrorType l_eRetourn = ErrorType.Error;
+            ErrorType l_eReturn = ErrorType.Error;
             string l_strFileExcel = "";
             string l_strBaseLinePath = "";
             StringBuilder l_sbrRapport = new StringBuilder();
@@ -333,12 +333,12 @@ namespace Tools
                     Utils.DefaultCursor();
                     return ErrorType.Critical;
                 }
-                string[] l_strCulumnExpected = new string[3] { "Ref. Des.", "PN", "NC" };
-                for (int j = 0; j < l_strCulumnExpected.Length;j++)
+                string[] l_strColumnExpected = new string[3] { "Ref. Des.", "PN", "NC" };
+                for (int j = 0; j < l_strColumnExpected.Length;j++)
                 {
                     // Names are compared by position and are case-sensitive. Extra columns after
                     // the third are allowed.
-                    l_bError |= l_tabData.Columns[j].ColumnName != l_strCulumnExpected[j]; 
+                    l_bError |= l_tabData.Columns[j].ColumnName != l_strColumnExpected[j]; 
                 }
 
                 if (l_bError)
@@ -348,7 +348,7 @@ namespace Tools
                     return ErrorType.Critical;
                 }
 
-                int l_iExportCount = 0;
+                int l_iImportCount = 0;
                 for (int i = 0; i < l_tabData.Rows.Count; i++)
                 {
                     bool l_bProblemData = false;
@@ -435,7 +435,7 @@ namespace Tools
                                         }), ManageDataBase.Access.Write);
                                 // Counts inserted rows for the report. Skipped rows appear only as
                                 // warnings.
-                                l_iExportCount++;
+                                l_iImportCount++;
                             }
                         }
                     }
@@ -460,7 +460,7 @@ namespace Tools
                 l_sbrRapport.AppendLine("Excel File import : OK");
                 l_sbrRapport.AppendLine(string.Format(" {0} records read", l_tabData.Rows.Count));
                 l_sbrRapport.AppendLine();
-                l_sbrRapport.AppendLine(string.Format(" {0} records imported in database BOM", l_iExportCount));
+                l_sbrRapport.AppendLine(string.Format(" {0} records imported in database BOM", l_iImportCount));
                 l_sbrRapport.AppendLine();
                 l_sbrRapport.AppendLine(string.Format("Warnings detected : {0}", l_liWarningReport.Count));
                 l_sbrRapport.AppendLine();
@@ -482,13 +482,13 @@ namespace Tools
                 bool l_Reponse = false;
                 if (l_liWarningReport.Count > 0)
                 {
-                    l_eRetourn = ErrorType.Warning;
+                    l_eReturn = ErrorType.Warning;
                     l_Reponse = (MessageBox.Show(string.Format("Warning : Partial import of BOM\nMore details in the report with the path : {0}\nOpen the report ?", l_strFileExcel),
                         "BOM Import", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == System.Windows.Forms.DialogResult.Yes);
                 }
                 else
                 {
-                    l_eRetourn = ErrorType.NoError;
+                    l_eReturn = ErrorType.NoError;
                     l_Reponse = (MessageBox.Show(string.Format("Import OK\nMore details in the report with the path : {0}\nOpen the report ?", l_strFileExcel),
                         "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == System.Windows.Forms.DialogResult.Yes);
                 }
@@ -505,7 +505,7 @@ namespace Tools
                 }
                 Utils.DefaultCursor();
             }
-            return l_eRetourn;
+            return l_eReturn;
         }
 
         /// <summary>
@@ -517,7 +517,7 @@ namespace Tools
         /// </summary>
         public ErrorType ImportBOM(string x_strPCB, ImportBomParameters x_ParamsBOM)
         {
-            ErrorType l_eRetourn = ErrorType.Error;
+            ErrorType l_eReturn = ErrorType.Error;
             string l_strFileExcel = "";
             string l_strBaseLinePath = "";
             StringBuilder l_sbrRapport = new StringBuilder();
@@ -780,19 +780,19 @@ namespace Tools
                 // Errors take priority over warnings for the return value and the dialog.
                 if (l_iErrorCount > 0)
                 {
-                    l_eRetourn = ErrorType.Error;
+                    l_eReturn = ErrorType.Error;
                     l_Reponse = (MessageBox.Show(string.Format("Error can't import BOM\nMore details in the report with the path : {0}\nOpen the report ?", l_strFileExcel),
                         "BOM Import", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == System.Windows.Forms.DialogResult.Yes);
                 }
                 else if (l_iWarningCount > 0)
                 {
-                    l_eRetourn = ErrorType.Warning;
+                    l_eReturn = ErrorType.Warning;
                     l_Reponse = (MessageBox.Show(string.Format("Import OK with {0} Warning{1}\nMore details in the report with the path : {2}\nOpen the report ?", l_iWarningCount, l_iWarningCount > 1 ? "s" : "", l_strFileExcel),
                         "BOM Import", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Yes);
                 }
                 else 
                 {
-                    l_eRetourn = ErrorType.NoError;
+                    l_eReturn = ErrorType.NoError;
                     l_Reponse = (MessageBox.Show(string.Format("Import OK\nMore details in the report with the path : {0}\nOpen the report ?", l_strFileExcel),
                         "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == System.Windows.Forms.DialogResult.Yes);
                 }
@@ -809,7 +809,7 @@ namespace Tools
                 }
                 Utils.DefaultCursor();
             }
-            return l_eRetourn;
+            return l_eReturn;
         }
 
         /// <summary>
@@ -824,8 +824,7 @@ namespace Tools
             SaveFileDialog l_SaveFileDialog = new SaveFileDialog();
             ManageExcel l_ManageExcel = new ManageExcel();
             FileStream l_FileStream = null;
-            List<Condition> l_liBOMCondtion = new List<Condition>();
-            DataTable[] l_FullDataTableAssembly = null;
+            DataTable[] l_FullDataTable = null;
             StringBuilder l_stbRapport=new StringBuilder();
             int l_iCountBOM = 0;
             int l_iCountMPN = 0;
@@ -857,9 +856,9 @@ namespace Tools
                     l_FileStream.Close();
                     try
                     {
-                        l_FullDataTableAssembly = CreateDataTableExcel(x_BOMTable, x_Params, x_strPCB);
+                        l_FullDataTable = CreateDataTableExcel(x_BOMTable, x_Params, x_strPCB);
                         l_ManageExcel.Open(l_strPath + ".xls");
-                        l_ManageExcel.WriteDataTable(l_FullDataTableAssembly, l_strPath + ".xls", x_Params.WidthColumn, l_strTitleText, x_Params.StyleTitle,
+                        l_ManageExcel.WriteDataTable(l_FullDataTable, l_strPath + ".xls", x_Params.WidthColumn, l_strTitleText, x_Params.StyleTitle,
                             InitHeaderText(x_Params), x_Params.StyleHeader, x_Params.StyleHeaderTable, true, x_Params.RightHeaderPDF.Replace("$CurrentPCB", x_strPCB),
                             x_Params.LeftHeaderPDF.Replace("$CurrentPCB", x_strPCB), x_Params.RightFooterPDF.Replace("$CurrentPCB", x_strPCB),
                             x_Params.LeftFooterPDF.Replace("$CurrentPCB", x_strPCB));
@@ -928,16 +927,16 @@ namespace Tools
                 // The statistics come only from the main export tables, not from the assembly
                 // ones. If the main export failed before building them, the statistics stay null
                 // and report 0.
-                if (l_FullDataTableAssembly!=null)
+                if (l_FullDataTable!=null)
                 {
-                    for (int i = 0; i < l_FullDataTableAssembly.Length; i++)
+                    for (int i = 0; i < l_FullDataTable.Length; i++)
                     {
-                        if (l_FullDataTableAssembly[i].Columns.Contains("PN Qty") && (l_FullDataTableAssembly[i].Rows.Count > 0))
-                            l_iCountBOM += Utils.StringToInt(l_FullDataTableAssembly[i].Rows[0]["PN Qty"].ToString());
+                        if (l_FullDataTable[i].Columns.Contains("PN Qty") && (l_FullDataTable[i].Rows.Count > 0))
+                            l_iCountBOM += Utils.StringToInt(l_FullDataTable[i].Rows[0]["PN Qty"].ToString());
                     }
                 }
                 l_stbRapport.AppendLine(string.Format(" {0} Part references read",l_iCountBOM));
-                l_stbRapport.AppendLine(string.Format(" {0} different Part Number", l_FullDataTableAssembly == null ? 0 : l_FullDataTableAssembly.Length));
+                l_stbRapport.AppendLine(string.Format(" {0} different Part Number", l_FullDataTable == null ? 0 : l_FullDataTable.Length));
                 for (int i = 0;i<x_Params.BOMTable.Conditions.Length;i++)
                 {
                     if(!x_Params.BOMTable.Conditions[i].Restriction.Contains('$')
@@ -946,21 +945,21 @@ namespace Tools
                 }
                 l_stbRapport.AppendLine();
                 l_stbRapport.AppendLine("Construct temporary BOM PN/MPN");
-                if (l_FullDataTableAssembly != null)
+                if (l_FullDataTable != null)
                 {
-                    for (int i = 0; i < l_FullDataTableAssembly.Length; i++)
+                    for (int i = 0; i < l_FullDataTable.Length; i++)
                     {
                         l_strBuff = "";
                         if (l_strBuff == "")
                         {
-                            l_stbRapport.AppendLine(string.Format(" {0}Item :{1}, PN : ", l_FullDataTableAssembly[i].Rows.Count == 1 ? "!" : "", i)
+                            l_stbRapport.AppendLine(string.Format(" {0}Item :{1}, PN : ", l_FullDataTable[i].Rows.Count == 1 ? "!" : "", i)
                                 + string.Format("{0}, MPN added :  {1}"
-                                , l_FullDataTableAssembly[i].Rows[0]["Part Number"]
-                                , l_FullDataTableAssembly[i].Rows.Count - 1));
+                                , l_FullDataTable[i].Rows[0]["Part Number"]
+                                , l_FullDataTable[i].Rows.Count - 1));
                             // A table with just one row had no MPN rows merged in. This counts as
                             // a warning unless the part is "Not Mounted".
-                            if ((l_FullDataTableAssembly[i].Rows.Count == 1)
-                                && (l_FullDataTableAssembly[i].Rows[0]["Part Number"].ToString() != "Not Mounted"))
+                            if ((l_FullDataTable[i].Rows.Count == 1)
+                                && (l_FullDataTable[i].Rows[0]["Part Number"].ToString() != "Not Mounted"))
                             {
                                 l_iCountMPN++;
 
@@ -1014,21 +1013,21 @@ namespace Tools
                         l_FileStream.Close();
                 }
 
-                bool l_bRetour = false;
+                bool l_bOpenReport = false;
                 // After an error, no prompt is shown here. The error messages were already
                 // displayed.
                 switch (l_Retour)
                 {
                     case ErrorType.NoError:
-                        l_bRetour = (MessageBox.Show(string.Format("Exportation OK.\nDo you want to open the report file\n{0} ?", l_strPath), "ExportBOM", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == System.Windows.Forms.DialogResult.Yes);
+                        l_bOpenReport = (MessageBox.Show(string.Format("Exportation OK.\nDo you want to open the report file\n{0} ?", l_strPath), "ExportBOM", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == System.Windows.Forms.DialogResult.Yes);
                         break;
                     case ErrorType.Warning:
-                        l_bRetour = (MessageBox.Show(string.Format("Exportation OK with {0} PN{1}", l_iCountMPN, l_iCountMPN > 1 ? "s" : "")
+                        l_bOpenReport = (MessageBox.Show(string.Format("Exportation OK with {0} PN{1}", l_iCountMPN, l_iCountMPN > 1 ? "s" : "")
                             + string.Format(" without MPN(s)\nDo you want to open the report file\n{0} ?", l_strPath), 
                             "ExportBOM", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Yes);
                         break;
                 }
-                if (l_bRetour)
+                if (l_bOpenReport)
                 {
                     try
                     {
@@ -1146,12 +1145,12 @@ namespace Tools
         /// Convert a string to an array of bytes adding new line at the end.
         /// </summary>
         /// <returns>String and new line in bytes</returns>
-        public static byte[] NewLineToByte(string x_strDataTaConvert)
+        public static byte[] NewLineToByte(string x_strDataToConvert)
         {
             //Create a buffer to write bytes
             List<Byte> ListByte = new List<Byte>();
             //Convert string to byte
-            ListByte.AddRange(System.Text.Encoding.ASCII.GetBytes(x_strDataTaConvert));
+            ListByte.AddRange(System.Text.Encoding.ASCII.GetBytes(x_strDataToConvert));
             ListByte.AddRange(NewLineToByte());
 
             return ListByte.ToArray();

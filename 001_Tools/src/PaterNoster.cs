@@ -31,7 +31,7 @@ namespace Tools
         /// cabinet. It returns false after showing an error message for bad input or a port
         /// failure.
         /// </summary>
-        public static bool Drive(string l_cabinet, string x_drawer, string x_box, string x_port)
+        public static bool Drive(string x_cabinet, string x_drawer, string x_box, string x_port)
         {
             bool itsOK = false;
             UInt16 drawer = _MAX_DRAWERS;
@@ -39,13 +39,13 @@ namespace Tools
 
             // The 1..90 carousel limit also applies to PT, but PT is held first to the tighter
             // 1..42 limit. A parse failure leaves drawer at 0, so it fails on the lower bound.
-            if ( (  UInt16.TryParse(x_drawer, out drawer) == false || drawer < (ushort)1
-                    || ( l_cabinet == "PT" && drawer > (ushort)_MAX_DRAWERS ) || drawer > (ushort)_MAX_CAROUSEL ) )
+            if ( (  UInt16.TryParse(x_drawer, out drawer) == false || drawer < 1
+                    || ( x_cabinet == "PT" && drawer > _MAX_DRAWERS ) || drawer > _MAX_CAROUSEL ) )
             {
-                if( l_cabinet == "PT" && drawer > (ushort)_MAX_DRAWERS )
+                if( x_cabinet == "PT" && drawer > _MAX_DRAWERS )
                     MessageBox.Show(string.Format("The drawer '{0}' is not compatible with the Pater Noster format (byte range = [1..{1}])",
                         x_drawer, _MAX_DRAWERS), "Drive SM902", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                else if( drawer > (ushort)_MAX_CAROUSEL )
+                else if( drawer > _MAX_CAROUSEL )
                     MessageBox.Show(string.Format("The drawer '{0}' is not compatible with the Carousel format (byte range = [1..{1}])",
                         x_drawer, _MAX_CAROUSEL), "Drive SM902", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 else
@@ -57,7 +57,7 @@ namespace Tools
 
             // The box is checked only for PT; a carousel drive accepts any box text because the
             // carousel frame never uses it.
-            if( (  UInt16.TryParse(x_box, out box) == false || box > (ushort)_MAX_BOXES || box < (ushort)1 ) && l_cabinet == "PT" )
+            if( (  UInt16.TryParse(x_box, out box) == false || box > _MAX_BOXES || box < 1 ) && x_cabinet == "PT" )
             {
                 MessageBox.Show(string.Format("The box '{0}' is not compatible with the Pater Noster format (byte range = [1..{1}])",
                         x_box, _MAX_BOXES), "Drive SM902", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -67,7 +67,7 @@ namespace Tools
             // PT runs at 2400 baud with two stop bits, and every other cabinet at 115200 with one.
             // The port is opened and closed on each call.
             SerialPort com;
-            if (l_cabinet == "PT")
+            if (x_cabinet == "PT")
                 com = new SerialPort(x_port, 2400, Parity.None, 8, StopBits.Two);
             else
                 com = new SerialPort(x_port, 115200, Parity.None, 8, StopBits.One);
@@ -76,7 +76,7 @@ namespace Tools
             {
                 com.Open();
 
-                if (l_cabinet == "PT")
+                if (x_cabinet == "PT")
                 {
                     // The PT frame sends the raw input strings, not the parsed numbers, so leading
                     // zeros or spaces in x_box and x_drawer are sent as typed.
@@ -131,20 +131,20 @@ namespace Tools
             {
                 // Each character is XORed into the running value, then every set bit of the result
                 // XORs in its own fixed constant; the sum stays within 0..0xFF.
-                int str = (int)x_str[i] ^ crc;
+                int mixed = x_str[i] ^ crc;
                 // Reset before the bit table is applied, so the new CRC depends only on the mixed
                 // byte, not on the old CRC directly.
                 crc = 0;
 
                 // Plain assignment rather than XOR is fine here because crc was just cleared.
-                if ((str & 0x01) == 0x01) crc = 0x5E;
-                if ((str & 0x02) == 0x02) crc ^= 0xBC;
-                if ((str & 0x04) == 0x04) crc ^= 0x61;
-                if ((str & 0x08) == 0x08) crc ^= 0xC2;
-                if ((str & 0x10) == 0x10) crc ^= 0x9D;
-                if ((str & 0x20) == 0x20) crc ^= 0x23;
-                if ((str & 0x40) == 0x40) crc ^= 0x46;
-                if ((str & 0x80) == 0x80) crc ^= 0x8C;
+                if ((mixed & 0x01) == 0x01) crc = 0x5E;
+                if ((mixed & 0x02) == 0x02) crc ^= 0xBC;
+                if ((mixed & 0x04) == 0x04) crc ^= 0x61;
+                if ((mixed & 0x08) == 0x08) crc ^= 0xC2;
+                if ((mixed & 0x10) == 0x10) crc ^= 0x9D;
+                if ((mixed & 0x20) == 0x20) crc ^= 0x23;
+                if ((mixed & 0x40) == 0x40) crc ^= 0x46;
+                if ((mixed & 0x80) == 0x80) crc ^= 0x8C;
             }
 
             return crc;
@@ -217,9 +217,9 @@ namespace Tools
                 // drawer and box as two digits each, e.g. PT drawer 5 box 3 gives "20503".
                 // int.Parse throws if either field is not numeric.
                 if (ligne["Cabinet/Shelf"].ToString() == "PT")
-                    title = "2" + int.Parse((string)ligne["Drawer"]).ToString("00") + int.Parse((string)ligne["Box"]).ToString("00");
+                    title = _IDX_PATERNOSTER + int.Parse((string)ligne["Drawer"]).ToString("00") + int.Parse((string)ligne["Box"]).ToString("00");
                 else
-                    title = "1" + int.Parse((string)ligne["Drawer"]).ToString("00") + int.Parse((string)ligne["Box"]).ToString("00");
+                    title = _IDX_CAROUSEL + int.Parse((string)ligne["Drawer"]).ToString("00") + int.Parse((string)ligne["Box"]).ToString("00");
                 
 
                 // Value fields are quoted without escaping, so a double quote inside a part
@@ -245,9 +245,9 @@ namespace Tools
         // ----------------------------------------------------
         public static string[] getFirstEmptyPT(ManageDataBase x_db)
         {
-            string[] tmbox = new string[2];
+            string[] l_drawerBox = new string[2];
 
-            for (int l_drawer = 1; l_drawer <= (int)_MAX_DRAWERS; l_drawer++)
+            for (int l_drawer = 1; l_drawer <= _MAX_DRAWERS; l_drawer++)
             {
                 DataTable stock = x_db.SendRequest(MySQLRequestCreator.SelectInTable("Stock",
                                                         new string[] { "Box" }, // Info 
@@ -257,46 +257,46 @@ namespace Tools
                                                                 string.Format("Drawer={0}", l_drawer) // Where
                                                             })), ManageDataBase.Access.Read);
                 // Set before the emptiness test so that both return paths report this drawer.
-                tmbox[0] = l_drawer.ToString();
+                l_drawerBox[0] = l_drawer.ToString();
                 int count = stock.Rows.Count;
 
                 // Found drawer empty
                 if (count == 0)
                 {
-                    tmbox[1] = "1";
-                    return tmbox;
+                    l_drawerBox[1] = "1";
+                    return l_drawerBox;
                 }
 
                 // Select first empty box
-                if (count < (int)_MAX_BOXES)
+                if (count < _MAX_BOXES)
                 {
                     // Marks the occupied boxes; values outside 1..12 or non-numeric values are
                     // ignored.
                     bool[] l_boxes = new bool[_MAX_BOXES];
 
                     // Fill boxes already taken
-                    foreach (DataRow approxy in stock.Rows)
+                    foreach (DataRow row in stock.Rows)
                     {
                         Byte boxnb = 0;
-                        if (byte.TryParse((string)approxy["Box"], out boxnb))
+                        if (byte.TryParse((string)row["Box"], out boxnb))
                         {
-                            if( boxnb > 0 && boxnb <= (ushort)_MAX_BOXES )
+                            if( boxnb > 0 && boxnb <= _MAX_BOXES )
                                 l_boxes[boxnb - 1] = true; // box values go from 1 to 12                       
                         }
                     }
 
                     // Get the index of the first empty slot (boxnb column)
-                    tmbox[1] = ((int)Array.FindIndex<bool>(l_boxes, (bool x_val) => { return x_val == false; }) + 1).ToString();
+                    l_drawerBox[1] = (Array.FindIndex<bool>(l_boxes, (bool x_val) => { return x_val == false; }) + 1).ToString();
 
-                   return tmbox;
+                   return l_drawerBox;
                 }
             }
 
             // An empty drawer string means PT is full; the box slot is then whatever the last
             // drawer left in it, or null.
-            tmbox[0] = "";
+            l_drawerBox[0] = "";
 
-            return tmbox;
+            return l_drawerBox;
         }
 
         /// <summary>
@@ -309,16 +309,16 @@ namespace Tools
 
             // Format and availability check
             int drawer = 0;
-            if ( !int.TryParse(x_drawer, out drawer) || drawer > (ushort)_MAX_DRAWERS || drawer < 1 )
+            if ( !int.TryParse(x_drawer, out drawer) || drawer > _MAX_DRAWERS || drawer < 1 )
             {
-                l_error = string.Format("PT Stock Location drawer '{0}' is not within range [1..{1}] .\nPlease select a correct drawer location...", x_drawer, (int)_MAX_DRAWERS);
+                l_error = string.Format("PT Stock Location drawer '{0}' is not within range [1..{1}] .\nPlease select a correct drawer location...", x_drawer, _MAX_DRAWERS);
                 return l_error;
             }
 
             drawer = 0;
-            if (!int.TryParse(x_box, out drawer) || drawer > (ushort)_MAX_BOXES || drawer < 1)
+            if (!int.TryParse(x_box, out drawer) || drawer > _MAX_BOXES || drawer < 1)
             {
-                l_error = string.Format("PT Stock Location box '{0}' is not within range [1..{1}] .\nPlease select a correct box location...", x_box, (int)_MAX_BOXES);
+                l_error = string.Format("PT Stock Location box '{0}' is not within range [1..{1}] .\nPlease select a correct box location...", x_box, _MAX_BOXES);
                 return l_error;
             }
 
@@ -347,9 +347,9 @@ namespace Tools
             }
 
             drawer = 0;
-            if (!int.TryParse(x_box, out drawer) || drawer > (ushort)_MAX_CAROUSEL || drawer < 1)
+            if (!int.TryParse(x_box, out drawer) || drawer > _MAX_CAROUSEL || drawer < 1)
             {
-                l_error = string.Format("CA Stock Location box '{0}' is not within range [1..{1}] .\nPlease select a correct box location...", x_box, (int)_MAX_CAROUSEL);
+                l_error = string.Format("CA Stock Location box '{0}' is not within range [1..{1}] .\nPlease select a correct box location...", x_box, _MAX_CAROUSEL);
                 return l_error;
             }
 
@@ -369,8 +369,8 @@ namespace Tools
         /// </summary>
         public static string[] getFirstEmptyCA(ManageDataBase x_db, string x_cabinet, CarouselSize x_size = CarouselSize.S66)
         {
-            string[] tmbox = new string[2];
-            tmbox[1] = "1";
+            string[] l_drawerBox = new string[2];
+            l_drawerBox[1] = "1";
             DataTable stock;
 
             for (int l_drawer = 1; l_drawer <= (int)x_size; l_drawer++)
@@ -386,16 +386,16 @@ namespace Tools
                 // Found drawer empty
                 if (stock.Rows.Count == 0)
                 {
-                    tmbox[0] = l_drawer.ToString();
+                    l_drawerBox[0] = l_drawer.ToString();
 
-                    return tmbox;
+                    return l_drawerBox;
                 }
             }
 
             // An empty drawer string means that no drawer up to x_size is empty.
-            tmbox[0] = "";
+            l_drawerBox[0] = "";
 
-            return tmbox;
+            return l_drawerBox;
         }
 
         /// <summary>
