@@ -72,12 +72,12 @@ namespace EPDB_GalbelorPartDataBase {
                 // The first snapshot wins. Later edits must not overwrite it, or set-back would
                 // restore an edited value instead of the original.
                 if( string.IsNullOrEmpty( l_strOldFieldValue ) ) {
-                    string[] l_strCond = new string[] {
+                    string[] l_strFieldValues = new string[] {
                         $"OldFieldValue={OldFieldValueValueKey}{m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Value" )}"+
                         $"{OldFieldValueSep}{OldFieldValueDescKey}{m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Short Description" )}"
                     };
                     string l_strCondition = MySQLRequestCreator.CreateCondition( "BOM", "BOM ID", x_strBOMID );
-                    m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_strCond, l_strCondition ), ManageDataBase.Access.READ );
+                    m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_strFieldValues, l_strCondition ), ManageDataBase.Access.READ );
                 }
             } else {
                 // before multi update search the number of refs having the same PN, Value, and Short Desc in the active PCB
@@ -85,7 +85,7 @@ namespace EPDB_GalbelorPartDataBase {
                 string l_strPN          = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Part Number" );
                 string l_strValueModify = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Value" );
                 string l_strShortDesc   = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Short Description" );
-                DataTable l_value = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "BOM",
+                DataTable l_dtSameRefs = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "BOM",
                                                                                                    new string[] {
                                                                                                     "BOM ID",
                                                                                                    },
@@ -97,37 +97,37 @@ namespace EPDB_GalbelorPartDataBase {
                                                                                                    } ) ),
                                                                 ManageDataBase.Access.READ ) ;
                 // The count shown here includes the clicked reference itself.
-                if( MessageBox.Show( $"Do you want to update {l_value.Rows.Count} refs having the same PN & Short Description & Value in this PCB ?", "Update All ref.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation ) == DialogResult.Cancel )
+                if( MessageBox.Show( $"Do you want to update {l_dtSameRefs.Rows.Count} refs having the same PN & Short Description & Value in this PCB ?", "Update All ref.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation ) == DialogResult.Cancel )
                     return false;
                 Utils.WaitCursor();
                 string l_strNewDesc = m_Main.FormAdd.GetValue( "BOM", "Short Description" );
                 string l_strComment = m_Main.FormAdd.GetValue( "BOM", "Comment" );
                 string l_strNoExp   = m_Main.FormAdd.GetValue( "BOM", "NoExport" );
-                foreach( DataRow l_dr in l_value.Rows ) {
-                    List<string> l_listCond = new List<string>();
+                foreach( DataRow l_dr in l_dtSameRefs.Rows ) {
+                    List<string> l_listFieldValues = new List<string>();
                     string l_strBOMID       = l_dr[0].ToString();
                     string l_strOldFV       = m_Main.RequestSimplifier.DataBOM( l_strBOMID, "OldFieldValue" );
                     // Each matching reference keeps its own first snapshot, taken only if it has
                     // none yet.
                     if( string.IsNullOrEmpty( l_strOldFV ) ) {
-                        l_listCond.Add( $"OldFieldValue={OldFieldValueValueKey}{m_Main.RequestSimplifier.DataBOM( l_strBOMID, "Value" )}"+
+                        l_listFieldValues.Add( $"OldFieldValue={OldFieldValueValueKey}{m_Main.RequestSimplifier.DataBOM( l_strBOMID, "Value" )}"+
                                         $"{OldFieldValueSep}{OldFieldValueDescKey}{m_Main.RequestSimplifier.DataBOM( l_strBOMID, "Short Description" )}" );
                     }
-                    l_listCond.Add( $"Short Description={l_strNewDesc}" );
+                    l_listFieldValues.Add( $"Short Description={l_strNewDesc}" );
                     // Value is the form value read at the start of this method, and "SC" is
                     // compared without regard to case.
-                    l_listCond.Add( $"Value={l_strValue}" );
-                    l_listCond.Add( $"Modified=1" );
-                    l_listCond.Add( $"Comment={l_strComment}" );
-                    l_listCond.Add( $"NoExport={l_strNoExp}" );
+                    l_listFieldValues.Add( $"Value={l_strValue}" );
+                    l_listFieldValues.Add( $"Modified=1" );
+                    l_listFieldValues.Add( $"Comment={l_strComment}" );
+                    l_listFieldValues.Add( $"NoExport={l_strNoExp}" );
                     // SC_PN is written only for SC. For any other value the stored SC_PN is left
                     // untouched.
-                    if( l_strValue.ToUpper() == "SC" ) l_listCond.Add( $"SC_PN={l_strSCPN}" );
+                    if( l_strValue.ToUpper() == "SC" ) l_listFieldValues.Add( $"SC_PN={l_strSCPN}" );
                     string l_strCondition = MySQLRequestCreator.CreateCondition( "BOM", "BOM ID", l_strBOMID );
-                    m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_listCond.ToArray(), l_strCondition ), ManageDataBase.Access.READ );
+                    m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_listFieldValues.ToArray(), l_strCondition ), ManageDataBase.Access.READ );
                 }
                 Utils.DefaultCursor();
-                MessageBox.Show( $"{l_value.Rows.Count} refs have been updated", "Update All ref.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
+                MessageBox.Show( $"{l_dtSameRefs.Rows.Count} refs have been updated", "Update All ref.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
             }
             return true;
         }
@@ -155,10 +155,10 @@ namespace EPDB_GalbelorPartDataBase {
                     string l_strCond = MySQLRequestCreator.CreateCondition( "PartNumber",
                                                                             "Part Number",
                                                                             m_Main.FormAdd.GetValue( "BOM", "Part Number" ) );
-                    DataTable l_value = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "PartNumber", new string[] { "Short Description", "Value" }, l_strCond ), ManageDataBase.Access.READ );
-                    if( l_value.Rows.Count > 0 ) {
-                        l_strVal  = l_value.Rows[0]["Value"].ToString();
-                        l_strDesc = l_value.Rows[0]["Short Description"].ToString();
+                    DataTable l_dtPN = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "PartNumber", new string[] { "Short Description", "Value" }, l_strCond ), ManageDataBase.Access.READ );
+                    if( l_dtPN.Rows.Count > 0 ) {
+                        l_strVal  = l_dtPN.Rows[0]["Value"].ToString();
+                        l_strDesc = l_dtPN.Rows[0]["Short Description"].ToString();
                     } else {
                         MessageBox.Show( "Initial PN not found, impossible to get back the ref. properties", "Set Back Ref.", MessageBoxButtons.OK, MessageBoxIcon.Hand );
                         return;
@@ -181,7 +181,7 @@ namespace EPDB_GalbelorPartDataBase {
                        l_strPN    = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Part Number" ),
                        l_strVal   = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Value" ),
                        l_strDesc  = m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Short Description" );
-                DataTable l_value = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "BOM",
+                DataTable l_dtSameRefs = m_Main.DVPELEC.SendRequest( MySQLRequestCreator.SelectInTable( "BOM",
                                                                                                    new string[] {
                                                                                                     "BOM ID",
                                                                                                    },
@@ -192,12 +192,12 @@ namespace EPDB_GalbelorPartDataBase {
                                                                                                         $"Value={l_strVal}",
                                                                                                    } ) ),
                                                                 ManageDataBase.Access.READ );
-                if( MessageBox.Show( $"Do you want to set back {l_value.Rows.Count} refs having the same PN & Short Description & Value in this PCB ?", "Set Back All ref.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation ) == DialogResult.Cancel )
+                if( MessageBox.Show( $"Do you want to set back {l_dtSameRefs.Rows.Count} refs having the same PN & Short Description & Value in this PCB ?", "Set Back All ref.", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation ) == DialogResult.Cancel )
                     return;
                 Utils.WaitCursor();
                 int l_iNbUpdated = 0;
-                foreach( DataRow l_dr in l_value.Rows ) {
-                    List<string> l_listCond    = new List<string>();
+                foreach( DataRow l_dr in l_dtSameRefs.Rows ) {
+                    List<string> l_listFieldValues = new List<string>();
                     string l_strBOMID          = l_dr[0].ToString();
                     string l_strValNInitDesc = m_Main.RequestSimplifier.DataBOM( l_strBOMID, "OldFieldValue" );
                     // Rows without a snapshot are skipped and reported in the partial count below.
@@ -205,24 +205,24 @@ namespace EPDB_GalbelorPartDataBase {
                     if( !string.IsNullOrEmpty( l_strValNInitDesc ) ) {
                         string[] l_fields = l_strValNInitDesc.Split( OldFieldValueSep );
                         string l_strIniVal = l_fields[0].Substring( OldFieldValueValueKey.Length );
-                        l_listCond.Add( $"Value={l_strIniVal}" );
-                        l_listCond.Add( $"Short Description={l_fields[1].Substring( OldFieldValueDescKey.Length )}" );
-                        string l_isSC = l_strIniVal.ToUpper() == "SC" ? "1" : "0";
-                        l_listCond.Add( $"Modified={l_isSC}" );
-                        if( l_isSC == "0" )
-                            l_listCond.Add( $"SC_PN=NULL" );
-                        l_listCond.Add( $"Comment=NULL" );
-                        l_listCond.Add( $"NoExport=0" );
+                        l_listFieldValues.Add( $"Value={l_strIniVal}" );
+                        l_listFieldValues.Add( $"Short Description={l_fields[1].Substring( OldFieldValueDescKey.Length )}" );
+                        string l_strModified = l_strIniVal.ToUpper() == "SC" ? "1" : "0";
+                        l_listFieldValues.Add( $"Modified={l_strModified}" );
+                        if( l_strModified == "0" )
+                            l_listFieldValues.Add( $"SC_PN=NULL" );
+                        l_listFieldValues.Add( $"Comment=NULL" );
+                        l_listFieldValues.Add( $"NoExport=0" );
                         string l_strCondition = MySQLRequestCreator.CreateCondition( "BOM", "BOM ID", l_strBOMID );
-                        m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_listCond.ToArray(), l_strCondition ), ManageDataBase.Access.READ );
+                        m_Main.DVPELEC.SendRequest( MySQLRequestCreator.UpdateTable( "BOM", l_listFieldValues.ToArray(), l_strCondition ), ManageDataBase.Access.READ );
                         l_iNbUpdated++;
                     }
                 }
                 Utils.DefaultCursor();
-                if( l_iNbUpdated == l_value.Rows.Count )
+                if( l_iNbUpdated == l_dtSameRefs.Rows.Count )
                     MessageBox.Show( $"{l_iNbUpdated} refs have been set back with their initial properties", "Set Back All ref.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
                 else
-                    MessageBox.Show( $"{l_iNbUpdated}/{l_value.Rows.Count} refs have been set back with their initial properties (remaining ones cannot be set back due to missing initial properties)", "Set Back All ref.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
+                    MessageBox.Show( $"{l_iNbUpdated}/{l_dtSameRefs.Rows.Count} refs have been set back with their initial properties (remaining ones cannot be set back due to missing initial properties)", "Set Back All ref.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
 
                 m_multiUpdated = true;
                 // Clearing DataChanged lets the form close without a save prompt. The flag above
@@ -245,7 +245,7 @@ namespace EPDB_GalbelorPartDataBase {
                 if( l_chkNCValue || l_chkSCValue ) l_strValue = m_Main.RequestSimplifier.DataPartNumber( m_Main.RequestSimplifier.DataBOM( x_strBOMID, "Part Number" ), "Value" );
                 m_Main.FormAdd = new AddInDataBase( m_Main.DVPELEC, m_Main.Params.InsertBOMReference );
                 m_Main.FormAdd.ChangeMode( x_strBOMID );
-                m_Main.FormAdd.EnableTB( "BOM", "SC_PN", m_Main.FormAdd.GetValue( "BOM", "Value" ).ToUpper() == "SC".ToUpper() );
+                m_Main.FormAdd.EnableTB( "BOM", "SC_PN", m_Main.FormAdd.GetValue( "BOM", "Value" ).ToUpper() == "SC" );
                 // The Modified flag is preset, so any save through this form marks the reference
                 // as modified.
                 m_Main.FormAdd.SetValue( "BOM", "Modified", "1", false );

@@ -62,18 +62,18 @@ namespace EPDB_GalbelorPartDataBase
 
         private bool CheckBoardQty()
         {
-            bool check = false;
+            bool invalid = false;
             try
             {
                 Convert.ToInt32(m_Main.FormAdd.GetValue("MFGorder", "Boards Qty"));
             }
             catch
             {
-                check = true;
+                invalid = true;
                 MessageBox.Show("Boards quantity must be an integer value", "MFGorder", MessageBoxButtons.OK,
                     MessageBoxIcon.Hand);
             }
-            return !check;
+            return !invalid;
         }
 
         public void ActionRefreshMFGOrder(bool x_BOMorderOnly = false)
@@ -368,14 +368,14 @@ namespace EPDB_GalbelorPartDataBase
             }
         }
 
-        public void ReturnPNs(string x_strPartNumber, string x_strPCB, int x_iPotReturn, string x_strDN, string x_strMFGOrder, SmartSqlList x_strSqlListOpener)
+        public void ReturnPNs(string x_strPartNumber, string x_strPCB, int x_iPotReturn, string x_strDN, string x_strMFGOrder, SmartSqlList x_SqlListOpener)
         {
             bool pcbaExist = m_Main.RequestSimplifier.FieldValueExists("PCBAssembly", "PCB", x_strPCB);
             if (checkPN_MFG_DN(x_strPartNumber, x_strDN, x_strMFGOrder) && pcbaExist)
             {
                 m_Main.FormPNReturnBox = new PNreturnBox(m_Main.DVPELEC, m_Main.Params.SqlListStockPNCheckBox,
                     x_strPartNumber, x_strPCB, x_iPotReturn, x_strDN, x_strMFGOrder,
-                    m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxTextBox(x_strSqlListOpener), m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxBottom());
+                    m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxTextBox(x_SqlListOpener), m_Main.m_ActPNReturnBox.InitBtnPNReturnBoxBottom());
             }
             else if (!pcbaExist)
                 MessageBox.Show("PCBA does not exist", "CheckPrepPN", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -715,7 +715,7 @@ namespace EPDB_GalbelorPartDataBase
                         () =>
                                 m_Main.m_ActTabPN.ViewStockPn(m_Main.FormManufacturingOrder.PartNumberSelected,
                                     m_Main.FormManufacturingOrder.m_SqlListDelivery,
-                                    (uint)m_Main.FormManufacturingOrder.OnOrderCheckedState != 0,
+                                    m_Main.FormManufacturingOrder.OnOrderCheckedState != CheckState.Unchecked,
                                     m_Main.FormManufacturingOrder.ReservedCheckedState),
                     m_bEnable = true,
                     m_iIndex = 13,
@@ -729,7 +729,7 @@ namespace EPDB_GalbelorPartDataBase
 
         public ActionSQlList InitActionSqlListDelivery()
         {
-            ActionSQlList actionSQlList = new ActionSQlList
+            return new ActionSQlList
             {
                 m_ActDClickShiftSqlList = () => m_Main.FormManufacturingOrder.FastSearchPN(),
                 m_ActDClickSqlList = () =>
@@ -738,9 +738,8 @@ namespace EPDB_GalbelorPartDataBase
                 m_ActDClickControlSqlList = () =>
                         m_Main.m_ActTabPN.ViewStockPn(m_Main.FormManufacturingOrder.PartNumberSelected,
                             m_Main.FormManufacturingOrder.m_SqlListDelivery,
-                            (uint)m_Main.FormManufacturingOrder.OnOrderCheckedState != 0, m_Main.FormManufacturingOrder.ReservedCheckedState),
+                            m_Main.FormManufacturingOrder.OnOrderCheckedState != CheckState.Unchecked, m_Main.FormManufacturingOrder.ReservedCheckedState),
             };
-            return actionSQlList;
         }
     }
 }

@@ -93,7 +93,6 @@ namespace EPDB_GalbelorPartDataBase
         private void ExportModifiedRef(string x_pcb)
         {
             System.Windows.Forms.SaveFileDialog csvExportDialog = new System.Windows.Forms.SaveFileDialog();
-            ManageExcel xlsClass = new ManageExcel();
 
             csvExportDialog.FileName = "BOM_ModRef_" + x_pcb;
             csvExportDialog.Filter = "Import/Export Files|*.csv|All files|*.*";
@@ -118,8 +117,7 @@ namespace EPDB_GalbelorPartDataBase
                              ToArray();
                 // The header is the BOM column list joined by ";". The import side requires
                 // exactly this line.
-                string colum = String.Join(m_csvSeparator, columns);
-                csvline.Add(colum);
+                csvline.Add(String.Join(m_csvSeparator, columns));
 
                 foreach (DataRow row in dt.Rows)
                 {
@@ -182,7 +180,7 @@ namespace EPDB_GalbelorPartDataBase
                              Select(column => column.ColumnName).
                              ToArray();
 
-                string HeaderOrig = string.Join(";", _HeaderOrig);
+                string HeaderOrig = string.Join(m_csvSeparator, _HeaderOrig);
 
                 string[] _csvLines;
 
@@ -251,11 +249,11 @@ namespace EPDB_GalbelorPartDataBase
                 // the report, counting the header as line 0.
                 for (int iN = 1; iN < _csvLines.Length; iN++)
                 {
-                    String[] _cvsRow = CheckCsvLine(_csvLines[iN], _HeaderOrig.Length);
+                    String[] _csvRow = CheckCsvLine(_csvLines[iN], _HeaderOrig.Length);
                     DataRow dr = dtOrig.NewRow();
                     for (int iNbCol = 0; iNbCol < dtOrig.Columns.Count; iNbCol++)
                     {
-                        dr[iNbCol] = _cvsRow[iNbCol];
+                        dr[iNbCol] = _csvRow[iNbCol];
                     }
                     
                     string strPN = dr["Part Number"].ToString();
@@ -560,7 +558,7 @@ namespace EPDB_GalbelorPartDataBase
                     // merged cell.
                     while (iNbq % 2 != 0 && i < cs.Count() - 1)
                     {
-                        Ligne.Append(cs[i] + ";");
+                        Ligne.Append(cs[i] + m_csvSeparator);
                         i++;
                         iNbq += cs[i].Count(x => x == '"');
                     }

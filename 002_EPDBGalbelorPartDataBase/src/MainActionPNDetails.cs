@@ -271,7 +271,7 @@ namespace EPDB_GalbelorPartDataBase
         /// <summary>
         /// Double-click on a stock location shows the stock window of the PN.
         /// </summary>
-        public ActionSQlList InitActionSqlListPNDetailsPN()
+        public ActionSQlList InitActionSqlListPNDetailsStock()
         {
             return new ActionSQlList
             {

@@ -28,8 +28,8 @@ namespace EPDB_GalbelorPartDataBase
 			{
 				// The proposed name is the next free PCB number. The same value seeds both the
 				// revision field and the default path.
-				string l_strLastPCB = Utils.GuessNextPCB(m_Main.DVPELEC);
-				PCBRevision.PCBStruct l_PCBStruct = new PCBRevision.PCBStruct(l_strLastPCB);
+				string l_strNextPCB = Utils.GuessNextPCB(m_Main.DVPELEC);
+				PCBRevision.PCBStruct l_PCBStruct = new PCBRevision.PCBStruct(l_strNextPCB);
 
 				Action<AddInDataBase> l_addComponents = (x_a) =>
 				{
@@ -39,7 +39,7 @@ namespace EPDB_GalbelorPartDataBase
 					{
 						SetRevision(x_a.GetValue("PCBAssembly", "PCB"));
 					});
-					x_a.SetValue("PCBAssembly", "PCB", l_strLastPCB);
+					x_a.SetValue("PCBAssembly", "PCB", l_strNextPCB);
 					x_a.SetValue("PCBAssembly", "Revision", l_PCBStruct.PCBARev);
 					x_a.SetValue("PCBAssembly", "Date Creation", Global.CurrentSQLDate);
 					x_a.SetValue("PCBAssembly", "Designer", Global.UserAccess.Username);
@@ -83,7 +83,7 @@ namespace EPDB_GalbelorPartDataBase
 
 		private bool DeletePCBA(string x_strPCB)
 		{
-			bool revert = false;
+			bool l_bRet = false;
 			// The state is read before the existence check, so the query runs even for an unknown
 			// PCB. An archived or protected board can never be deleted.
 			DataTable l_PCBState = m_Main.DVPELEC.SendRequest(MySQLRequestCreator.SelectInTable("PCBAssembly", new string[] { "Archived", "Protected" },
@@ -110,7 +110,7 @@ namespace EPDB_GalbelorPartDataBase
 							"Delete PCB", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
 						if (l_res == DialogResult.Yes)
-							revert = true;
+							l_bRet = true;
 					}
 				}
 				else
@@ -119,7 +119,7 @@ namespace EPDB_GalbelorPartDataBase
 						"Delete PCB", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 
-				if (revert)
+				if (l_bRet)
 				{
 					// The BOM is deleted before the assembly row, with no second prompt, since the
 					// user already confirmed above. The folder on disk is left alone.
@@ -134,7 +134,7 @@ namespace EPDB_GalbelorPartDataBase
 					"Delete PCBA", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 
-			return revert;
+			return l_bRet;
 		}
 
 		private void ModifyPCBA(string x_strPCB)
@@ -511,8 +511,8 @@ namespace EPDB_GalbelorPartDataBase
 				{
 					string[] l_strFilesPath = Directory.GetFiles(l_strPath, "*a60*.pdf");
 					string l_strChoosenPath = "";
-					int l_iCertaintyLevel = -1;
-					Dictionary<int, string> l_strListToIndex = new Dictionary<int, string>();
+					int l_iSelectedIndex = -1;
+					Dictionary<int, string> l_dicIndexToPath = new Dictionary<int, string>();
 
 					if (l_strFilesPath.Length == 0)
 					{
@@ -533,15 +533,15 @@ namespace EPDB_GalbelorPartDataBase
 							// The chosen index maps back to the full path.
 							for (int i = 0; i < l_strFilesPath.Length; i++)
 							{
-								l_strListToIndex.Add(i, l_strFilesPath[i]);
+								l_dicIndexToPath.Add(i, l_strFilesPath[i]);
 								l_strFilesPath[i] = Path.GetFileName(l_strFilesPath[i]);
 							}
 
-							l_iCertaintyLevel = ListMessage.Show("Get schematic", "Please choose one schematic PDF",
+							l_iSelectedIndex = ListMessage.Show("Get schematic", "Please choose one schematic PDF",
 								l_strFilesPath, MessageBoxIcon.Question);
-							if (l_iCertaintyLevel > -1)
+							if (l_iSelectedIndex > -1)
 							{
-								l_strChoosenPath = l_strListToIndex[l_iCertaintyLevel];
+								l_strChoosenPath = l_dicIndexToPath[l_iSelectedIndex];
 							}
 						}
 						else
@@ -596,16 +596,16 @@ namespace EPDB_GalbelorPartDataBase
 				else
 				{
 					string l_strDir = "";
-					int l_iCertaintyLevel = -1;
-					Dictionary<int, string> l_strListToIndex = new Dictionary<int, string>();
+					int l_iSelectedIndex = -1;
+					Dictionary<int, string> l_dicIndexToPath = new Dictionary<int, string>();
 
 					if (l_strDirs.Length > 1)
 					{
-						for (int i = 0; i < l_strDirs.Length; i++) l_strListToIndex.Add(i, l_strDirs[i]);
+						for (int i = 0; i < l_strDirs.Length; i++) l_dicIndexToPath.Add(i, l_strDirs[i]);
 
-						l_iCertaintyLevel = ListMessage.Show("Get layout PDF", "Please choose a board directory",
+						l_iSelectedIndex = ListMessage.Show("Get layout PDF", "Please choose a board directory",
 							l_strDirs, MessageBoxIcon.Question);
-						if (l_iCertaintyLevel > -1) l_strDir = l_strListToIndex[l_iCertaintyLevel];
+						if (l_iSelectedIndex > -1) l_strDir = l_dicIndexToPath[l_iSelectedIndex];
 						else return;
 					}
 					else
@@ -652,16 +652,16 @@ namespace EPDB_GalbelorPartDataBase
 				else
 				{
 					string l_strDir = "";
-					int l_iCertaintyLevel = -1;
-					Dictionary<int, string> l_strListToIndex = new Dictionary<int, string>();
+					int l_iSelectedIndex = -1;
+					Dictionary<int, string> l_dicIndexToPath = new Dictionary<int, string>();
 
 					if (l_strDirs.Length > 1)
 					{
-						for (int i = 0; i < l_strDirs.Length; i++) l_strListToIndex.Add(i, l_strDirs[i]);
+						for (int i = 0; i < l_strDirs.Length; i++) l_dicIndexToPath.Add(i, l_strDirs[i]);
 
-						l_iCertaintyLevel = ListMessage.Show("Get Tech. File", "Please choose a board directory",
+						l_iSelectedIndex = ListMessage.Show("Get Tech. File", "Please choose a board directory",
 							l_strDirs, MessageBoxIcon.Question);
-						if (l_iCertaintyLevel > -1) l_strDir = l_strListToIndex[l_iCertaintyLevel];
+						if (l_iSelectedIndex > -1) l_strDir = l_dicIndexToPath[l_iSelectedIndex];
 						else return;
 					}
 					else
@@ -791,7 +791,7 @@ namespace EPDB_GalbelorPartDataBase
 
 		private bool ToggleProtect(string x_strPCB, bool x_bWarning)
 		{
-			bool revert = false;
+			bool l_bRet = false;
 
 			// Both toggles are refused at once without the ArchiveProtect right. The rights string
 			// is split after each colon so it shows as a list.
@@ -806,7 +806,7 @@ namespace EPDB_GalbelorPartDataBase
 				bool l_bProceed = true;
 				PCBRevision.PCBStruct l_PCB = new PCBRevision.PCBStruct(x_strPCB);
 				// Same major-revision wildcard as in ToggleArchive, for example "JALVEVIK123_01*".
-				string l_strPCBAFirstRev = string.Format("JALVEVIK{0}_{1}*", l_PCB.PCBNumber, l_PCB.PCBMajRev);
+				string l_strPCBAMajRev = string.Format("JALVEVIK{0}_{1}*", l_PCB.PCBNumber, l_PCB.PCBMajRev);
 				DataTable l_PCBState = m_Main.DVPELEC.SendRequest(MySQLRequestCreator.SelectInTable("PCBAssembly", new string[] { "Protected", "Path" },
 				MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB", x_strPCB)), Access.SELECT);
 
@@ -842,8 +842,8 @@ namespace EPDB_GalbelorPartDataBase
 								// because the protected folder holds all of them. It is written
 								// only when ProtectPath reports success.
 								m_Main.DVPELEC.SendRequest(MySQLRequestCreator.UpdateTable("PCBAssembly", new string[] { "Protected=" + (l_bProtected ? "1" : "0") },
-									MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB", l_strPCBAFirstRev)), Access.UPDATE);
-								revert = true;
+									MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB", l_strPCBAMajRev)), Access.UPDATE);
+								l_bRet = true;
 							}
 							else
 							{
@@ -880,12 +880,12 @@ namespace EPDB_GalbelorPartDataBase
 				}
 			}
 
-			return revert;
+			return l_bRet;
 		}
 
 		private bool ToggleArchive(string x_strPCB)
 		{
-			bool revert = false;
+			bool l_bRet = false;
 
 			if (!Global.UserAccess.ArchiveProtect)
 			{
@@ -903,12 +903,12 @@ namespace EPDB_GalbelorPartDataBase
 				// The trailing "*" is a wildcard, so every revision of the board's major revision
 				// is matched together, for example number 123 and major rev 01 give
 				// "JALVEVIK123_01*". Archiving and the later path rewrites apply to all of them.
-				string l_strPCBAFirstRev = string.Format("JALVEVIK{0}_{1}*", l_PCB.PCBNumber, l_PCB.PCBMajRev);
+				string l_strPCBAMajRev = string.Format("JALVEVIK{0}_{1}*", l_PCB.PCBNumber, l_PCB.PCBMajRev);
 				// Counts the rows matching the wildcard, and that count is the number of attached
 				// BOMs shown to the user. Row 0 is read without a check, so the count query must
 				// always return one row.
 				int l_iNbBom = Utils.StringToInt(m_Main.DVPELEC.SendRequest(MySQLRequestCreator.GetRows("PCBAssembly", MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB",
-							l_strPCBAFirstRev)), Access.SELECT).Rows[0][0].ToString());
+							l_strPCBAMajRev)), Access.SELECT).Rows[0][0].ToString());
 
 				// This repeats the check made above, so it is always true here and its else branch
 				// never runs.
@@ -980,7 +980,7 @@ namespace EPDB_GalbelorPartDataBase
 								// selected one.
 								DataTable l_tempState = m_Main.DVPELEC.SendRequest(MySQLRequestCreator.SelectInTable("PCBAssembly",
 									new string[] { "Archived", "Protected", "Path", "PCB", "Schematic PDF", "Layout PDF", "PCB tech file" },
-									MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB", l_strPCBAFirstRev)), Access.SELECT);
+									MySQLRequestCreator.CreateCondition("PCBAssembly", "PCB", l_strPCBAMajRev)), Access.SELECT);
 
 								if (l_bArchived)
 								{
@@ -1043,7 +1043,7 @@ namespace EPDB_GalbelorPartDataBase
 										}
 									}
 								}
-								revert = true;
+								l_bRet = true;
 							}
 							else
 							{
@@ -1061,14 +1061,14 @@ namespace EPDB_GalbelorPartDataBase
 														 MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 
-			return revert;
+			return l_bRet;
 		}
 
 		private void OpenPCBTechFile(string x_strPCB)
 		{
 			string l_strPath = "";
 			string l_strDirPath = "";
-			int l_iCertaintyLevel = 0;
+			int l_iSelectedIndex = 0;
 
 			if (m_Main.RequestSimplifier.FieldValueExists("PCBAssembly", "PCB", x_strPCB))
 			{
@@ -1089,14 +1089,14 @@ namespace EPDB_GalbelorPartDataBase
 								{
 									l_strFilesToList[i] = Path.GetFileNameWithoutExtension(l_strBoardFiles[i]);
 								}
-								l_iCertaintyLevel = ListMessage.Show("Tech file.", "Please select a PCB in the list", l_strFilesToList, MessageBoxIcon.Question);
+								l_iSelectedIndex = ListMessage.Show("Tech file.", "Please select a PCB in the list", l_strFilesToList, MessageBoxIcon.Question);
 
-								if (l_iCertaintyLevel >= 0)
+								if (l_iSelectedIndex >= 0)
 								{
 									// The tech file path is built from the chosen board name,
 									// following the pattern <name>\<name>-A56-PCB technical
 									// specification.pdf. With "No", the stored path is opened.
-									l_strPath = l_strDirPath + string.Format(@"\{0}\{0}-A56-PCB technical specification.pdf", l_strFilesToList[l_iCertaintyLevel]);
+									l_strPath = l_strDirPath + string.Format(@"\{0}\{0}-A56-PCB technical specification.pdf", l_strFilesToList[l_iSelectedIndex]);
 								}
 								else
 								{
@@ -1130,7 +1130,7 @@ namespace EPDB_GalbelorPartDataBase
 		{
 			string l_strPath = "";
 			string l_strDirPath = "";
-			int l_iCertaintyLevel = 0;
+			int l_iSelectedIndex = 0;
 
 			if (m_Main.RequestSimplifier.FieldValueExists("PCBAssembly", "PCB", x_strPCB))
 			{
@@ -1151,11 +1151,11 @@ namespace EPDB_GalbelorPartDataBase
 								{
 									l_strFilesToList[i] = Path.GetFileNameWithoutExtension(l_strBoardFiles[i]);
 								}
-								l_iCertaintyLevel = ListMessage.Show("Layout", "Please select a PCB in the list", l_strFilesToList, MessageBoxIcon.Question);
+								l_iSelectedIndex = ListMessage.Show("Layout", "Please select a PCB in the list", l_strFilesToList, MessageBoxIcon.Question);
 
-								if (l_iCertaintyLevel >= 0)
+								if (l_iSelectedIndex >= 0)
 								{
-									l_strPath = l_strDirPath + string.Format(@"\{0}\pdf\{0}.pdf", l_strFilesToList[l_iCertaintyLevel]);
+									l_strPath = l_strDirPath + string.Format(@"\{0}\pdf\{0}.pdf", l_strFilesToList[l_iSelectedIndex]);
 								}
 								else
 								{

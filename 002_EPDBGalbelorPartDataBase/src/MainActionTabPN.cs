@@ -119,9 +119,7 @@ namespace EPDB_GalbelorPartDataBase
             Tools.Utils.WaitCursor();
             // Two passes: every PN is first reset to "2", then only the rows that pass all the
             // schematic part, case and footprint restrictions are set to "1".
-            string strEssT = $"UPDATE `PartNumber` SET `ECAD Status`='2'";
-
-            x_db.SendRequest(strEssT, Tools.ManageDataBase.Access.Update);
+            x_db.SendRequest("UPDATE `PartNumber` SET `ECAD Status`='2'", Tools.ManageDataBase.Access.Update);
 
             x_db.SendRequest(Tools.MySQLRequestCreator.UpdateTable("PartNumber", new string[] { "ECAD Status=1" }, Tools.MySQLRequestCreator.CreateCondition(
                 new Condition() { Table = "PartNumber", Restriction = "Schematic Part=!L:\\CAPTURE_LIB\\" },
@@ -216,21 +214,21 @@ namespace EPDB_GalbelorPartDataBase
             {
                 l_PCBAD.RefreshLists();
             }
-            foreach (PCBAStockDetails l_PCBASTockDetails in Application.OpenForms.OfType<PCBAStockDetails>())
+            foreach (PCBAStockDetails l_PCBAStockDetails in Application.OpenForms.OfType<PCBAStockDetails>())
             {
-                l_PCBASTockDetails.UpdateParams(true);
+                l_PCBAStockDetails.UpdateParams(true);
             }
-            foreach (ManufacturingOrder l_PCBASTockDetails in Application.OpenForms.OfType<ManufacturingOrder>())
+            foreach (ManufacturingOrder l_MfrOrder in Application.OpenForms.OfType<ManufacturingOrder>())
             {
-                l_PCBASTockDetails.RefreshMfrList(false,true);
+                l_MfrOrder.RefreshMfrList(false,true);
             }
             foreach (MPNDetails l_MPNDetails in Application.OpenForms.OfType<MPNDetails>())
             {
                 l_MPNDetails.RefreshList();
             }
-            foreach (PNCheckBox l_PNDetails in Application.OpenForms.OfType<PNCheckBox>())
+            foreach (PNCheckBox l_PNCheckBox in Application.OpenForms.OfType<PNCheckBox>())
             {
-                l_PNDetails.RefreshData(false);
+                l_PNCheckBox.RefreshData(false);
             }
         }
 
@@ -343,28 +341,28 @@ namespace EPDB_GalbelorPartDataBase
                             return false;
                     }
                 }
-                bool l_bAccepteRestricted = MessageBox.Show("Do you want to copy also restricted MPNs ?", "Copy MPN", MessageBoxButtons.YesNo) == DialogResult.Yes;
+                bool l_bAcceptRestricted = MessageBox.Show("Do you want to copy also restricted MPNs ?", "Copy MPN", MessageBoxButtons.YesNo) == DialogResult.Yes;
                 int l_iCount = 0;//count number of Mpn imported
                 DataTable l_dt;
                 // Sized to the number of source MPNs, which is the largest number that can be
-                // queued. Only the first reqMpnIdImportctt entries are used.
+                // queued. Only the first reqMpnIdImportCount entries are used.
                 string[] reqQty = new string[l_strMpnIdSource.Length];
                 string strReqMpnIdImport = "";
-                int reqMpnIdImportctt = 0;
+                int reqMpnIdImportCount = 0;
                 for (int l_j = 0; l_j < l_strMpnIdSource.Length; l_j++)//for each MPN attached to source PN
                 {
                     string l_strMPNstatus = m_Main.RequestSimplifier.DataMfrPartNumber(l_strMpnIdSource[l_j], "Purchasing & Quality Status");
                     // Only status "1" is accepted by default. Status "4" is added only when the
                     // user chose to copy restricted MPNs.
-                    bool l_bAcceptLastTry = l_strMPNstatus == "1";
-                    if (l_bAccepteRestricted)
-                        l_bAcceptLastTry = l_bAcceptLastTry || l_strMPNstatus == "4";
+                    bool l_bAcceptMPN = l_strMPNstatus == "1";
+                    if (l_bAcceptRestricted)
+                        l_bAcceptMPN = l_bAcceptMPN || l_strMPNstatus == "4";
                     if (!x_bCreateNewMPN)//if old MPNs must be attached(no recreation), attach those who do not contain the MPN already
                     {
                         // Attach mode skips an MPN when a PartNumberAssembly row already links it
                         // to the destination PN. This stops the "Yes" (add) choice from creating
                         // duplicate links.
-                        if (l_bAcceptLastTry && m_Main.DVPELEC.SendRequest(Tools.MySQLRequestCreator.SelectAllInTable("PartNumberAssembly", Tools.MySQLRequestCreator.CreateCondition("PartNumberAssembly", "Part Number", x_PNdest) + " AND " + Tools.MySQLRequestCreator.CreateCondition("PartNumberAssembly", "Mfr Part Number ID", l_strMpnIdSource[l_j])), Tools.ManageDataBase.Access.Select).Rows.Count <= 0)
+                        if (l_bAcceptMPN && m_Main.DVPELEC.SendRequest(Tools.MySQLRequestCreator.SelectAllInTable("PartNumberAssembly", Tools.MySQLRequestCreator.CreateCondition("PartNumberAssembly", "Part Number", x_PNdest) + " AND " + Tools.MySQLRequestCreator.CreateCondition("PartNumberAssembly", "Mfr Part Number ID", l_strMpnIdSource[l_j])), Tools.ManageDataBase.Access.Select).Rows.Count <= 0)
                         {
                             l_strQty = m_Main.RequestSimplifier.GetQuantity(l_strMpnIdSource[l_j], x_PNsource);
                             // An empty quantity on the source link falls back to "1".
@@ -376,13 +374,13 @@ namespace EPDB_GalbelorPartDataBase
                     }
                     else//if MPNs must be recreated, register their ID to be attached to the PN after dt creation
                     {
-                        if (l_bAcceptLastTry)
+                        if (l_bAcceptMPN)
                         {
                             strReqMpnIdImport += l_strMpnIdSource[l_j] + "|";
-                            reqQty[reqMpnIdImportctt] = m_Main.RequestSimplifier.GetQuantity(l_strMpnIdSource[l_j], x_PNsource);
-                            if (string.IsNullOrEmpty(reqQty[reqMpnIdImportctt]))
-                                reqQty[reqMpnIdImportctt] = "1";
-                            reqMpnIdImportctt++;
+                            reqQty[reqMpnIdImportCount] = m_Main.RequestSimplifier.GetQuantity(l_strMpnIdSource[l_j], x_PNsource);
+                            if (string.IsNullOrEmpty(reqQty[reqMpnIdImportCount]))
+                                reqQty[reqMpnIdImportCount] = "1";
+                            reqMpnIdImportCount++;
                         }
                     }
                 }
@@ -402,8 +400,7 @@ namespace EPDB_GalbelorPartDataBase
                         l_dtRow.Columns.Remove("ID");
                         // The item number gets the "Copied " prefix so the recreated MPN can be
                         // told apart from its source in lists.
-                        var tmp = l_dtRow.Rows[0]["Mfr Item No"];//modify the name setting different
-                        l_dtRow.Rows[0]["Mfr Item No"] = "Copied " + tmp;
+                        l_dtRow.Rows[0]["Mfr Item No"] = "Copied " + l_dtRow.Rows[0]["Mfr Item No"];
                         l_dtRow.Rows[0]["WorkflowUser"] = Tools.Global.UserAccess.Username;
                         // The ID returned by the insert is what gets logged and attached to the
                         // destination PN.
@@ -490,7 +487,7 @@ namespace EPDB_GalbelorPartDataBase
             {
                 m_Main.FormPNDetails = new PNDetails(m_Main.DVPELEC, m_Main.Params.SqlListPNDetailsStock, m_Main.Params.SqlListPNDetailsMPN, x_PN
                     , m_Main.m_ActPNDetails.InitListPNDetailsStock(), m_Main.m_ActPNDetails.InitListPNDetailsTools(), m_Main.m_ActPNDetails.InitListPNDetailsLastTools(x_SqlSelectionList), m_Main.m_ActPNDetails.InitListPNDetailsBottom()
-                    , m_Main.m_ActPNDetails.InitActionSqlListPNDetailsPN()
+                    , m_Main.m_ActPNDetails.InitActionSqlListPNDetailsStock()
                     , m_Main.m_ActPNDetails.InitActionSqlListPNDetailsMPN()
                     , () => m_Main.m_ActTabCase.ViewCase(m_Main.FormPNDetails.CurrentCase)
                     );

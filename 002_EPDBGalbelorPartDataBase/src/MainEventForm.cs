@@ -84,14 +84,14 @@ namespace EPDB_GalbelorPartDataBase
 
             // Visibility follows the Enabled flags set just above, so a group the user has no
             // right to is hidden, not just greyed out.
-            foreach (GroupBox X_GroupBox in m_Main.m_TabPageAdmin.Controls.OfType<GroupBox>().Where(X_GroupBox => !X_GroupBox.Enabled))
+            foreach (GroupBox l_GroupBox in m_Main.m_TabPageAdmin.Controls.OfType<GroupBox>().Where(x_GroupBox => !x_GroupBox.Enabled))
             {
-                X_GroupBox.Hide();
+                l_GroupBox.Hide();
             }
 
-            foreach (GroupBox X_GroupBox in m_Main.m_TabPageAdmin.Controls.OfType<GroupBox>().Where(X_GroupBox => X_GroupBox.Enabled))
+            foreach (GroupBox l_GroupBox in m_Main.m_TabPageAdmin.Controls.OfType<GroupBox>().Where(x_GroupBox => x_GroupBox.Enabled))
             {
-                X_GroupBox.Show();
+                l_GroupBox.Show();
             }
 
             m_Main.ChangeUserName(Tools.Global.UserAccess.Username);

@@ -760,8 +760,8 @@ namespace EPDB_GalbelorPartDataBase
             }
             //additional filters
             List<Condition> l_conds = new List<Condition>();
-            string l_exta = m_StockManagement.CreateExtraCondition(l_conds, getExtraFilter());
-            string l_cond = MySQLRequestCreator.CreateCondition(l_conds.ToArray(), true) + l_exta;
+            string l_extra = m_StockManagement.CreateExtraCondition(l_conds, getExtraFilter());
+            string l_cond = MySQLRequestCreator.CreateCondition(l_conds.ToArray(), true) + l_extra;
             if (l_cond != "") l_cond = " (" + l_cond + ") ";
             if (m_CBQtyFilter.Text == "Stock only" || m_CBQtyFilter.Text == "All")
             {
@@ -864,7 +864,6 @@ namespace EPDB_GalbelorPartDataBase
         private DataTable DataTableSent(String x_condition = "")
         {
             DataTable l_DataTable;
-            ParamsSqlList l_ParamsSend = m_ParamsListSentOnly.SqlList;
             String l_request = MySQLRequestCreator.SelectInMultitable(m_ParamsListSentOnly.SqlList);
             if (x_condition != "") l_request = l_request.Replace("WHERE", $@"WHERE {x_condition} AND ").TrimEnd('D', 'N', 'A');
             l_request = ManageSpecialChar(l_request);            

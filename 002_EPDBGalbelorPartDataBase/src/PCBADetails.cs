@@ -417,7 +417,7 @@ namespace EPDB_GalbelorPartDataBase
         public bool AddReference()
         {
             bool bError = false;
-            int x = 0;
+            int iNbAdded = 0;
             DataTable dtTemp, dtPartNumber;
             string stPN = Tools.CustomMessage.InputMessage.Show("Enter the PN for the new reference(s) to be added :", "", "Add BOM reference", false) + "";
             if (!m_RequestSimplifier.PNExist(stPN))
@@ -518,7 +518,7 @@ namespace EPDB_GalbelorPartDataBase
                                  "Added=1",
                                  "SC_PN=NULL"}),
                                  ManageDataBase.Access.Set);
-                    x++;
+                    iNbAdded++;
 
                 }
 
@@ -529,7 +529,7 @@ namespace EPDB_GalbelorPartDataBase
             }
 
            // Tell to caller that refs had been added or not.
-            return x > 0;
+            return iNbAdded > 0;
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace EPDB_GalbelorPartDataBase
 
             // The button list must be built before CreateButton, because the number of buttons
             // created is taken from its Count.
-            List<STParamsButton> paramsBtnBottom = InitBtnPNReturnBoxBottom(x_strPartNumber);
+            List<STParamsButton> paramsBtnBottom = InitBtnChooseStockBoxBottom(x_strPartNumber);
             m_BtnAreaBottom.CreateButton(paramsBtnBottom.Count);
             m_BtnAreaBottom.ChangeParameter(paramsBtnBottom);
 
@@ -103,7 +103,7 @@ namespace EPDB_GalbelorPartDataBase
         /// Initializes bottom buttons parameters
         /// </summary>
         /// <returns>The parameters of the bottom buttons</returns>
-        List<STParamsButton> InitBtnPNReturnBoxBottom(string x_strPartNumber)
+        List<STParamsButton> InitBtnChooseStockBoxBottom(string x_strPartNumber)
         {
             #region PARAMETERS_BTN_BOTTON
 
@@ -303,7 +303,7 @@ namespace EPDB_GalbelorPartDataBase
             EnableButtons();
             // Must follow AdjustSize, because the panel is placed right under the list's new
             // height.
-            RezizeComponent();
+            ResizeComponents();
         }
 
         private void EnableButtons()
@@ -335,7 +335,7 @@ namespace EPDB_GalbelorPartDataBase
         /// <summary>
         /// Rezzies all components
         /// </summary>
-        void RezizeComponent()
+        void ResizeComponents()
         {
             m_PanelBtnBottom.Location = new Point(0, m_SqlListStock.Location.Y + m_SqlListStock.Size.Height);
         }

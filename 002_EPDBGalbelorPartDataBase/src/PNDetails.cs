@@ -79,12 +79,12 @@ namespace EPDB_GalbelorPartDataBase
         /// <param name="x_BtnTools">Buttons on the MPN list.</param>
         /// <param name="x_BtnLastTools">Previous / next buttons in the opener list.</param>
         /// <param name="x_BtnBottom">Buttons on the PN.</param>
-        /// <param name="x_ActListPN">Actions of the stock list.</param>
+        /// <param name="x_ActListStock">Actions of the stock list.</param>
         /// <param name="x_ActListMPN">Actions of the MPN list.</param>
         /// <param name="x_ActViewCase">Runs on a double-click on the case picture.</param>
         public PNDetails(ManageDataBase x_DataBase, SqlListParameters x_ParamsStock, SqlListParameters x_ParamsMPN, string x_strPN,
             List<STParamsButton> x_BtnStock, List<STParamsButton> x_BtnTools, List<STParamsButton> x_BtnLastTools, List<STParamsButton> x_BtnBottom,
-            ActionSQlList x_ActListPN, ActionSQlList x_ActListMPN, Action x_ActViewCase)
+            ActionSQlList x_ActListStock, ActionSQlList x_ActListMPN, Action x_ActViewCase)
         {
             InitializeComponent();
             m_ConnectedDataBase = x_DataBase;
@@ -98,7 +98,7 @@ namespace EPDB_GalbelorPartDataBase
             new CreateButtonArea(m_PanelBtnBottom) { NbBtnPerCol = 3, WidthButton = 160 }.CreateButton(x_BtnBottom);
 
             Dictionary<string, string> l_dicPN = new Dictionary<string, string> { { "$CurrentPN", x_strPN } };
-            InitList(m_SqlListStock, Utils.ChangeSqlListParameters(x_ParamsStock, l_dicPN), x_ActListPN, "location(s)");
+            InitList(m_SqlListStock, Utils.ChangeSqlListParameters(x_ParamsStock, l_dicPN), x_ActListStock, "location(s)");
             InitList(m_SqlListMPN, Utils.ChangeSqlListParameters(x_ParamsMPN, l_dicPN), x_ActListMPN, "MPN(s)");
 
             InitData();

@@ -213,8 +213,6 @@ namespace EPDB_GalbelorPartDataBase
         /// <returns></returns>
         public bool CleanAllPotReturn()
         {
-            bool bCleanReturn = false;
-
             // Without a delivery note number no return can be matched, so nothing is changed.
             if (!string.IsNullOrEmpty(m_strDN))
             {
@@ -250,9 +248,9 @@ namespace EPDB_GalbelorPartDataBase
                     {
                         // The same join and condition used for counting are reused so the update
                         // touches exactly the counted rows.
-                        int lignInfected = m_ConnectedDataBase.SendUpdateRequest("UPDATE " + strFullCondition + "SET `Returned`=1 " + strCondition,
+                        int iRowsAffected = m_ConnectedDataBase.SendUpdateRequest("UPDATE " + strFullCondition + "SET `Returned`=1 " + strCondition,
                                                                                     ManageDataBase.Access.WRITE);
-                        MessageBox.Show(string.Format("'{0}' potential return part(s) have been returned automatically", lignInfected), "Clean Potential Return",
+                        MessageBox.Show(string.Format("'{0}' potential return part(s) have been returned automatically", iRowsAffected), "Clean Potential Return",
                             MessageBoxButtons.OK, MessageBoxIcon.None);
                         return true;
                     }
@@ -262,7 +260,7 @@ namespace EPDB_GalbelorPartDataBase
             {
                 MessageBox.Show(string.Format("No Delivery Note found for the DN '{0}', impossible to update the stock", m_strDN), "Clean Potential Return",
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return bCleanReturn;
+                return false;
             }
         }
 

@@ -123,7 +123,7 @@ namespace EPDB_GalbelorPartDataBase
         //Refresh le filter SmartSqlList et ajuste en conséquence la taille de la fenetre
         public void RefreshData()
         {
-            int i_BeforeTotalRow = m_SmartSqlList.TotalRow;
+            int l_iBeforeTotalRow = m_SmartSqlList.TotalRow;
             string strBeforeSelect = m_SmartSqlList.GetData(0, m_SmartSqlList.CurrentRowSelect);
             // Read before RefreshAll so the previous row's first-column value survives the
             // refresh; after a delete it is the row to land on instead of the removed one.
@@ -132,7 +132,7 @@ namespace EPDB_GalbelorPartDataBase
 
             // A drop of exactly one row is taken as a delete; any other change in the count
             // reselects the row that was selected before by its first-column value.
-            if (i_BeforeTotalRow - 1 == m_SmartSqlList.TotalRow)
+            if (l_iBeforeTotalRow - 1 == m_SmartSqlList.TotalRow)
             {
                 //On a supprimé un row dans la table
                 m_SmartSqlList.GoToRowWithValue(m_SmartSqlList.GetColumnName(0), strAfterTheCurrentDelete);
