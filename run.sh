@@ -5,8 +5,8 @@
 # to /tmp/SM902PT.log and /tmp/SM902CA.log (stubs/SM902/serialpty.c lets Mono open them).
 cd "$(dirname "$0")"
 bash setup.sh || exit 1
-EXE=002_EPDBGalbelorPartDataBase/bin/Debug/EPDB_GalbelorPartDataBase.exe
-[ -f $EXE ] || dotnet build 002_EPDBGalbelorPartDataBase/EPDB_GalbelorPartDataBase.csproj | tail -3
+EXE=EPDB_GalbelorPartDataBase/bin/Debug/EPDB_GalbelorPartDataBase.exe
+[ -f $EXE ] || dotnet build EPDB_GalbelorPartDataBase/EPDB_GalbelorPartDataBase.csproj | tail -3
 for p in PT CA; do
     [ -e /tmp/SM902$p ] || (socat -u pty,raw,echo=0,link=/tmp/SM902$p,ignoreeof OPEN:/tmp/SM902$p.log,creat,append &)
 done

@@ -18,7 +18,7 @@ if ! mariadb -e "SELECT 1" >/dev/null 2>&1; then
 fi
 if ! mariadb -e "USE EPDB" >/dev/null 2>&1; then
     mariadb -e "CREATE DATABASE EPDB CHARACTER SET utf8mb4"
-    mariadb EPDB < 002_EPDBGalbelorPartDataBase/src/Schema.sql
+    mariadb EPDB < EPDB_GalbelorPartDataBase/src/Schema.sql
     mariadb -e "CREATE USER IF NOT EXISTS 'admin'@'%' IDENTIFIED BY 'admin';
                 GRANT ALL PRIVILEGES ON *.* TO 'admin'@'%' WITH GRANT OPTION;
                 INSERT INTO EPDB.UserRights VALUES ('admin','admin',1,1,1,1,1,1);"

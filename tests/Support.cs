@@ -32,7 +32,7 @@ public static class Support
 
     public static string SchemaPath
     {
-        get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "002_EPDBGalbelorPartDataBase", "src", "Schema.sql"); }
+        get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "EPDB_GalbelorPartDataBase", "src", "Schema.sql"); }
     }
 
     /// <summary>
