@@ -478,7 +478,8 @@ namespace EPDB_GalbelorPartDataBase
                             string strBOMOldFieldValue = m_Main.RequestSimplifier.DataBOM(OldBOMIdList[iN], "OldFieldValue");
                             if (string.IsNullOrEmpty(strBOMOldFieldValue))
                             {
-                                _lS.Add($"OldFieldValue={$"Val:"}{m_Main.RequestSimplifier.DataBOM(OldBOMIdList[iN], "Value")}" + "|" + $"{$"SDesc:"}{m_Main.RequestSimplifier.DataBOM(OldBOMIdList[iN], "Short Description")}");
+                                _lS.Add($"OldFieldValue={MainActionBOMReference.OldFieldValueValueKey}{m_Main.RequestSimplifier.DataBOM(OldBOMIdList[iN], "Value")}" +
+                                    $"{MainActionBOMReference.OldFieldValueSep}{MainActionBOMReference.OldFieldValueDescKey}{m_Main.RequestSimplifier.DataBOM(OldBOMIdList[iN], "Short Description")}");
                             }
 
                             m_Main.DVPELEC.SendRequest(
@@ -704,7 +705,7 @@ namespace EPDB_GalbelorPartDataBase
                                         Tools.MySQLRequestCreator.SelectInTable("BOM", new string[] { "PCB" }, Tools.MySQLRequestCreator.CreateCondition("BOM", new string[] { $"PCB={x_strPCB}", "Modified=1", "Added=0" }))
                                         , Tools.ManageDataBase.Access.Read).Rows.Count > 0)
                                     {
-                                        DialogResult yn = System.Windows.Forms.MessageBox.Show(String.Format("There is some modified references into this BOM, do you want to continue ?"), "Delete BOM", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                                        DialogResult yn = System.Windows.Forms.MessageBox.Show("There is some modified references into this BOM, do you want to continue ?", "Delete BOM", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
 
                                         if (yn == System.Windows.Forms.DialogResult.No)
                                             _bIsDeleted = false;
@@ -728,7 +729,7 @@ namespace EPDB_GalbelorPartDataBase
                                     Tools.MySQLRequestCreator.SelectInTable("BOM", new string[] { "PCB" }, Tools.MySQLRequestCreator.CreateCondition("BOM", new string[] { $"PCB={x_strPCB}", "Added=1"}))
                                     , Tools.ManageDataBase.Access.Read).Rows.Count > 0)
                             {
-                                DialogResult ynAdded = System.Windows.Forms.MessageBox.Show(String.Format("There is some manual added references in this BOM, do you want to remove them also ?"), "Delete BOM", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                                DialogResult ynAdded = System.Windows.Forms.MessageBox.Show("There is some manual added references in this BOM, do you want to remove them also ?", "Delete BOM", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
 
                                 if (ynAdded == System.Windows.Forms.DialogResult.No)
                                     _sRequestCondition = _sRequestCondition + " AND " + Tools.MySQLRequestCreator.CreateCondition("BOM", "Added", "0");

@@ -722,11 +722,11 @@ namespace Tools
                 l_sbrRapport.AppendLine();
                 l_sbrRapport.AppendLine("Excel File import");
                 l_sbrRapport.AppendLine(string.Format("File name : {0}", l_SelectFileExcelDialog.SafeFileName));
-                l_sbrRapport.AppendLine("Excel File import : " + string.Format("{0}",
+                l_sbrRapport.AppendLine("Excel File import : " + (
                     l_bError ? "Something wrong happened while reading the Excel file (check the column name)" : "OK"));
                 l_sbrRapport.AppendLine();
                 l_sbrRapport.AppendLine("-- PN test according to DB --");
-                l_sbrRapport.AppendLine("PN test according to DB : " + string.Format("{0}",
+                l_sbrRapport.AppendLine("PN test according to DB : " + (
                             (l_strListPNRemoved == "") ? "OK" : string.Format("{0} wrong PN deleted : ", (l_strListPNRemoved.Split('\\').Length)) + l_strListPNRemoved));
                 l_sbrRapport.AppendLine(string.Format(" {0} records read", l_tabData.Rows.Count));
                 l_sbrRapport.AppendLine();
