@@ -391,7 +391,7 @@ public class PCBAJobsTests : IDisposable
         Assert.StartsWith(x_strMessage, m_messages.Last());
         if (x_strRow != null && x_strRow.Contains("P3"))
             Assert.Contains("Part reference U1 has not Quantity=1 but Quantity=2", File.ReadAllText(Path.Combine(Dir, "BOM_IMPORT.txt")));
-        if (x_iRows > 0)
+        if (m_messages.Last().Contains("Open the report"))
             Assert.Equal(new[] { $@"xdg-open: {Dir}\BOM_IMPORT.txt" }, Logged(1));
     }
 
